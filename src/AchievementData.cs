@@ -9,6 +9,9 @@ namespace IdleDefense
   /// </summary>
   public class ObjectiveData : DataGroup
   {
+    public const int ACH_BATTLE_WON = ID.ID_ACHI_KILL_ENEMIES;
+    public const int ACH_WB_KILLED = ID.ID_ACHI_KILL_BOSSES;
+    public const int OBJ_WB_KILLED = ID.ID_DAILY_Q_KILL_BOSSES;
     public delegate void OnProgressChangedDelegate();
     public OnProgressChangedDelegate onProgressChanged;
 

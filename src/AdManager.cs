@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Advertisements;
 using Utilities.Common;
-using Utils;
 
 namespace IdleDefense {
     public class AdManager

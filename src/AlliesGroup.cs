@@ -111,7 +111,7 @@ namespace IdleDefense {
     /// Picks only characters that are collectable and not yet unlocked; returns null when there are
     /// none.
     /// </summary>
-    public CharacterData getRandomLockCharacter(int pRarity) {
+    public CharacterData getRandomLockCharacter(int pRarity = -1) {
       List<CharacterData> lArray = new List<CharacterData>();
       for ( int i = 0; i < mAlliesList.Count; i++ ) {
         List<CharacterData> lData = mAlliesList[i];
@@ -134,7 +134,7 @@ namespace IdleDefense {
     /// <summary>
     /// Picks only characters that are not collectable.
     /// </summary>
-    public CharacterData getRandomInactiveCharacter(int pRarity) {
+    public CharacterData getRandomInactiveCharacter(int pRarity = -1) {
       List<CharacterData> lArray = new List<CharacterData>();
       for ( int i = 0; i < mAlliesList.Count; i++ ) {
         List<CharacterData> lData = mAlliesList[i];

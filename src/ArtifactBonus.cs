@@ -1,6 +1,9 @@
 using UnityEngine;
+using ralderix;
 namespace IdleDefense {
   public class ArtifactBonus : BonusData {
+    public const int ID_BASE_DAMAGE = BuffData.ID_BASE_DAMAGE;
+    public const int ID_BASE_DENFENCE = BuffData.ID_BASE_DENFENCE;
     private int mIconIndex = -1;
 
     private string mInfo;

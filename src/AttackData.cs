@@ -35,7 +35,7 @@ namespace IdleDefense
             mCharacter = pChar;
             return this;
         }
-        public float getAttackSpeed(float pBuffPerentage)
+        public float getAttackSpeed(float pBuffPerentage = 0)
         {
             // A negative buff percentage applies the bonus in the reducing direction, and the
             // result is clamped at zero.

@@ -15,6 +15,28 @@ namespace IdleDefense
 
         public static BuffData ZERO = new BuffData(0);
 
+        public const int ID_BASE_DAMAGE = ID.BUFF_UNIT_DMG;
+        public const int ID_BASE_GOLD = ID.BUFF_BOUNTY;
+        public const int ID_BASE_DENFENCE = ID.BUFF_UNIT_HP;
+        public const int ID_ATK_CRIT = ID.BUFF_CRIT_DMG;
+        public const int ID_ALLIESD_LOOT = ID.BUFF_ITEM_DROP_RATE;
+        // Melee damage; the ranged damage id is this plus 2.
+        public const int ID_SPEICAL_ATK_ATK_MELEE = ID.BUFF_MELEE_DMG;
+        public const int ATT_DMG_ALL = ID.BUFF_UNIT_DMG;
+        public const int ATT_DMG_MELEE = ID.BUFF_MELEE_DMG;
+        public const int ATT_DMG_RANGE = ID.BUFF_RANGED_DMG;
+        public const int ATT_CRITICAL_DMG = ID.BUFF_CRIT_DMG;
+        public const int ATT_ATTACK_SPEED = ID.BUFF_ATTACK_SPEED;
+        public const int ATT_ATTACK_SPEED_MELEE = ID.BUFF_MELEE_ATK_SPEED;
+        public const int ATT_ATTACK_SPEED_RANGE = ID.BUFF_RANGED_ATK_SPEED;
+        public const int ATT_GOLD_PICK_UP = ID.BUFF_GOLD_PICK_UP;
+        public const int ATT_HP_GROUP_ENEMY = ID.BUFF_REDUCE_ENEMY_HP;
+        public const int ATT_MORE_TIME_ENEMY = ID.BUFF_REDUCE_BOSS_HP;
+        // Enemy-side buffs that ID.cs has no number for take the next free ones.
+        public const int ATT_GROUP_SPEED_ENEMY = ID.BUFF_MILESTONE_BONUS + 1;
+        public const int ATT_GROUP_KNOCK_MELEE_ENEMY = ID.BUFF_MILESTONE_BONUS + 2;
+        public const int ATT_GROUP_KNOCK_RANGE_ENEMY = ID.BUFF_MILESTONE_BONUS + 3;
+
         private IntArrayString mAttributesId;
         private FloatArrayString mAttributesValue;
 

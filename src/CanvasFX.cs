@@ -397,7 +397,7 @@ namespace IdleDefense
 			}
 		}
 
-		public static void PlayShowOffCharacter (SkeletonDataAsset pSkeletonData, string pSkin, bool pShowBlackLayer)
+		public static void PlayShowOffCharacter (SkeletonDataAsset pSkeletonData, string pSkin, bool pShowBlackLayer = true)
 		{
 			mInstance.PushToTop ();
 			mInstance.showOffCharacter (pSkeletonData, pSkin, pShowBlackLayer);

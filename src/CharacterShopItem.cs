@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ralderix;
 using Utilities.Common;
-using Utilities.IAP;
 
 namespace IdleDefense
 {

@@ -1,4 +1,3 @@
-using Framework.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -24,7 +23,7 @@ namespace IdleDefense
             base.OnEnable();
             // Reload the saved choice each time the popup is shown, so the toggle matches the
             // tracking data.
-            mTogDontShow.isOn = GameData.getInstance().playTrackingGroup.dontShowChristmasPopupAgain;
+            mTogDontShow.isOn = GameData.getInstance().playTrackingGroup.dontShowSpecialEventPopupEvent;
         }
 
         protected override void OnDisable()
@@ -33,7 +32,7 @@ namespace IdleDefense
 
             // Saving on disable also covers the shop buttons, since they deactivate the popup
             // first and so save the toggle before the store opens.
-            GameData.getInstance().playTrackingGroup.dontShowChristmasPopupAgain = mTogDontShow.isOn;
+            GameData.getInstance().playTrackingGroup.dontShowSpecialEventPopupEvent = mTogDontShow.isOn;
         }
 
         void BtnGoToShop_Pressed()

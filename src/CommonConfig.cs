@@ -18,6 +18,11 @@ namespace IdleDefense
         /// </summary>
         public enum ButtonType { PurpleButtonM = 0, PurpleButtonB = 1, GreenButtonM, GreenButtonB }
 
+        public class StoreType
+        {
+            public const int BUY_CRYSTAL = StorePanel.REGION_GEM;
+        }
+
         public const string NAME_CHEST_WOODEN = "Wooden";
         public const string NAME_CHEST_SILVER = "Silver";
         public const string NAME_CHEST_GOLDEN = "Golden";

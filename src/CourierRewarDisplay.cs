@@ -3,7 +3,6 @@ using ralderix;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities.Common;
-using Data;
 
 namespace IdleDefense
 {

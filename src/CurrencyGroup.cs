@@ -8,6 +8,11 @@ namespace IdleDefense
     /// </summary>
     public class CurrencyGroup : DataGroup
     {
+        // Currency tags of dropped items, numbered as ID.ID_GOLD etc. (the ID_* below are save keys).
+        public const int GOLD = ID.ID_GOLD;
+        public const int GEM = ID.ID_GEM;
+        public const int HOLYWATER = ID.ID_RUNE;
+        public const int EMERALD = ID.ID_CRYSTAL;
         private const int ID_GOLD = 0;
         private const int ID_GEM = 1;
         private const int ID_RUNE_EX = 2;

@@ -176,7 +176,7 @@ namespace IdleDefense
             }
         }
 
-        public void Release(Vector2 pSpeed, float pHeight, int pMaxBounce, float pBounciness, float pDelay = 0f, float pFriction = 0f, Vector2 pAccelerator = default(Vector2))
+        public void Release(Vector2 pSpeed, float pHeight, int pMaxBounce = 0, float pBounciness = 0f, float pDelay = 0f, float pFriction = 0f, Vector2 pAccelerator = default(Vector2))
         {
             speed = pSpeed;
             mCurrentVelocity = pSpeed;

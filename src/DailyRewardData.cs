@@ -12,6 +12,8 @@ namespace IdleDefense
         public const int FIRST_WEEK = 0;
         public const int WEEKLY = 1;
         public const int MONTHLY = 2;
+        public const int LOGIN = FIRST_WEEK;
+        public const int WEEK = WEEKLY;
     }
     
     [Serializable]

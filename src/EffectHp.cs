@@ -19,7 +19,7 @@ namespace IdleDefense
 			mHealing = true;
 		}
 
-		public EffectHp setInfo(GameCharacterController pKiller, BigNumberAlpha pHpChange, bool pHealing)
+		public EffectHp setInfo(GameCharacterController pKiller, BigNumberAlpha pHpChange, bool pHealing = false)
 		{
 			mKiller = pKiller;
 			mHpChange = pHpChange;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities.Common;
-using Utils;
 
 namespace IdleDefense
 {

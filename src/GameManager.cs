@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using IdleDefense.UpgradeUI;
 using ralderix;
-using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities.Common;
-using ZALLERO.Utils;
 using Beebyte.Obfuscator;
 
 namespace IdleDefense

@@ -4,6 +4,7 @@ using Utilities.Common;
 using ralderix;
 namespace IdleDefense {
 	public class ItemSlot : MonoBehaviour {
+		public enum TYPE { weapon = ID.WEAPON, armor = ID.ARMOR, accessory = ID.ACCESSORY }
 		CharacterData mCharacterData;
 
 		ItemCraftInfo mItemData;

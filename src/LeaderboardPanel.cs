@@ -1,6 +1,5 @@
 using Firebase.Database;
 using IdleDefense.Server;
-using IdleDefense.Sounds;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,6 +7,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Utilities.Common;
+using Utilities.Components;
 
 namespace IdleDefense
 {

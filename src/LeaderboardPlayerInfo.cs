@@ -1,10 +1,9 @@
-using IdleDefense.BankDefense;
 using IdleDefense.Server;
-using IdleDefense.Sounds;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Utilities.Common;
+using Utilities.Components;
 using ralderix;
 
 namespace IdleDefense

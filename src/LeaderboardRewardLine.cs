@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities.Common;
+using Utilities.Components;
 
 namespace IdleDefense
 {

@@ -7,6 +7,9 @@ using ralderix;
 
 namespace IdleDefense {
   public class LogicGeneral {
+    // Opened-chest tracking counts one chest per opening.
+    public enum ChestBuyType { CHALLENGE = 1 }
+
     #region raw functions
 
     public static Vector2 getEllipseRange(float pRange) {
@@ -1581,7 +1584,7 @@ namespace IdleDefense {
       return result;
     }
 
-    public static RewardWillShow collectRewards(int rewardType, float rewardAmount, int rewardId, bool pNoFX
+    public static RewardWillShow collectRewards(int rewardType, float rewardAmount, int rewardId, bool pNoFX = false
       , Transform eggTransform = null, bool fromMilestone = false, bool useLater = false) {
       GameData gameData = GameData.getInstance();
       ////
@@ -2047,7 +2050,7 @@ namespace IdleDefense {
     /// Item and character rewards always show their effects. All other types are granted directly
     /// without effects.
     /// </summary>
-    public static RewardWillShow collectRewardsFixedFX(int rewardType, float rewardAmount, int rewardId, bool pFromMilestone = false) {
+    public static RewardWillShow collectRewardsFixedFX(int rewardType, float rewardAmount, int rewardId = -1, bool pFromMilestone = false) {
       switch (rewardType) {
         case REWARD_TYPE.ITEM:
         case REWARD_TYPE.CHARACTER_NORMAL:

@@ -916,7 +916,7 @@ namespace IdleDefense
             showPanel(offlineGoldPopup);
         }
 
-        public void showPurchaseCharacterPanel(CharacterData pCharacterData, int pDailyOfferIndex)
+        public void showPurchaseCharacterPanel(CharacterData pCharacterData, int pDailyOfferIndex = -1)
         {
             purchaseCharacterPopup.setInfo(pCharacterData, pDailyOfferIndex);
             showPanel(purchaseCharacterPopup);
@@ -974,7 +974,7 @@ namespace IdleDefense
 
         public void showTimeOutScene(bool pVictory, bool pTimeOut, bool pSessionTimeOut)
         {
-            SoundManager.PlayUISFX(pVictory ? SoundsCollection.KEY.challenge_victory : SoundsCollection.KEY.challenge_lose);
+            SoundManager.PlayUISFX(pVictory ? SoundsCollection.KEY.victory : SoundsCollection.KEY.lose);
             timeOutScene.setInfo(pVictory, pTimeOut, pSessionTimeOut, GameData.getInstance().getBossFightManager().getCurrentBossFight());
             showPanel(timeOutScene);
         }
@@ -1019,7 +1019,7 @@ namespace IdleDefense
         /// Unlike the other show methods, this shows the panel first and fills it after. The
         /// contents are set once the panel is already active.
         /// </summary>
-        public void showNewItemsNotification(Dictionary<int, List<Vector2>> pNewItems, Transform pFromEgg)
+        public void showNewItemsNotification(Dictionary<int, List<Vector2>> pNewItems, Transform pFromEgg = null)
         {
             showPanel(newItemNotiPanel);
             newItemNotiPanel.show(pNewItems, pFromEgg);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ralderix;
 using UnityEngine.UI;
 
 namespace IdleDefense

@@ -1,4 +1,3 @@
-using Data;
 using ralderix;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,5 @@
 using System;
+using ralderix;
 
 namespace IdleDefense {
   [Serializable]

@@ -79,13 +79,13 @@ namespace IdleDefense
         /// <summary>
         /// An unknown id only logs an error; the claimable check runs either way.
         /// </summary>
-        public void addAchievementCount(int achievementId, int count)
+        public void addAchievementCount(int achievementId, int addValue)
         {
             AchievementData data = achievementsData.getDataById<AchievementData>(achievementId);
 
             if (data != null)
             {
-                data.addCount(count);
+                data.addCount(addValue);
             }
             else
             {
@@ -113,10 +113,10 @@ namespace IdleDefense
         /// <summary>
         /// Unlike the achievement methods there is no null check, so an unknown id throws.
         /// </summary>
-        public void addDailyQuestCount(int dailyQuestId, int value)
+        public void addDailyQuestCount(int dailyQuestId, int addValue)
         {
             var data = dailyQuestsData.getDataById<DailyQuestData>(dailyQuestId);
-            data.addCount(value);
+            data.addCount(addValue);
             
             checkClaimableObjective();
         }

@@ -14,6 +14,9 @@ namespace IdleDefense
     /// </summary>
     public class ObjectivePanel : BasePanel
     {
+        public const int TYPE_DAILY = ID.QUEST;
+        public const int TYPE_MILESTONE = ID.MILESTONE;
+        public const int TYPE_ACHIEVE = ID.ACHIEVEMENT;
         [SerializeField] protected ObjectiveProgress progressRootObj;
         [SerializeField] protected ScrollRect mScrollView;
         [SerializeField] protected RectTransform mContentRect;

@@ -1,5 +1,4 @@
 using System;
-using Data;
 using ralderix;
 using UnityEngine;
 using UnityEngine.UI;

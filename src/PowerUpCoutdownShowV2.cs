@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using DG.Tweening;
 using Utilities.Common;
 
 namespace IdleDefense {

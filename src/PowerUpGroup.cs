@@ -10,6 +10,14 @@ namespace IdleDefense
     /// </summary>
     public class PowerUpGroup : DataGroup
     {
+        // Timed power-up effects (reward AUTO_SKILL) are named by their power-up type.
+        public const int ID_SPEED_UP = (int)POWERUP_TYPES.GAME_SPEED;
+        public const int ID_AUTO_SKILL = (int)POWERUP_TYPES.AUTO_PLAY;
+        public const int ID_STRENGTH = (int)POWERUP_TYPES.BONUS_DAMAGE;
+        public const int ID_OFFLINE_GOLD = (int)POWERUP_TYPES.OFFLINE_GOLD;
+
+        public enum Type { Front = ID.ID_POWER_UP_SPEED_1 }
+
         private const string PATH = "Data/PowerUpData";
         private DataGroup mTaskGroup;
         private DataGroup mDataGroup;

@@ -1,7 +1,6 @@
 using ralderix;
 using System.Collections;
 using System.Collections.Generic;
-using Utilities.Audio;
 using Firebase.Analytics;
 using Spine.Unity;
 using TMPro;

@@ -156,7 +156,7 @@ namespace IdleDefense
         /// 100 does not mean an upload happened; rejections by time, reset count or the comparison
         /// still return 100 and report false through the callback.
         /// </summary>
-        public int saveGameData(UnityAction<bool> pOnFinished, string pCalledFrom,int pConditionTime, int pMinReset, int pStageOffset = 0, Action pOnTimeOut = null)
+        public int saveGameData(UnityAction<bool> pOnFinished, string pCalledFrom,int pConditionTime = 0, int pMinReset = 0, int pStageOffset = 0, Action pOnTimeOut = null)
         {
             var lastUserId = FreeData.lastUserId;
             var curUserId = GPlayManager.userId;
@@ -290,9 +290,9 @@ namespace IdleDefense
         /// exists. The return value tells whether the requested event itself went to Firebase
         /// Analytics.
         /// </summary>
-        public static bool LogEvent(string pEventName, bool needLogin = false, bool pAlsoFabric = true)
+        public static bool LogEvent(string pEventName, bool needLogin = false, bool forceLogUniversal = true)
         {
-            if(pAlsoFabric)
+            if(forceLogUniversal)
                 FabricManager.LogEvent(pEventName, needLogin);
             if(needLogin && !GPlayManager.hasUserId && analytics != null)
             {
@@ -307,9 +307,10 @@ namespace IdleDefense
             return false;
         }
 
-        public static bool LogEvent(string pEventName, string pParamName , string pParamValue, bool needLogin = false)
+        public static bool LogEvent(string pEventName, string pParamName , string pParamValue, bool needLogin = false, bool forceLogUniversal = true)
         {
-            FabricManager.LogEvent(pEventName, pParamName , pParamValue, needLogin);
+            if(forceLogUniversal)
+                FabricManager.LogEvent(pEventName, pParamName , pParamValue, needLogin);
             if(needLogin && !GPlayManager.hasUserId && analytics != null)
             {
                 analytics.LogEvent("not_login_send_event");

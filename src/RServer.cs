@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ralderix;
 using Utilities.Common;
-using Utilities.Helpers;
 using IdleDefense;
 using SimpleJSON;
 
@@ -82,7 +81,7 @@ namespace IdleDefense
 			}, false, false);
 		}
 
-		public static void getDate(Action<bool> pOnFinished)
+		public static void getDate(Action<bool> pOnFinished = null)
 		{
 			if (mCheckingDate)
 				return;
@@ -120,7 +119,7 @@ namespace IdleDefense
 			}, false, false);
 		}
 
-		public static void login(Action<bool> pOnFinished, bool pTryAgain = true)
+		public static void login(Action<bool> pOnFinished = null, bool pTryAgain = true)
 		{
 			if (GPlayManager.hasUserId) {
 				List<KeyValue> keyValue = new List<KeyValue> ();

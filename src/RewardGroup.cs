@@ -394,7 +394,7 @@ namespace IdleDefense
       // Base cooldown of 8 hours, shortened by the allies' FREE_WHEEL artifact bonus.
       int time =  28800; // 8 hours
 
-      time = (int) LogicGeneral.calcBonusValueDirectlty(time, buff.getAttribute(Attribute.FREE_WHEEL), false);
+      time = (int) LogicGeneral.calcBonusValueDirectlty(time, buff.getAttribute(Artifact.FREE_WHEEL), false);
       // Clamped to at least 1 second so a large bonus cannot give a zero or negative timer.
       if (time <= 0)
       {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;
-using CodeStage.AntiCheat.ObscuredTypes;
 using ralderix;
 using Utilities.Common;
 

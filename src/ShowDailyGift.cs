@@ -1,7 +1,6 @@
 using ralderix;
 using UnityEngine;
 using UnityEngine.UI;
-using Utilities.Audio;
 
 namespace IdleDefense
 {

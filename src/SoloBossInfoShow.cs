@@ -6,7 +6,6 @@ using UnityEngine.Events;
 using Utilities.Common;
 using UnityEngine.UI;
 using ralderix;
-using IdleDefense.BankDefense;
 
 namespace IdleDefense
 {

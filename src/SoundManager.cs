@@ -179,7 +179,7 @@ namespace IdleDefense {
 			// Tower death ends the battle. Losing an allied tower plays the defeat pair; any other
 			// tower plays the victory pair.
 			if (pCharacter is TowerController) {
-				if (pCharacter.getCharacterType () == eCharacterType.ALLIES) {
+				if (pCharacter.getCharacterType () == GameCharacterType.ALLIES) {
 					PlayBattleSFX (SoundsCollection.KEY.tree_turn_evil);
 					PlayBattleSFX (SoundsCollection.KEY.lose);
 				} else {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Fossil;
 using IdleDefense.Server;
 using SimpleJSON;
 using IdleDefense.Server.SpecialEvents;

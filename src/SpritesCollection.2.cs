@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ralderix;
+using IdleDefense;
 
 /// <summary>
 /// Sprite catalogue shared through the instance property below; each key constant must equal a

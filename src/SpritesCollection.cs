@@ -166,6 +166,10 @@ namespace IdleDefense {
 			return icon;
 		}
 
+		public Sprite GetOtherIcon (string pName) {
+			return GetCommonIcon (pName);
+		}
+
 		public Sprite GetSkinIcon (string pName) {
 			return GetImage (skinIcons, pName);
 		}

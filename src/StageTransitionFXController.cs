@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities.Common;
-using Utils;
 using ralderix;
 
 namespace IdleDefense 

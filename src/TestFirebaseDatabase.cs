@@ -1,6 +1,6 @@
 using UnityEngine;
 using ralderix;
-using RFirebaseStorage;
+using StorageGameData = IdleDefense.RFirebaseStorage.StorageGameData;
 
 namespace IdleDefense
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using Utilities.Common;
-using Utils;
 using ralderix;
 
 namespace IdleDefense

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using IdleDefense.Utilities.Common;
 using UnityEngine;
+using ralderix;
 
 namespace IdleDefense
 {

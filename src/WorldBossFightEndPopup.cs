@@ -1,12 +1,10 @@
 using IdleDefense.Server;
-using IdleDefense.Sounds;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
 using Utilities.Common;
-using IdleDefense.BankDefense;
 using ralderix;
 
 namespace IdleDefense

@@ -148,7 +148,7 @@ namespace ralderix
             });
         }
 
-        public static int SingleHightLight(Image pTarget, float pTime, Action pOnFinished = null)
+        public static int SingleHightLight(Image pTarget, float pTime = 0.5f, Action pOnFinished = null)
         {
             float defaultAlpha = Color.white.a;
 

@@ -16,7 +16,7 @@ namespace Utilities.Components
         {
         }
 
-        public virtual void AlignByTweener(Action onFinish)
+        public virtual void AlignByTweener(Action onFinish = null)
         {
         }
     }

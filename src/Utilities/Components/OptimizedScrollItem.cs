@@ -17,6 +17,13 @@ namespace Utilities.Components
             mIndex = pIndex;
         }
 
+        /// <summary>
+        /// Redraws the item for its current index; items showing data override it.
+        /// </summary>
+        public virtual void Refresh()
+        {
+        }
+
         public int GetIndex()
         {
             return mIndex;

@@ -1,0 +1,157 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>
+    /// The start: does the Unity player's part. Builds the first scene, runs frames and takes one command a line on
+    /// standard input: wait S, tap PATH, type PATH TEXT, show [PATH], quit.
+    /// </summary>
+    public static class Program
+    {
+        public const float FRAME = 1f / 60f;
+
+        public static int Main(string[] pArgs)
+        {
+            string dataPath = Path.GetFullPath("playerdata");
+            for (int i = 0; i < pArgs.Length - 1; i++)
+            {
+                if (pArgs[i] == "--data") dataPath = Path.GetFullPath(pArgs[i + 1]);
+            }
+            Directory.CreateDirectory(dataPath);
+            Console.WriteLine("player: data folder " + dataPath);
+            Scenes.start(dataPath);
+
+            string line;
+            while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                Console.WriteLine("> " + line);
+                Console.WriteLine(run(line));
+            }
+            if (!Engine.QuitRequested) Engine.Quit();
+            Console.WriteLine("player: quit");
+            return 0;
+        }
+
+        /// <summary>Runs one command and returns what it prints.</summary>
+        public static string run(string pLine)
+        {
+            string[] parts = pLine.Split(new[] { ' ' }, 2);
+            string arg = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (parts[0])
+            {
+                case "wait":
+                    float seconds;
+                    if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
+                        return "wait: needs seconds";
+                    wait(seconds);
+                    return "waited " + seconds + " s (frame " + Time.frameCount + ")";
+                case "tap":
+                    return tap(arg);
+                case "type":
+                    string[] typeArgs = arg.Split(new[] { ' ' }, 2);
+                    return type(typeArgs[0], typeArgs.Length > 1 ? typeArgs[1] : "");
+                case "show":
+                    return show(arg);
+                case "quit":
+                    Engine.Quit();
+                    return "quitting";
+                default:
+                    return "unknown command: " + parts[0] + " (wait S | tap PATH | type PATH TEXT | show [PATH] | quit)";
+            }
+        }
+
+        /// <summary>Runs S seconds of game time in frames of 1/60 s, giving outside replies a moment each frame.</summary>
+        public static void wait(float pSeconds)
+        {
+            int frames = Mathf.Max(1, Mathf.RoundToInt(pSeconds / FRAME));
+            for (int i = 0; i < frames && !Engine.QuitRequested; i++)
+            {
+                Engine.Step(FRAME);
+                Thread.Yield();
+            }
+        }
+
+        public static GameObject find(string pPath)
+        {
+            string[] names = pPath.Trim('/').Split('/');
+            foreach (GameObject root in Engine.AllRootObjects())
+            {
+                if (root == null || root.name != names[0]) continue;
+                if (names.Length == 1) return root;
+                Transform t = root.transform.Find(string.Join("/", names.Skip(1)));
+                if (t != null) return t.gameObject;
+            }
+            return null;
+        }
+
+        public static string tap(string pPath)
+        {
+            GameObject target = find(pPath);
+            if (target == null) return "tap: no object at " + pPath;
+            string why = EventSystem.SimulateTap(target);
+            return why == null ? "tapped " + pPath : "tap: " + pPath + " " + why;
+        }
+
+        public static string type(string pPath, string pText)
+        {
+            GameObject target = find(pPath);
+            if (target == null) return "type: no object at " + pPath;
+            InputField field = target.GetComponent<InputField>();
+            if (field == null) return "type: no input field at " + pPath;
+            if (!target.activeInHierarchy) return "type: " + pPath + " is inactive";
+            field.text = pText;
+            field.onEndEdit.Invoke(pText);
+            return "typed into " + pPath;
+        }
+
+        public static string show(string pPath)
+        {
+            StringBuilder sb = new StringBuilder();
+            if (pPath.Length > 0)
+            {
+                GameObject target = find(pPath);
+                if (target == null) return "show: no object at " + pPath;
+                describe(target.transform, pPath.Trim('/'), sb);
+            }
+            else
+            {
+                foreach (GameObject root in Engine.AllRootObjects())
+                {
+                    if (root != null && root.activeSelf) describe(root.transform, root.name, sb);
+                }
+            }
+            return sb.ToString().TrimEnd();
+        }
+
+        private static void describe(Transform pTransform, string pPath, StringBuilder pOut)
+        {
+            if (!pTransform.gameObject.activeSelf) return;
+            StringBuilder line = new StringBuilder(pPath);
+            Text text = pTransform.GetComponent<Text>();
+            if (text != null && !string.IsNullOrEmpty(text.text)) line.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
+            Image image = pTransform.GetComponent<Image>();
+            if (image != null && image.type == Image.Type.Filled) line.Append(" fill=").Append(image.fillAmount.ToString("0.##"));
+            Toggle toggle = pTransform.GetComponent<Toggle>();
+            if (toggle != null) line.Append(toggle.isOn ? " [on]" : " [off]");
+            Button button = pTransform.GetComponent<Button>();
+            if (button != null) line.Append(button.interactable ? " (button)" : " (button, not interactable)");
+            InputField input = pTransform.GetComponent<InputField>();
+            if (input != null) line.Append(" input=\"").Append(input.text).Append('"');
+            pOut.AppendLine(line.ToString());
+            for (int i = 0; i < pTransform.childCount; i++)
+            {
+                Transform child = pTransform.GetChild(i);
+                describe(child, pPath + "/" + child.name, pOut);
+            }
+        }
+    }
+}

@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Player
+{
+    /// <summary>
+    /// Supplies what the missing scene and prefab files would: the root objects of the loading scene and of "Game",
+    /// built with the game's own classes, the references between them, and which serialized fields hold prefabs.
+    /// Every other unassigned serialized reference is filled by the engine stand-in with a blank child.
+    /// </summary>
+    public static class Scenes
+    {
+        public const string LOADING = "Loading";
+        public const string GAME = "Game";
+
+        /// <summary>Fields that hold prefabs besides those whose name says "prefab": the code instantiates them or asks IsPrefab().</summary>
+        private static readonly HashSet<string> PREFAB_FIELDS = new HashSet<string>
+        {
+            "ArtifactScene.artifactView", "ArtifactView.mResetDetail", "ArtifactView.mAttributesStaticPanel", "ArtifactView.artifactRowList",
+            "EquipCharacterScene.equipCharacterView", "EquipCharacterView.btnNav", "EquipCharacterView.itemInfoBoard", "EquipCharacterView.characterCard",
+            "GameScene.skillRangeView", "GiftsManager.mCourier", "PowerUpTimersHUD.mRootForNonCanvasObj", "BigBossInfo.piggyEffect",
+            "TowerController.alliesTowerFx", "TowerController.enemyTowerFx", "TowerController.explosionFx", "StarViewer.firstStar",
+        };
+
+        /// <summary>Resets the engine on the data folder, registers the scenes and loads the first one.</summary>
+        public static void start(string pDataPath)
+        {
+            Engine.Reset(pDataPath);
+            Engine.RegisterScene(LOADING, buildLoading);
+            Engine.RegisterScene(GAME, buildGame);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(LOADING);
+        }
+
+        public static bool isPrefabField(FieldInfo pField)
+        {
+            if (pField.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) return true;
+            // MenuUI's "Prefab Panels": the private serialized panels it instantiates on first access.
+            if (pField.DeclaringType.Name == "MenuUI" && pField.IsPrivate) return true;
+            return PREFAB_FIELDS.Contains(pField.DeclaringType.Name + "." + pField.Name);
+        }
+
+        private static void buildLoading()
+        {
+            finish(roots(null, "UnityEngine.EventSystems.EventSystem", "IdleDefense.GameInit", "IdleDefense.SuperUI", "IdleDefense.CanvasFX",
+                "IdleDefense.PreloadManager", "IdleDefense.LoadingScene"));
+        }
+
+        private static void buildGame()
+        {
+            GameObject cameraObject = new GameObject("Main Camera");
+            cameraObject.SetActive(false);
+            cameraObject.tag = "MainCamera";
+            Camera camera = cameraObject.AddComponent<Camera>();
+            camera.orthographic = true;
+            camera.orthographicSize = 5;
+            GameObject menu = new GameObject("MenuUI");
+            menu.SetActive(false);
+            menu.AddComponent<Canvas>().worldCamera = camera;
+            List<Component> scene = roots(null, "UnityEngine.EventSystems.EventSystem", "IdleDefense.GameScene", "IdleDefense.GameManager",
+                "IdleDefense.CameraRenderer", "IdleDefense.PoolsManager", "IdleDefense.UpgradeUI.GameBackgroundManager", "IdleDefense.GameUI",
+                "IdleDefense.TutorialUI", "IdleDefense.WaveStateProgress", "IdleDefense.BigBossHp", "IdleDefense.GiftsManager",
+                "ralderix.FXController", "IdleDefense.DebugManager");
+            scene.Add(camera);
+            scene.AddRange(roots(cameraObject, "IdleDefense.CameraFollower"));
+            scene.AddRange(roots(menu, "IdleDefense.MenuUI"));
+            scene.AddRange(roots(menu.transform, "IdleDefense.StorePanel", "IdleDefense.PurchaseCharacterPopupV2"));
+            finish(scene);
+        }
+
+        /// <summary>
+        /// The scene's objects by class name: on pOwner (a GameObject), under it (a Transform), or as inactive roots
+        /// (null: Unity wakes a scene only once it is loaded). A class not in the build is reported and left out.
+        /// </summary>
+        private static List<Component> roots(object pOwner, params string[] pTypeNames)
+        {
+            List<Component> result = new List<Component>();
+            foreach (string typeName in pTypeNames)
+            {
+                Type type = findType(typeName);
+                if (type == null)
+                {
+                    Console.WriteLine("player: " + typeName + " is not in the build; the scene is built without it");
+                    continue;
+                }
+                GameObject go = pOwner as GameObject;
+                if (go == null)
+                {
+                    go = new GameObject(type.Name);
+                    if (pOwner is Transform) go.transform.SetParent((Transform)pOwner, false);
+                    else go.SetActive(false);
+                }
+                result.Add(go.AddComponent(type));
+            }
+            return result;
+        }
+
+        /// <summary>The game's scripts, loaded before anything asks for their classes by name.</summary>
+        public static readonly Assembly GAME_SCRIPTS = Assembly.Load("Assembly-CSharp");
+
+        public static Type findType(string pFullName)
+        {
+            return GAME_SCRIPTS.GetType(pFullName) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(pFullName)).FirstOrDefault(t => t != null);
+        }
+
+        /// <summary>
+        /// Points every unassigned serialized field whose type is one of the scene's own objects at that object,
+        /// lets the engine fill the rest, then activates the roots.
+        /// </summary>
+        private static void finish(List<Component> pRoots)
+        {
+            foreach (Component owner in pRoots)
+            {
+                foreach (FieldInfo field in serializedFields(owner.GetType()))
+                {
+                    if (field.GetValue(owner) as UnityEngine.Object != null || isPrefabField(field)) continue;
+                    Component match = pRoots.FirstOrDefault(r => r != owner && field.FieldType.IsInstanceOfType(r));
+                    if (match != null) field.SetValue(owner, match);
+                    else if (field.FieldType == typeof(GameObject))
+                    {
+                        Component same = pRoots.FirstOrDefault(r => r != owner && r.name == field.Name);
+                        if (same != null) field.SetValue(owner, same.gameObject);
+                    }
+                }
+            }
+            HashSet<GameObject> rootObjects = new HashSet<GameObject>(pRoots.Select(r => r.transform.root.gameObject));
+            foreach (GameObject go in rootObjects) Engine.FillBlankReferences(go, isPrefabField);
+            foreach (GameObject go in rootObjects) go.SetActive(true);
+        }
+
+        public static IEnumerable<FieldInfo> serializedFields(Type pType)
+        {
+            for (Type t = pType; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) continue;
+                    if (f.IsPublic ? f.IsDefined(typeof(NonSerializedAttribute)) : !f.IsDefined(typeof(SerializeField))) continue;
+                    yield return f;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace IdleDefense.Server.SpecialEvents
+{
+    public enum StoreTab
+    {
+        PACK = StorePanel.REGION_SKIN
+    }
+}

@@ -1,0 +1,9 @@
+namespace ralderix
+{
+    public interface IDataEncryption
+    {
+        string encryptValue(string pValue);
+
+        string decryptValue(string pValue);
+    }
+}

@@ -1,0 +1,95 @@
+// Engine.FillBlankReferences: gives every unassigned serialized reference a blank object, as a loaded scene or prefab would have.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class BlankFiller
+    {
+        const int MaxDepth = 4;
+        // The types being filled along the current path (also across the blank prefabs made on the way) and the components.
+        static readonly List<Type> sPath = new List<Type>();
+        static readonly List<Component> sPathComponents = new List<Component>();
+
+        internal static void fill(GameObject pRoot, Func<FieldInfo, bool> pIsPrefabField)
+        {
+            foreach (Component c in pRoot.GetComponentsInChildren<Component>(true))
+            {
+                if (!(c is Transform)) fillComponent(c, pIsPrefabField);
+            }
+        }
+
+        static void fillComponent(Component pComponent, Func<FieldInfo, bool> pIsPrefabField)
+        {
+            Type type = pComponent.GetType();
+            if (sPath.Count >= MaxDepth || sPath.Contains(type)) return;
+            sPath.Add(type);
+            sPathComponents.Add(pComponent);
+            try
+            {
+                fillObject(pComponent, pComponent.gameObject, pIsPrefabField);
+            }
+            finally
+            {
+                sPath.RemoveAt(sPath.Count - 1);
+                sPathComponents.RemoveAt(sPathComponents.Count - 1);
+            }
+        }
+
+        // Fills the serialized fields of pTarget (a component or a [Serializable] value); new children go under pOwner.
+        static void fillObject(object pTarget, GameObject pOwner, Func<FieldInfo, bool> pIsPrefabField)
+        {
+            foreach (FieldInfo f in fields(pTarget.GetType()))
+            {
+                object current = f.GetValue(pTarget);
+                Type type = f.FieldType;
+                if (typeof(Object).IsAssignableFrom(type))
+                {
+                    if ((object)current != null || type.IsAbstract || type.IsInterface || type == typeof(Object)) continue;
+                    // A reference back to a game component being filled on this path points at it, as in the prefab it came from.
+                    Component owner = Serial.isStandIn(type) ? null : sPathComponents.LastOrDefault(c => type.IsInstanceOfType(c));
+                    if (owner != null)
+                    {
+                        f.SetValue(pTarget, owner);
+                        continue;
+                    }
+                    bool prefab = pIsPrefabField != null && Description.isPrefabType(type) && pIsPrefabField(f);
+                    f.SetValue(pTarget, prefab ? Description.blankAsset(type, f.Name, pIsPrefabField) : blank(type, f.Name, pOwner, pIsPrefabField));
+                    continue;
+                }
+                if (current == null)
+                {
+                    current = Serial.emptyValue(type);
+                    if (current == null) continue;
+                    f.SetValue(pTarget, current);
+                }
+                if (!Serial.isPlainSerializable(current.GetType()) || sPath.Count >= MaxDepth || sPath.Contains(type)) continue;
+                sPath.Add(type);
+                fillObject(current, pOwner, pIsPrefabField);
+                sPath.RemoveAt(sPath.Count - 1);
+                if (type.IsValueType) f.SetValue(pTarget, current);
+            }
+        }
+        // Only public or [SerializeField] fields, also on stand-in types (their other private state is not a reference to fill).
+        static IEnumerable<FieldInfo> fields(Type pType)
+        {
+            return Serial.fields(pType).Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField), true));
+        }
+
+        static Object blank(Type pType, string pName, GameObject pOwner, Func<FieldInfo, bool> pIsPrefabField)
+        {
+            if (!Description.isPrefabType(pType)) return Description.blankAsset(pType, pName);
+            // Built inactive so that Awake (in a live scene) sees the filled fields, as after a scene load; like the UI
+            // objects most references point at, it carries a RectTransform (which is a Transform as well).
+            var child = new GameObject(pName, pOwner.mScene, true);
+            child.mActiveSelf = false;
+            child.transform.SetParent(pOwner.transform, false);
+            Component c = pType == typeof(GameObject) || pType == typeof(Transform) ? child.transform : child.AddComponent(pType);
+            if (!(c is Transform)) fillComponent(c, pIsPrefabField);
+            child.SetActive(true);
+            return pType == typeof(GameObject) ? (Object)child : c;
+        }
+    }
+}

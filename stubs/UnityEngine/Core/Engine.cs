@@ -1,0 +1,165 @@
+// Host control surface of the engine stand-in (for the console player and tests): world reset, scenes, frames, quit/pause, prefabs.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Engine
+    {
+        internal static List<KeyValuePair<string, Action>> sScenes = new List<KeyValuePair<string, Action>>();
+        internal static List<Action> sPendingLoads = new List<Action>();
+        internal static List<AsyncOperation> sOperations = new List<AsyncOperation>();
+        static bool sInStep;
+        static int sMainThread = Environment.CurrentManagedThreadId;
+        internal static bool isMainThread { get { return Environment.CurrentManagedThreadId == sMainThread; } }
+        static string sResourcesPath;
+
+        public static bool LogToConsole { get; set; } = true;
+        public static bool QuitRequested { get; internal set; }
+        public static string ResourcesPath
+        {
+            get { return sResourcesPath ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
+            set { sResourcesPath = value; }
+        }
+
+        // Fresh world: no objects, no registered scenes (an empty untitled scene is active), time at 0, PlayerPrefs from pDataPath.
+        public static void Reset(string pDataPath) { resetWorld(pDataPath); }
+        static void resetWorld(string pDataPath)
+        {
+            sMainThread = Environment.CurrentManagedThreadId;
+            foreach (Transform root in SceneData.allRoots()) markGone(root);
+            SceneData.reset();
+            Lifecycle.reset();
+            Coroutine.reset();
+            sScenes = new List<KeyValuePair<string, Action>>();
+            sPendingLoads = new List<Action>();
+            sOperations = new List<AsyncOperation>();
+            sInStep = false;
+            sQuitAfterStep = false;
+            sQuitDone = false;
+            QuitRequested = false;
+            Time.reset();
+            Input.reset();
+            Resources.reset();
+            Application.reset(pDataPath);
+            PlayerPrefs.load();
+        }
+        static void markGone(Transform pT)
+        {
+            pT.gameObject.mDestroyed = true;
+            foreach (Component c in pT.gameObject.mComponents) c.mDestroyed = true;
+            foreach (Transform c in pT.mChildren) markGone(c);
+        }
+
+        public static void RegisterScene(string pName, Action pBuild)
+        {
+            int i = sScenes.FindIndex(e => e.Key == pName);
+            if (i >= 0) sScenes[i] = new KeyValuePair<string, Action>(pName, pBuild);
+            else sScenes.Add(new KeyValuePair<string, Action>(pName, pBuild));
+        }
+
+        // One frame: pending loads, async operations, Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, destroys, end of frame.
+        public static void Step(float pDeltaTime)
+        {
+            sInStep = true;
+            sMainThread = Environment.CurrentManagedThreadId;
+            try
+            {
+                Time.advance(pDeltaTime);
+                Input.beginFrame();
+                List<Action> loads = sPendingLoads;
+                sPendingLoads = new List<Action>();
+                foreach (Action load in loads) load();
+                foreach (AsyncOperation op in sOperations.ToArray())
+                {
+                    op.mUpdate?.Invoke();
+                    if (op.isDone) sOperations.Remove(op);
+                }
+                Lifecycle.runStarts();
+                while (Time.beginFixedStep())
+                {
+                    Lifecycle.runUpdate(h => h.FixedUpdate);
+                    Coroutine.run(true, false);
+                }
+                Time.endFixedSteps();
+                Lifecycle.runUpdate(h => h.Update);
+                Lifecycle.runInvokes();
+                Coroutine.run(false, false);
+                Lifecycle.runUpdate(h => h.LateUpdate);
+                Lifecycle.flushDestroys();
+                Coroutine.run(false, true);
+                Lifecycle.flushDestroys();
+            }
+            finally
+            {
+                sInStep = false;
+                Input.endFrame();
+            }
+            if (sQuitAfterStep) { sQuitAfterStep = false; Quit(); }
+        }
+
+        static bool sQuitAfterStep, sQuitDone;
+        internal static void requestQuit()
+        {
+            QuitRequested = true;
+            if (sInStep) sQuitAfterStep = true;
+            else Quit();
+        }
+
+        // OnApplicationQuit everywhere, PlayerPrefs saved, then every object destroyed (OnDisable/OnDestroy); once per world.
+        public static void Quit()
+        {
+            if (sQuitDone) return;
+            sQuitDone = true;
+            QuitRequested = true;
+            Lifecycle.broadcast("OnApplicationQuit", null);
+            PlayerPrefs.Save();
+            foreach (Transform root in SceneData.allRoots()) Lifecycle.destroyNow(root.gameObject);
+            Lifecycle.sBehaviours.RemoveAll(b => b.mDestroyed);
+        }
+
+        // Like a phone going to background (true) and back (false).
+        public static void Pause(bool pPaused)
+        {
+            if (pPaused)
+            {
+                Lifecycle.broadcast("OnApplicationFocus", false);
+                Lifecycle.broadcast("OnApplicationPause", true);
+            }
+            else
+            {
+                Lifecycle.broadcast("OnApplicationPause", false);
+                Lifecycle.broadcast("OnApplicationFocus", true);
+            }
+        }
+
+        // A prefab outside any scene: no lifecycle calls, gameObject.scene.IsValid() is false.
+        public static GameObject CreatePrefab(string pName, params Type[] pComponents)
+        {
+            SceneData.sPrefabScope++;
+            try
+            {
+                var go = new GameObject(pName);
+                foreach (Type t in pComponents) go.AddComponent(t);
+                return go;
+            }
+            finally
+            {
+                SceneData.sPrefabScope--;
+            }
+        }
+
+        public static void FillBlankReferences(GameObject pRoot) { BlankFiller.fill(pRoot, null); }
+        // Fields for which pIsPrefabField is true get a blank prefab (outside any scene) instead of a blank child.
+        public static void FillBlankReferences(GameObject pRoot, Func<FieldInfo, bool> pIsPrefabField) { BlankFiller.fill(pRoot, pIsPrefabField); }
+
+        public static GameObject[] AllRootObjects() { return SceneData.allRoots().Select(t => t.gameObject).ToArray(); }
+
+        // Input for the next Step only: a tap/click at a screen position, or a key press.
+        public static void Tap(Vector2 pScreenPosition) { Input.queueTap(pScreenPosition); }
+        public static void PressKey(KeyCode pKey) { Input.queueKey(pKey); }
+    }
+}

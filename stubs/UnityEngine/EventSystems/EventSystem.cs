@@ -1,0 +1,71 @@
+// Stand-in for UnityEngine.EventSystems.EventSystem: the current event system, and SimulateTap, the host's way to touch an object.
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem : UIBehaviour
+    {
+        static readonly List<EventSystem> sSystems = new List<EventSystem>();
+
+        public static EventSystem current
+        {
+            get
+            {
+                sSystems.RemoveAll(s => s == null);
+                return sSystems.Count > 0 ? sSystems[0] : null;
+            }
+        }
+
+        protected virtual void OnEnable() { sSystems.Add(this); }
+        protected virtual void OnDisable() { sSystems.Remove(this); }
+
+        /// <summary>
+        /// A touch on pTarget: pointer down, up and click go to every active pointer handler on the object, as Unity's
+        /// event system sends them. Returns null when delivered, else why nothing happened ("inactive", "no handler",
+        /// "not interactable").
+        /// </summary>
+        public static string SimulateTap(GameObject pTarget)
+        {
+            if (!pTarget.activeInHierarchy) return "inactive";
+            var handlers = new List<Component>();
+            foreach (Component c in pTarget.GetComponents<Component>())
+            {
+                if (c is IPointerDownHandler || c is IPointerUpHandler || c is IPointerClickHandler) handlers.Add(c);
+            }
+            if (handlers.Count == 0) return "no handler";
+            if (handlers.TrueForAll(c => !receives(c) || (c is Selectable s && !s.IsInteractable()))) return "not interactable";
+
+            Vector2 pos = pTarget.transform.position;
+            var data = new PointerEventData(current)
+            {
+                pointerId = -1,
+                position = pos,
+                pressPosition = pos,
+                button = PointerEventData.InputButton.Left,
+                clickCount = 1,
+                pointerPress = pTarget
+            };
+            foreach (Component c in handlers)
+            {
+                if (c is IPointerDownHandler h && receives(c)) h.OnPointerDown(data);
+            }
+            foreach (Component c in handlers)
+            {
+                if (c is IPointerUpHandler h && receives(c)) h.OnPointerUp(data);
+            }
+            foreach (Component c in handlers)
+            {
+                if (c is IPointerClickHandler h && receives(c)) h.OnPointerClick(data);
+            }
+            return null;
+        }
+
+        // Unity sends events only to live components, and to behaviours only while active and enabled.
+        static bool receives(Component pComponent)
+        {
+            if (pComponent == null) return false;
+            return !(pComponent is Behaviour b) || b.isActiveAndEnabled;
+        }
+    }
+}
