@@ -24,6 +24,7 @@ namespace Player
             {
                 if (pArgs[i] == "--data") dataPath = Path.GetFullPath(pArgs[i + 1]);
             }
+            Engine.LogStackTraces = pArgs.Contains("--trace");
             Directory.CreateDirectory(dataPath);
             Console.WriteLine("player: data folder " + dataPath);
             Scenes.start(dataPath);

@@ -26,10 +26,19 @@ namespace Player
             "TowerController.alliesTowerFx", "TowerController.enemyTowerFx", "TowerController.explosionFx", "StarViewer.firstStar",
         };
 
+        /// <summary>Lists whose first element the code clones as a template: the prefab holds one.</summary>
+        private static readonly HashSet<string> TEMPLATE_LISTS = new HashSet<string>
+        {
+            "AttributesStaticPanel.mInfoLines", "BossIntroductionPanel.mBossesInfo", "BossIntroductionPanel.mWorldBossesInfo",
+            "CourierPopup.mDisplayRewards", "DailyRewardPanel.mDailyRewardCards", "ResetDetailPopup.mResetNotes",
+            "ShopLimitedPackShow.mImgIcons", "SoloBossInfoShow.mImgRewardIcons", "SpecialPackPopup.mRewardsShow", "txtDescriptions",
+        };
+
         /// <summary>Resets the engine on the data folder, registers the scenes and loads the first one.</summary>
         public static void start(string pDataPath)
         {
             Engine.Reset(pDataPath);
+            Engine.IsTemplateList = f => TEMPLATE_LISTS.Contains(f.DeclaringType.Name + "." + f.Name) || TEMPLATE_LISTS.Contains(f.Name);
             Engine.RegisterScene(LOADING, buildLoading);
             Engine.RegisterScene(GAME, buildGame);
             UnityEngine.SceneManagement.SceneManager.LoadScene(LOADING);
@@ -64,6 +73,8 @@ namespace Player
                 "IdleDefense.CameraRenderer", "IdleDefense.PoolsManager", "IdleDefense.UpgradeUI.GameBackgroundManager", "IdleDefense.GameUI",
                 "IdleDefense.TutorialUI", "IdleDefense.WaveStateProgress", "IdleDefense.BigBossHp", "IdleDefense.GiftsManager",
                 "ralderix.FXController", "IdleDefense.DebugManager");
+            // The tutorial overlay is a canvas of its own.
+            foreach (Component c in scene.Where(c => c.GetType().Name == "TutorialUI").ToList()) c.gameObject.AddComponent<Canvas>().worldCamera = camera;
             scene.Add(camera);
             scene.AddRange(roots(cameraObject, "IdleDefense.CameraFollower"));
             scene.AddRange(roots(menu, "IdleDefense.MenuUI"));

@@ -12,7 +12,8 @@ namespace IdleDefense
 {
 	public class RServer
 	{
-		public const string URL_MAIN = "http://203.0.113.10/semi_heroes_frontend";
+		// The game server: the GAME_SERVER_URL setting names it; without it, this machine.
+		public static readonly string URL_MAIN = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:8080/semi_heroes_frontend";
 		public const string URL_CHECK_GIFT_CODE = "player/checkGiftCode";
 		public const string URL_CLAIM_GIFT_CODE = "player/claimGiftCode";
 		public const string URL_USE_GIFT_CODE = "player/useGiftCode";

@@ -65,6 +65,20 @@ namespace UnityEngine
                     if (current == null) continue;
                     f.SetValue(pTarget, current);
                 }
+                // A list whose first element the code clones as a template holds one blank element, as in the prefab.
+                if (current is System.Collections.IList list && list.Count == 0 && Engine.IsTemplateList != null && Engine.IsTemplateList(f))
+                {
+                    Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                    Object template = blank(element, f.Name, pOwner, pIsPrefabField);
+                    if (type.IsArray)
+                    {
+                        Array array = Array.CreateInstance(element, 1);
+                        array.SetValue(template, 0);
+                        f.SetValue(pTarget, array);
+                    }
+                    else list.Add(template);
+                    continue;
+                }
                 if (!Serial.isPlainSerializable(current.GetType()) || sPath.Count >= MaxDepth || sPath.Contains(type)) continue;
                 sPath.Add(type);
                 fillObject(current, pOwner, pIsPrefabField);

@@ -18,6 +18,9 @@ namespace UnityEngine
         static string sResourcesPath;
 
         public static bool LogToConsole { get; set; } = true;
+        public static bool LogStackTraces { get; set; }
+        /// <summary>Which empty serialized lists FillBlankReferences gives one blank element (the template the code clones).</summary>
+        public static Func<FieldInfo, bool> IsTemplateList { get; set; }
         public static bool QuitRequested { get; internal set; }
         public static string ResourcesPath
         {

@@ -56,7 +56,7 @@ namespace UnityEngine
         static void write(LogType pType, object pMessage, string pStackTrace)
         {
             string text = pMessage == null ? "Null" : pMessage.ToString();
-            if (Engine.LogToConsole) Console.WriteLine("[" + pType + "] " + text);
+            if (Engine.LogToConsole) Console.WriteLine("[" + pType + "] " + text + (Engine.LogStackTraces && pType == LogType.Exception ? "\n" + pStackTrace : ""));
             Application.raiseLog(text, pStackTrace, pType);
         }
         static string trace() { return new StackTrace(2, false).ToString(); }
