@@ -34,14 +34,34 @@ namespace Player
             "ShopLimitedPackShow.mImgIcons", "SoloBossInfoShow.mImgRewardIcons", "SpecialPackPopup.mRewardsShow", "txtDescriptions",
         };
 
+        /// <summary>Components that objects behind these fields carry besides the field's own type.</summary>
+        private static readonly Dictionary<string, Type[]> EXTRA_COMPONENTS = new Dictionary<string, Type[]>
+        {
+            { "ArtifactView.mImgResetButton", new[] { typeof(UnityEngine.UI.Outline) } },
+            { "RewardPopup.mTxtRewardAmount", new[] { typeof(UnityEngine.UI.Outline) } },
+            { "ObjectiveProgress.mBtnClaim", new[] { typeof(UnityEngine.UI.Outline) } },
+            { "AttributesStaticPanel.mEmptyLine", new[] { typeof(UnityEngine.UI.Image) } },
+            { "ChallengeTimeOutPopup.rewardFrame", new[] { typeof(UnityEngine.UI.Image) } },
+            { "StarViewer.firstStar", new[] { typeof(UnityEngine.UI.Image) } },
+            // Components whose objects carry an Image, wherever they stand.
+            { "ArtifactCard", new[] { typeof(UnityEngine.UI.Image) } },
+        };
+
         /// <summary>Resets the engine on the data folder, registers the scenes and loads the first one.</summary>
         public static void start(string pDataPath)
         {
             Engine.Reset(pDataPath);
+            Engine.ExtraComponents = f => EXTRA_COMPONENTS.TryGetValue(f.DeclaringType.Name + "." + f.Name, out Type[] extra)
+                || EXTRA_COMPONENTS.TryGetValue(elementType(f.FieldType).Name, out extra) ? extra : Type.EmptyTypes;
             Engine.IsTemplateList = f => TEMPLATE_LISTS.Contains(f.DeclaringType.Name + "." + f.Name) || TEMPLATE_LISTS.Contains(f.Name);
             Engine.RegisterScene(LOADING, buildLoading);
             Engine.RegisterScene(GAME, buildGame);
             UnityEngine.SceneManagement.SceneManager.LoadScene(LOADING);
+        }
+
+        private static Type elementType(Type pType)
+        {
+            return pType.IsArray ? pType.GetElementType() : pType.IsGenericType ? pType.GetGenericArguments()[0] : pType;
         }
 
         public static bool isPrefabField(FieldInfo pField)

@@ -61,9 +61,10 @@ namespace ralderix
             return index >= 0 ? (T)mChildDatas[index] : null;
         }
 
+        /// <summary>Null past the end: callers ask whether an entry exists (ArtifactView: index 0 of the myth list).</summary>
         public T getDataByIndex<T>(int pIndex) where T : FunData
         {
-            return (T)mChildDatas[pIndex];
+            return pIndex >= 0 && pIndex < mChildDatas.Count ? (T)mChildDatas[pIndex] : null;
         }
 
         public void deleteDataByIndex(int pIndex)

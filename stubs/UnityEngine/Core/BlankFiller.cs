@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     internal static class BlankFiller
     {
-        const int MaxDepth = 4;
+        const int MaxDepth = 12;
         // The types being filled along the current path (also across the blank prefabs made on the way) and the components.
         static readonly List<Type> sPath = new List<Type>();
         static readonly List<Component> sPathComponents = new List<Component>();
@@ -56,7 +56,9 @@ namespace UnityEngine
                         continue;
                     }
                     bool prefab = pIsPrefabField != null && Description.isPrefabType(type) && pIsPrefabField(f);
-                    f.SetValue(pTarget, prefab ? Description.blankAsset(type, f.Name, pIsPrefabField) : blank(type, f.Name, pOwner, pIsPrefabField));
+                    Object made = prefab ? Description.blankAsset(type, f.Name, pIsPrefabField) : blank(type, f, pOwner, pIsPrefabField);
+                    if (prefab && made != null) dress(made is GameObject ? (GameObject)made : ((Component)made).gameObject, made as Component, f);
+                    f.SetValue(pTarget, made);
                     continue;
                 }
                 if (current == null)
@@ -69,7 +71,7 @@ namespace UnityEngine
                 if (current is System.Collections.IList list && list.Count == 0 && Engine.IsTemplateList != null && Engine.IsTemplateList(f))
                 {
                     Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-                    Object template = blank(element, f.Name, pOwner, pIsPrefabField);
+                    Object template = blank(element, f, pOwner, pIsPrefabField);
                     if (type.IsArray)
                     {
                         Array array = Array.CreateInstance(element, 1);
@@ -92,8 +94,27 @@ namespace UnityEngine
             return Serial.fields(pType).Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField), true));
         }
 
-        static Object blank(Type pType, string pName, GameObject pOwner, Func<FieldInfo, bool> pIsPrefabField)
+        // What the editor gives such an object besides the field's own component: a button draws itself with an Image, its
+        // target graphic; the scene's own extras come from Engine.ExtraComponents.
+        static void dress(GameObject pObject, Component pComponent, FieldInfo pField)
         {
+            if (pComponent is UI.Selectable selectable && selectable.targetGraphic == null)
+                selectable.targetGraphic = pObject.GetComponent<UI.Graphic>() ?? pObject.AddComponent<UI.Image>();
+            // ... and a button's label is a Text child.
+            if (pComponent is UI.Button && pObject.GetComponentInChildren<UI.Text>(true) == null)
+            {
+                var label = new GameObject("Text", pObject.mScene, true);
+                label.transform.SetParent(pObject.transform, false);
+                label.AddComponent<UI.Text>();
+            }
+            if (Engine.ExtraComponents == null) return;
+            foreach (Type extra in Engine.ExtraComponents(pField))
+                if (pObject.GetComponent(extra) == null) pObject.AddComponent(extra);
+        }
+
+        static Object blank(Type pType, FieldInfo pField, GameObject pOwner, Func<FieldInfo, bool> pIsPrefabField)
+        {
+            string pName = pField.Name;
             if (!Description.isPrefabType(pType)) return Description.blankAsset(pType, pName);
             // Built inactive so that Awake (in a live scene) sees the filled fields, as after a scene load; like the UI
             // objects most references point at, it carries a RectTransform (which is a Transform as well).
@@ -101,6 +122,7 @@ namespace UnityEngine
             child.mActiveSelf = false;
             child.transform.SetParent(pOwner.transform, false);
             Component c = pType == typeof(GameObject) || pType == typeof(Transform) ? child.transform : child.AddComponent(pType);
+            dress(child, c, pField);
             if (!(c is Transform)) fillComponent(c, pIsPrefabField);
             child.SetActive(true);
             return pType == typeof(GameObject) ? (Object)child : c;

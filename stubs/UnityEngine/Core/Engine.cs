@@ -21,6 +21,8 @@ namespace UnityEngine
         public static bool LogStackTraces { get; set; }
         /// <summary>Which empty serialized lists FillBlankReferences gives one blank element (the template the code clones).</summary>
         public static Func<FieldInfo, bool> IsTemplateList { get; set; }
+        /// <summary>Components the scene's object behind a field carries besides the field's own (FillBlankReferences adds them).</summary>
+        public static Func<FieldInfo, Type[]> ExtraComponents { get; set; }
         public static bool QuitRequested { get; internal set; }
         public static string ResourcesPath
         {

@@ -34,6 +34,7 @@ namespace UnityEngine
         }
     }
 
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public sealed class ParticleSystem : Component
     {
         // A view onto the system's stored settings, like Unity's module structs.

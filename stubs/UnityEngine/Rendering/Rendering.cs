@@ -54,7 +54,9 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
-        public Material material { get; set; }
+        Material mMaterial;
+        // Like Unity, a renderer always has a material to tint (its own instance).
+        public Material material { get { return mMaterial ?? (mMaterial = new Material((Shader)null)); } set { mMaterial = value; } }
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
     }
@@ -66,6 +68,7 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
+    public class ParticleSystemRenderer : Renderer { }
 
     public sealed class LineRenderer : Renderer
     {
@@ -87,6 +90,7 @@ namespace UnityEngine
 
     public sealed class TrailRenderer : Renderer { }
 
+    [RequireComponent(typeof(MeshRenderer))]
     public sealed class TextMesh : Component
     {
         public string text { get; set; } = "";
