@@ -43,6 +43,11 @@ namespace Player
             { "AttributesStaticPanel.mEmptyLine", new[] { typeof(UnityEngine.UI.Image) } },
             { "ChallengeTimeOutPopup.rewardFrame", new[] { typeof(UnityEngine.UI.Image) } },
             { "StarViewer.firstStar", new[] { typeof(UnityEngine.UI.Image) } },
+            { "AlliesSlot.milestoneProgress", new[] { typeof(UnityEngine.UI.Image) } },
+            { "AlliesSlot.progressTransform", new[] { typeof(UnityEngine.UI.Image) } },
+            { "SoloBossInfoShow.mRewardBarRt", new[] { typeof(UnityEngine.UI.Image) } },
+            { "CardInfoView.rankText", new[] { typeof(UnityEngine.UI.Outline) } },
+            { "CharacterCard.rarityText", new[] { typeof(UnityEngine.UI.Outline) } },
             // Components whose objects carry an Image, wherever they stand.
             { "ArtifactCard", new[] { typeof(UnityEngine.UI.Image) } },
         };

@@ -207,6 +207,7 @@ namespace IdleDefense
             if (mSkillController != null)
             {
                 mSkillController.setCharacter(this);
+                mSkillController.setSkillAura(pCharacterInfo.activeSkillAura(getCharacterType()));
                 mSkillController.init(pGameManager, mAnimationController);
             }
             return this;

@@ -340,9 +340,27 @@ namespace IdleDefense
         public override void postLoad()
         {
             base.postLoad();
+            equipStartingTeam();
             mAlliesGroup.refreshAttributes();
             mBigBossGroup.refreshAttributes();
             updateEnemyAndTowerLevel(mGamePlayGroup.getCurrentWave());
+        }
+
+        /// <summary>
+        /// A new game's team: the heroes unlocked from the start stand in the first slots.
+        /// </summary>
+        private void equipStartingTeam()
+        {
+            IntArrayString equipped = mGamePlayGroup.getEquippedAllies();
+            for (int i = 0; i < equipped.getTotalValues(); i++)
+            {
+                if (equipped.getValueAt(i) >= 0) return;
+            }
+            List<CharacterData> unlocked = mAlliesGroup.getUnlockedCharacters();
+            for (int i = 0; i < unlocked.Count && i < equipped.getTotalValues(); i++)
+            {
+                equipped.setValueAt(i, unlocked[i].getId());
+            }
         }
 
         /// <summary>
