@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -81,17 +82,24 @@ namespace Player
             }
         }
 
+        /// <summary>The object at a path of names from a root down; "name[i]" picks the i-th of same-named siblings.</summary>
         public static GameObject find(string pPath)
         {
             string[] names = pPath.Trim('/').Split('/');
-            foreach (GameObject root in Engine.AllRootObjects())
+            Transform[] candidates = Engine.AllRootObjects().Where(r => r != null).Select(r => r.transform).ToArray();
+            Transform found = null;
+            foreach (string segment in names)
             {
-                if (root == null || root.name != names[0]) continue;
-                if (names.Length == 1) return root;
-                Transform t = root.transform.Find(string.Join("/", names.Skip(1)));
-                if (t != null) return t.gameObject;
+                string name = segment;
+                int index = 0;
+                int bracket = segment.LastIndexOf('[');
+                if (bracket > 0 && segment.EndsWith("]") && int.TryParse(segment.Substring(bracket + 1, segment.Length - bracket - 2), out index))
+                    name = segment.Substring(0, bracket);
+                found = candidates.Where(t => t.name == name).Skip(index).FirstOrDefault();
+                if (found == null) return null;
+                candidates = Enumerable.Range(0, found.childCount).Select(found.GetChild).ToArray();
             }
-            return null;
+            return found.gameObject;
         }
 
         public static string tap(string pPath)
@@ -140,7 +148,7 @@ namespace Player
             Text text = pTransform.GetComponent<Text>();
             if (text != null && !string.IsNullOrEmpty(text.text)) line.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
             Image image = pTransform.GetComponent<Image>();
-            if (image != null && image.type == Image.Type.Filled) line.Append(" fill=").Append(image.fillAmount.ToString("0.##"));
+            if (image != null && (image.type == Image.Type.Filled || image.fillAmount < 1)) line.Append(" fill=").Append(image.fillAmount.ToString("0.##"));
             Toggle toggle = pTransform.GetComponent<Toggle>();
             if (toggle != null) line.Append(toggle.isOn ? " [on]" : " [off]");
             Button button = pTransform.GetComponent<Button>();
@@ -148,10 +156,14 @@ namespace Player
             InputField input = pTransform.GetComponent<InputField>();
             if (input != null) line.Append(" input=\"").Append(input.text).Append('"');
             pOut.AppendLine(line.ToString());
+            Dictionary<string, int> seen = new Dictionary<string, int>();
             for (int i = 0; i < pTransform.childCount; i++)
             {
                 Transform child = pTransform.GetChild(i);
-                describe(child, pPath + "/" + child.name, pOut);
+                // Same-named siblings are told apart as name[i], as tap and type take them.
+                seen.TryGetValue(child.name, out int n);
+                seen[child.name] = n + 1;
+                describe(child, pPath + "/" + child.name + (n > 0 ? "[" + n + "]" : ""), pOut);
             }
         }
     }
