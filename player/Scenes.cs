@@ -31,7 +31,23 @@ namespace Player
         {
             "AttributesStaticPanel.mInfoLines", "BossIntroductionPanel.mBossesInfo", "BossIntroductionPanel.mWorldBossesInfo",
             "CourierPopup.mDisplayRewards", "DailyRewardPanel.mDailyRewardCards", "ResetDetailPopup.mResetNotes",
-            "ShopLimitedPackShow.mImgIcons", "SoloBossInfoShow.mImgRewardIcons", "SpecialPackPopup.mRewardsShow", "txtDescriptions",
+            "PackRewardShow.mImgIcons", "SoloBossInfoShow.mImgRewardIcons", "SpecialPackPopup.mRewardsShow", "txtDescriptions",
+            "CurrencyView.mTxtGoldFXs", "CurrencyView.mTxtGemFXs",
+        };
+
+        /// <summary>Objects that sit in a holder of their own: the code shows and hides their parent.</summary>
+        private static readonly HashSet<string> HELD_FIELDS = new HashSet<string>
+        {
+            "GameUI.btnRecommendAd", "ChestRewardPopup.mImgSkillIcon", "PurchaseCharacterPopup.mImgSkillIcon", "LimitedPackShow.mTxtFakePrice",
+            "LimitedPackShow.mImgMainRewardIcon", "BasicPackShow.mTxtFakePrice", "ObjectiveProgress.mTxtRewardCurrency",
+            "ObjectiveProgress.mImgProgressValue", "OfflineGoldPopup.mTxtGemValue", "PiggyInfo.txtLevel",
+        };
+
+        /// <summary>Objects that carry an EventTrigger sending pointer events (by type name) to methods of the field's owner.</summary>
+        private static readonly Dictionary<string, string[]> EVENT_TRIGGERS = new Dictionary<string, string[]>
+        {
+            { "AlliesSlot.upgradeButton", new[] { "PointerDown", "onUpgradePointerDown", "PointerUp", "onUpgradePointerUp" } },
+            { "AlliesSlot.skillButton", new[] { "PointerDown", "onSkillPointerDown", "PointerUp", "onSkillPointerUp", "PointerExit", "onSkillPointerExit" } },
         };
 
         /// <summary>Components that objects behind these fields carry besides the field's own type.</summary>
@@ -52,16 +68,41 @@ namespace Player
             { "ArtifactCard", new[] { typeof(UnityEngine.UI.Image) } },
         };
 
+        /// <summary>Children that the scene's objects behind these fields hold: the code fetches them by position.</summary>
+        private static readonly Dictionary<string, string> CHILDREN = new Dictionary<string, string>
+        {
+            // The misc grid's last row is the cross-promotion item (StorePanel.iEInitialize).
+            { "StorePanel.mMicsGrid", "IdleDefense.CrossAppItem" },
+            // Tab and button backgrounds hold their label.
+            { "TabButton.background", "UnityEngine.UI.Text" },
+        };
+
         /// <summary>Resets the engine on the data folder, registers the scenes and loads the first one.</summary>
         public static void start(string pDataPath)
         {
             Engine.Reset(pDataPath);
             Engine.ExtraComponents = f => EXTRA_COMPONENTS.TryGetValue(f.DeclaringType.Name + "." + f.Name, out Type[] extra)
                 || EXTRA_COMPONENTS.TryGetValue(elementType(f.FieldType).Name, out extra) ? extra : Type.EmptyTypes;
+            Engine.ExtraChildren = f => CHILDREN.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string child) ? new[] { findType(child) } : Type.EmptyTypes;
             Engine.IsTemplateList = f => TEMPLATE_LISTS.Contains(f.DeclaringType.Name + "." + f.Name) || TEMPLATE_LISTS.Contains(f.Name);
+            Engine.IsHeld = f => HELD_FIELDS.Contains(f.DeclaringType.Name + "." + f.Name);
+            Engine.SetUpBlank = addEventTrigger;
             Engine.RegisterScene(LOADING, buildLoading);
             Engine.RegisterScene(GAME, buildGame);
             UnityEngine.SceneManagement.SceneManager.LoadScene(LOADING);
+        }
+
+        private static void addEventTrigger(object pOwner, FieldInfo pField, UnityEngine.Object pBlank)
+        {
+            if (!(pOwner is Component owner) || !EVENT_TRIGGERS.TryGetValue(pField.DeclaringType.Name + "." + pField.Name, out string[] calls)) return;
+            GameObject go = pBlank is GameObject ? (GameObject)pBlank : ((Component)pBlank).gameObject;
+            EventTrigger trigger = go.AddComponent<EventTrigger>();
+            for (int i = 0; i < calls.Length; i += 2)
+            {
+                EventTrigger.Entry entry = new EventTrigger.Entry { eventID = (EventTriggerType)Enum.Parse(typeof(EventTriggerType), calls[i]) };
+                Engine.AddPersistentListener(entry.callback, owner, calls[i + 1]);
+                trigger.triggers.Add(entry);
+            }
         }
 
         private static Type elementType(Type pType)

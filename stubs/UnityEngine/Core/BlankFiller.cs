@@ -57,8 +57,9 @@ namespace UnityEngine
                     }
                     bool prefab = pIsPrefabField != null && Description.isPrefabType(type) && pIsPrefabField(f);
                     Object made = prefab ? Description.blankAsset(type, f.Name, pIsPrefabField) : blank(type, f, pOwner, pIsPrefabField);
-                    if (prefab && made != null) dress(made is GameObject ? (GameObject)made : ((Component)made).gameObject, made as Component, f);
+                    if (prefab && made != null) dress(made is GameObject ? (GameObject)made : ((Component)made).gameObject, made as Component, f, pIsPrefabField);
                     f.SetValue(pTarget, made);
+                    if (made != null && Engine.SetUpBlank != null) Engine.SetUpBlank(pTarget, f, made);
                     continue;
                 }
                 if (current == null)
@@ -96,7 +97,7 @@ namespace UnityEngine
 
         // What the editor gives such an object besides the field's own component: a button draws itself with an Image, its
         // target graphic; the scene's own extras come from Engine.ExtraComponents.
-        static void dress(GameObject pObject, Component pComponent, FieldInfo pField)
+        static void dress(GameObject pObject, Component pComponent, FieldInfo pField, Func<FieldInfo, bool> pIsPrefabField)
         {
             if (pComponent is UI.Selectable selectable && selectable.targetGraphic == null)
                 selectable.targetGraphic = pObject.GetComponent<UI.Graphic>() ?? pObject.AddComponent<UI.Image>();
@@ -107,9 +108,17 @@ namespace UnityEngine
                 label.transform.SetParent(pObject.transform, false);
                 label.AddComponent<UI.Text>();
             }
-            if (Engine.ExtraComponents == null) return;
-            foreach (Type extra in Engine.ExtraComponents(pField))
-                if (pObject.GetComponent(extra) == null) pObject.AddComponent(extra);
+            if (Engine.ExtraComponents != null)
+                foreach (Type extra in Engine.ExtraComponents(pField))
+                    if (pObject.GetComponent(extra) == null) pObject.AddComponent(extra);
+            if (Engine.ExtraChildren == null) return;
+            foreach (Type extra in Engine.ExtraChildren(pField))
+            {
+                var child = new GameObject(extra.Name, pObject.mScene, true);
+                child.transform.SetParent(pObject.transform, false);
+                Component c = child.AddComponent(extra);
+                if (!(c is Transform)) fillComponent(c, pIsPrefabField);
+            }
         }
 
         static Object blank(Type pType, FieldInfo pField, GameObject pOwner, Func<FieldInfo, bool> pIsPrefabField)
@@ -120,9 +129,16 @@ namespace UnityEngine
             // objects most references point at, it carries a RectTransform (which is a Transform as well).
             var child = new GameObject(pName, pOwner.mScene, true);
             child.mActiveSelf = false;
-            child.transform.SetParent(pOwner.transform, false);
+            Transform parent = pOwner.transform;
+            if (Engine.IsHeld != null && Engine.IsHeld(pField))
+            {
+                var holder = new GameObject(pName + "Holder", pOwner.mScene, true);
+                holder.transform.SetParent(parent, false);
+                parent = holder.transform;
+            }
+            child.transform.SetParent(parent, false);
             Component c = pType == typeof(GameObject) || pType == typeof(Transform) ? child.transform : child.AddComponent(pType);
-            dress(child, c, pField);
+            dress(child, c, pField, pIsPrefabField);
             if (!(c is Transform)) fillComponent(c, pIsPrefabField);
             child.SetActive(true);
             return pType == typeof(GameObject) ? (Object)child : c;

@@ -23,6 +23,15 @@ namespace UnityEngine
         public static Func<FieldInfo, bool> IsTemplateList { get; set; }
         /// <summary>Components the scene's object behind a field carries besides the field's own (FillBlankReferences adds them).</summary>
         public static Func<FieldInfo, Type[]> ExtraComponents { get; set; }
+        /// <summary>Children (one per component type) that the scene's object behind a field holds; FillBlankReferences adds them.</summary>
+        public static Func<FieldInfo, Type[]> ExtraChildren { get; set; }
+        /// <summary>Which serialized references sit in a holder object of their own (the code shows and hides their parent).</summary>
+        public static Func<FieldInfo, bool> IsHeld { get; set; }
+        /// <summary>Called for each blank FillBlankReferences makes: its owner (a component or [Serializable] value), the field and
+        /// the blank, for the scene to set up as its file would.</summary>
+        public static Action<object, FieldInfo, Object> SetUpBlank { get; set; }
+        /// <summary>A persistent call on pEvent to pTarget's method pMethodName, as the editor sets one up (Instantiate copies it).</summary>
+        public static void AddPersistentListener(Events.UnityEventBase pEvent, Object pTarget, string pMethodName) { pEvent.addPersistentCall(pTarget, pMethodName); }
         public static bool QuitRequested { get; internal set; }
         public static string ResourcesPath
         {

@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners (not copied by Instantiate, as in Unity).
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners (not copied by Instantiate, as in Unity)
+// and the persistent calls a scene or prefab sets up (target and method name, copied and remapped by Instantiate).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -8,9 +10,34 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
+    internal class PersistentCall
+    {
+        public Object target;
+        public string methodName;
+    }
+
+    [Serializable]
     public abstract class UnityEventBase
     {
         [NonSerialized] List<Delegate> mCalls;
+        List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        internal void addPersistentCall(Object pTarget, string pMethodName)
+        {
+            m_PersistentCalls.Add(new PersistentCall { target = pTarget, methodName = pMethodName });
+        }
+
+        // The persistent calls run first, on live targets: a method without parameters, or one taking the event's argument.
+        protected void invokePersistent(object[] pArgs)
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                if (call.target == null) continue;
+                MethodInfo method = call.target.GetType().GetMethod(call.methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                if (method != null) method.Invoke(call.target, null);
+                else call.target.GetType().GetMethod(call.methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(call.target, pArgs);
+            }
+        }
 
         protected void addCall(Delegate pCall)
         {
@@ -46,6 +73,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            invokePersistent(Array.Empty<object>());
             foreach (Delegate d in calls()) ((UnityAction)d)();
         }
     }
@@ -58,6 +86,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 pArg0)
         {
+            invokePersistent(new object[] { pArg0 });
             foreach (Delegate d in calls()) ((UnityAction<T0>)d)(pArg0);
         }
     }
