@@ -16,7 +16,13 @@ namespace IdleDefense
         protected override void onSkillCast()
         {
             findOpponentsInAoe();
-            hitAndAfflict(false);
+            hitAndAfflict(isBurn());
+        }
+
+        /// <summary>Burn instead of poison (A9FireBreathSkillController).</summary>
+        protected virtual bool isBurn()
+        {
+            return false;
         }
     }
 
@@ -30,8 +36,14 @@ namespace IdleDefense
         {
             if (checkChance())
             {
-                addDamageOverTime(pAttackTactics.target, LogicGeneral.calcPercentage(pDamage, getSkillPower()), false);
+                addDamageOverTime(pAttackTactics.target, LogicGeneral.calcPercentage(pDamage, getSkillPower()), isBurn());
             }
+        }
+
+        /// <summary>Burn instead of poison (A9BurningAttackSkillBehavior).</summary>
+        protected virtual bool isBurn()
+        {
+            return false;
         }
     }
 

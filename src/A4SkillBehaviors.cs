@@ -21,27 +21,13 @@ namespace IdleDefense
     }
 
     /// <summary>
-    /// Casts by itself whenever ready and an ally is hurt: heals every ally in the aoe by power % of its hp.
+    /// A14HealingSkillBehavior that casts by itself whenever ready and an ally is hurt.
     /// </summary>
-    public class A4HeallingAoeSkillBehavior : BaseSkillBehavior
+    public class A4HeallingAoeSkillBehavior : A14HealingSkillBehavior
     {
         protected override bool isSkillAutoActive()
         {
             return true;
-        }
-
-        protected override bool hasTarget()
-        {
-            return findWoundedAllies();
-        }
-
-        protected override void onSkillCast()
-        {
-            findWoundedAllies();
-            for (int i = 0, count = mTargets.Count; i < count; i++)
-            {
-                heal(mTargets[i], getSkillPower());
-            }
         }
     }
 

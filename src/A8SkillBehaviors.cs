@@ -17,13 +17,7 @@ namespace IdleDefense
         {
             findOpponentsInAoe();
             hitTargets(calcSkillDamage(getSkillPower()));
-            for (int i = 0, count = mTargets.Count; i < count; i++)
-            {
-                if (!mTargets[i].getCharacterState().isDead() && checkChance())
-                {
-                    startEffect(mTargets[i], DurationEffectGroup.MOVE_SPEED, getSkillDuration(), -getSkillData().getEffectDamage());
-                }
-            }
+            afflictSurvivors(pTarget => startEffect(pTarget, DurationEffectGroup.MOVE_SPEED, getSkillDuration(), -getSkillData().getEffectDamage()));
         }
     }
 

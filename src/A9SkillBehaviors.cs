@@ -1,5 +1,3 @@
-using ralderix;
-
 namespace IdleDefense
 {
     /// <summary>
@@ -25,40 +23,30 @@ namespace IdleDefense
     }
 
     /// <summary>
-    /// Casts by itself whenever ready: a breath of fire on the opponents in the aoe and arc ahead, power % damage, and
-    /// by the effect chance a burn of effect-damage % each second for the duration.
+    /// Casts by itself whenever ready: a breath of fire, the poison spray of A12PoisonSkillBehavior with a burn for the
+    /// poison.
     /// </summary>
-    public class A9FireBreathSkillController : BaseSkillBehavior
+    public class A9FireBreathSkillController : A12PoisonSkillBehavior
     {
         protected override bool isSkillAutoActive()
         {
             return true;
         }
 
-        protected override bool hasTarget()
+        protected override bool isBurn()
         {
-            return findOpponentsInAoe().Count > 0;
-        }
-
-        protected override void onSkillCast()
-        {
-            findOpponentsInAoe();
-            hitAndAfflict(true);
+            return true;
         }
     }
 
     /// <summary>
-    /// Passive: by the effect chance an attack sets its target burning for power % of the attack's damage each second
-    /// for the duration.
+    /// Passive: A12PoisonAttackSkillBehavior with a burn for the poison.
     /// </summary>
-    public class A9BurningAttackSkillBehavior : SkillBehavior
+    public class A9BurningAttackSkillBehavior : A12PoisonAttackSkillBehavior
     {
-        public override void onReleaseDamage(AttackTactics pAttackTactics, bool pCrit, ref BigNumberAlpha pDamage)
+        protected override bool isBurn()
         {
-            if (checkChance())
-            {
-                addDamageOverTime(pAttackTactics.target, LogicGeneral.calcPercentage(pDamage, getSkillPower()), true);
-            }
+            return true;
         }
     }
 }

@@ -110,18 +110,10 @@ public static class ComponentExtension
     /// </summary>
     public static T Obtain<T>(this List<T> pList, GameObject pTemplate, Transform pParent) where T : Component
     {
-        for (int i = 0; i < pList.Count; i++)
+        int index = indexOfFree(pList);
+        if (index >= 0)
         {
-            T item = pList[i];
-            if (!item.gameObject.activeSelf)
-            {
-                if (pParent != null && item.transform.parent != pParent)
-                {
-                    item.transform.SetParent(pParent, false);
-                }
-                item.gameObject.SetActive(true);
-                return item;
-            }
+            return reuse(pList[index], pParent);
         }
         T clone = Object.Instantiate(pTemplate, pParent).GetComponent<T>();
         clone.gameObject.SetActive(true);
@@ -143,28 +135,19 @@ public static class ComponentExtension
     /// </summary>
     public static T Obtain<T>(this List<T> pList, Transform pParent, int pMaxSize) where T : Component
     {
-        for (int i = 0; i < pList.Count; i++)
+        int index = indexOfFree(pList);
+        if (index < 0)
         {
-            if (!pList[i].gameObject.activeSelf)
+            if (pList.Count < pMaxSize)
             {
-                T item = pList.Obtain(pParent);
-                pList.Remove(item);
-                pList.Add(item);
-                return item;
+                return pList.Obtain(pParent);
             }
+            index = 0;
         }
-        if (pList.Count < pMaxSize)
-        {
-            return pList.Obtain(pParent);
-        }
-        T oldest = pList[0];
-        pList.RemoveAt(0);
-        pList.Add(oldest);
-        if (pParent != null && oldest.transform.parent != pParent)
-        {
-            oldest.transform.SetParent(pParent, false);
-        }
-        return oldest;
+        T item = reuse(pList[index], pParent);
+        pList.RemoveAt(index);
+        pList.Add(item);
+        return item;
     }
 
     /// <summary>
@@ -210,6 +193,28 @@ public static class ComponentExtension
             yield return null;
             addFreeClone(pList, pPrefab, pParent);
         }
+    }
+
+    private static int indexOfFree<T>(List<T> pList) where T : Component
+    {
+        for (int i = 0; i < pList.Count; i++)
+        {
+            if (!pList[i].gameObject.activeSelf)
+            {
+                return i;
+            }
+        }
+        return -1;
+    }
+
+    private static T reuse<T>(T pItem, Transform pParent) where T : Component
+    {
+        if (pParent != null && pItem.transform.parent != pParent)
+        {
+            pItem.transform.SetParent(pParent, false);
+        }
+        pItem.gameObject.SetActive(true);
+        return pItem;
     }
 
     private static void addFreeClone<T>(List<T> pList, T pPrefab, Transform pParent) where T : Component

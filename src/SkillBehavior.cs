@@ -278,11 +278,19 @@ namespace IdleDefense
         {
             hitTargets(calcSkillDamage(getSkillPower()));
             BigNumberAlpha damagePerSecond = calcSkillDamage(mSkillData.getEffectDamage());
+            afflictSurvivors(pTarget => addDamageOverTime(pTarget, damagePerSecond, pBurn));
+        }
+
+        /// <summary>
+        /// By the effect chance calls pAfflict on each of mTargets still alive.
+        /// </summary>
+        protected void afflictSurvivors(System.Action<GameCharacterController> pAfflict)
+        {
             for (int i = 0, count = mTargets.Count; i < count; i++)
             {
                 if (!mTargets[i].getCharacterState().isDead() && checkChance())
                 {
-                    addDamageOverTime(mTargets[i], damagePerSecond, pBurn);
+                    pAfflict(mTargets[i]);
                 }
             }
         }

@@ -1,5 +1,5 @@
+using System;
 using System.Collections.Generic;
-using System.Globalization;
 
 namespace ralderix
 {
@@ -13,10 +13,14 @@ namespace ralderix
         private List<T> mValues = new List<T>();
         private List<T> mInitialValues;
         private T mDefaultValue;
+        private Func<T, string> mToText;
+        private Func<string, T> mFromText;
 
-        protected ArrayData(int pId, T pDefaultValue) : base(pId)
+        protected ArrayData(int pId, T pDefaultValue, Func<T, string> pToText, Func<string, T> pFromText) : base(pId)
         {
             mDefaultValue = pDefaultValue;
+            mToText = pToText;
+            mFromText = pFromText;
         }
 
         public void addValue(T pValue)
@@ -60,7 +64,7 @@ namespace ralderix
         {
             string[] parts = new string[mValues.Count];
             for (int i = 0; i < parts.Length; i++)
-                parts[i] = toText(mValues[i]);
+                parts[i] = mToText(mValues[i]);
             saveText(string.Join(",", parts));
         }
 
@@ -74,7 +78,7 @@ namespace ralderix
             if (text.Length == 0)
                 return;
             foreach (string part in text.Split(','))
-                mValues.Add(fromText(part));
+                mValues.Add(mFromText(part));
         }
 
         public override void resetData()
@@ -89,15 +93,11 @@ namespace ralderix
             if (mInitialValues == null)
                 mInitialValues = new List<T>(mValues);
         }
-
-        protected abstract string toText(T pValue);
-
-        protected abstract T fromText(string pText);
     }
 
     public class IntArrayString : ArrayData<int>
     {
-        public IntArrayString(int pId, int pDefaultValue = 0) : base(pId, pDefaultValue)
+        public IntArrayString(int pId, int pDefaultValue = 0) : base(pId, pDefaultValue, SavedText.fromInt, SavedText.toInt)
         {
         }
 
@@ -105,37 +105,17 @@ namespace ralderix
         {
             return new IntArrayString(pId, pDefaultValue);
         }
-
-        protected override string toText(int pValue)
-        {
-            return pValue.ToString(CultureInfo.InvariantCulture);
-        }
-
-        protected override int fromText(string pText)
-        {
-            return int.Parse(pText, CultureInfo.InvariantCulture);
-        }
     }
 
     public class FloatArrayString : ArrayData<float>
     {
-        public FloatArrayString(int pId, float pDefaultValue = 0) : base(pId, pDefaultValue)
+        public FloatArrayString(int pId, float pDefaultValue = 0) : base(pId, pDefaultValue, SavedText.fromFloat, SavedText.toFloat)
         {
         }
 
         public static FloatArrayString create(int pId, float pDefaultValue = 0)
         {
             return new FloatArrayString(pId, pDefaultValue);
-        }
-
-        protected override string toText(float pValue)
-        {
-            return pValue.ToString("R", CultureInfo.InvariantCulture);
-        }
-
-        protected override float fromText(string pText)
-        {
-            return float.Parse(pText, CultureInfo.InvariantCulture);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 
 namespace ralderix
@@ -10,11 +11,15 @@ namespace ralderix
     {
         private T mValue;
         private T mDefault;
+        private Func<T, string> mToText;
+        private Func<string, T> mFromText;
 
-        protected ValueData(int pId, T pDefault) : base(pId)
+        protected ValueData(int pId, T pDefault, Func<T, string> pToText, Func<string, T> pFromText) : base(pId)
         {
             mValue = pDefault;
             mDefault = pDefault;
+            mToText = pToText;
+            mFromText = pFromText;
         }
 
         public T getValue()
@@ -29,29 +34,61 @@ namespace ralderix
 
         public override void save()
         {
-            saveText(toText(mValue));
+            saveText(mToText(mValue));
         }
 
         public override void load()
         {
             string text = loadText();
             if (text != null)
-                mValue = fromText(text);
+                mValue = mFromText(text);
         }
 
         public override void resetData()
         {
             mValue = mDefault;
         }
+    }
 
-        protected abstract string toText(T pValue);
+    /// <summary>
+    /// The text forms of saved numbers, shared by the value and the array data.
+    /// </summary>
+    internal static class SavedText
+    {
+        public static string fromInt(int pValue)
+        {
+            return pValue.ToString(CultureInfo.InvariantCulture);
+        }
 
-        protected abstract T fromText(string pText);
+        public static int toInt(string pText)
+        {
+            return int.Parse(pText, CultureInfo.InvariantCulture);
+        }
+
+        public static string fromLong(long pValue)
+        {
+            return pValue.ToString(CultureInfo.InvariantCulture);
+        }
+
+        public static long toLong(string pText)
+        {
+            return long.Parse(pText, CultureInfo.InvariantCulture);
+        }
+
+        public static string fromFloat(float pValue)
+        {
+            return pValue.ToString("R", CultureInfo.InvariantCulture);
+        }
+
+        public static float toFloat(string pText)
+        {
+            return float.Parse(pText, CultureInfo.InvariantCulture);
+        }
     }
 
     public class IntegerData : ValueData<int>
     {
-        public IntegerData(int pId, int pDefault = 0) : base(pId, pDefault)
+        public IntegerData(int pId, int pDefault = 0) : base(pId, pDefault, SavedText.fromInt, SavedText.toInt)
         {
         }
 
@@ -64,21 +101,11 @@ namespace ralderix
         {
             setValue(getValue() + pValue);
         }
-
-        protected override string toText(int pValue)
-        {
-            return pValue.ToString(CultureInfo.InvariantCulture);
-        }
-
-        protected override int fromText(string pText)
-        {
-            return int.Parse(pText, CultureInfo.InvariantCulture);
-        }
     }
 
     public class LongData : ValueData<long>
     {
-        public LongData(int pId, long pDefault = 0) : base(pId, pDefault)
+        public LongData(int pId, long pDefault = 0) : base(pId, pDefault, SavedText.fromLong, SavedText.toLong)
         {
         }
 
@@ -91,21 +118,11 @@ namespace ralderix
         {
             setValue(getValue() + pValue);
         }
-
-        protected override string toText(long pValue)
-        {
-            return pValue.ToString(CultureInfo.InvariantCulture);
-        }
-
-        protected override long fromText(string pText)
-        {
-            return long.Parse(pText, CultureInfo.InvariantCulture);
-        }
     }
 
     public class FloatData : ValueData<float>
     {
-        public FloatData(int pId, float pDefault = 0) : base(pId, pDefault)
+        public FloatData(int pId, float pDefault = 0) : base(pId, pDefault, SavedText.fromFloat, SavedText.toFloat)
         {
         }
 
@@ -118,21 +135,11 @@ namespace ralderix
         {
             setValue(getValue() + pValue);
         }
-
-        protected override string toText(float pValue)
-        {
-            return pValue.ToString("R", CultureInfo.InvariantCulture);
-        }
-
-        protected override float fromText(string pText)
-        {
-            return float.Parse(pText, CultureInfo.InvariantCulture);
-        }
     }
 
     public class BoolData : ValueData<bool>
     {
-        public BoolData(int pId, bool pDefault = false) : base(pId, pDefault)
+        public BoolData(int pId, bool pDefault = false) : base(pId, pDefault, pValue => pValue ? "1" : "0", pText => pText == "1")
         {
         }
 
@@ -140,37 +147,17 @@ namespace ralderix
         {
             return new BoolData(pId, pDefault);
         }
-
-        protected override string toText(bool pValue)
-        {
-            return pValue ? "1" : "0";
-        }
-
-        protected override bool fromText(string pText)
-        {
-            return pText == "1";
-        }
     }
 
     public class StringData : ValueData<string>
     {
-        public StringData(int pId, string pDefault = "") : base(pId, pDefault)
+        public StringData(int pId, string pDefault = "") : base(pId, pDefault, pValue => pValue ?? string.Empty, pText => pText)
         {
         }
 
         public static StringData create(int pId, string pDefault = "")
         {
             return new StringData(pId, pDefault);
-        }
-
-        protected override string toText(string pValue)
-        {
-            return pValue ?? string.Empty;
-        }
-
-        protected override string fromText(string pText)
-        {
-            return pText;
         }
     }
 }
