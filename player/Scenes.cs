@@ -50,6 +50,26 @@ namespace Player
             { "AlliesSlot.skillButton", new[] { "PointerDown", "onSkillPointerDown", "PointerUp", "onSkillPointerUp", "PointerExit", "onSkillPointerExit" } },
         };
 
+        /// <summary>Components that sit on the object behind another field of the same owner (animation events reach only the animator's object).</summary>
+        private static readonly Dictionary<string, string> SHARED_OBJECTS = new Dictionary<string, string>
+        {
+            { "StageTransitionFXController.fxListener", "animator" },
+        };
+
+        /// <summary>
+        /// The controllers of the scene's animators: per state its clip length, the state after it, the bool that leads into it and the
+        /// clip's events. The stage transition closes the view (on a reset or a new world), reports there, then opens it and reports the end.
+        /// </summary>
+        private static readonly Dictionary<string, Engine.AnimatorState[]> ANIMATORS = new Dictionary<string, Engine.AnimatorState[]>
+        {
+            { "StageTransitionFXController.animator", new[] {
+                new Engine.AnimatorState { name = "idle" },
+                new Engine.AnimatorState { name = "newWorldTransition", length = 1f, eventTimes = new[] { 1f }, eventMethods = new[] { "onNewWorldAnimEnd" } },
+                new Engine.AnimatorState { name = "closeSceneOnReset", when = "closeSceneOnReset", length = 1f, next = "newWorldTransition", eventTimes = new[] { 1f }, eventMethods = new[] { "onNewWorldStart" } },
+                new Engine.AnimatorState { name = "endWorld", when = "endWorld", length = 1f, next = "newWorldTransition", eventTimes = new[] { 1f }, eventMethods = new[] { "onNewWorldStart" } },
+            } },
+        };
+
         /// <summary>Components that objects behind these fields carry besides the field's own type.</summary>
         private static readonly Dictionary<string, Type[]> EXTRA_COMPONENTS = new Dictionary<string, Type[]>
         {
@@ -86,15 +106,18 @@ namespace Player
             Engine.ExtraChildren = f => CHILDREN.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string child) ? new[] { findType(child) } : Type.EmptyTypes;
             Engine.IsTemplateList = f => TEMPLATE_LISTS.Contains(f.DeclaringType.Name + "." + f.Name) || TEMPLATE_LISTS.Contains(f.Name);
             Engine.IsHeld = f => HELD_FIELDS.Contains(f.DeclaringType.Name + "." + f.Name);
-            Engine.SetUpBlank = addEventTrigger;
+            Engine.SharesObjectWith = f => SHARED_OBJECTS.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string other) ? other : null;
+            Engine.SetUpBlank = setUpBlank;
             Engine.RegisterScene(LOADING, buildLoading);
             Engine.RegisterScene(GAME, buildGame);
             UnityEngine.SceneManagement.SceneManager.LoadScene(LOADING);
         }
 
-        private static void addEventTrigger(object pOwner, FieldInfo pField, UnityEngine.Object pBlank)
+        private static void setUpBlank(object pOwner, FieldInfo pField, UnityEngine.Object pBlank)
         {
-            if (!(pOwner is Component owner) || !EVENT_TRIGGERS.TryGetValue(pField.DeclaringType.Name + "." + pField.Name, out string[] calls)) return;
+            string key = pField.DeclaringType.Name + "." + pField.Name;
+            if (pBlank is Animator animator && ANIMATORS.TryGetValue(key, out Engine.AnimatorState[] states)) Engine.SetAnimatorController(animator, states);
+            if (!(pOwner is Component owner) || !EVENT_TRIGGERS.TryGetValue(key, out string[] calls)) return;
             GameObject go = pBlank is GameObject ? (GameObject)pBlank : ((Component)pBlank).gameObject;
             EventTrigger trigger = go.AddComponent<EventTrigger>();
             for (int i = 0; i < calls.Length; i += 2)

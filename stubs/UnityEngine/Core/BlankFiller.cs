@@ -56,7 +56,7 @@ namespace UnityEngine
                         continue;
                     }
                     bool prefab = pIsPrefabField != null && Description.isPrefabType(type) && pIsPrefabField(f);
-                    Object made = prefab ? Description.blankAsset(type, f.Name, pIsPrefabField) : blank(type, f, pOwner, pIsPrefabField);
+                    Object made = prefab ? Description.blankAsset(type, f.Name, pIsPrefabField) : shared(pTarget, f, pIsPrefabField) ?? blank(type, f, pOwner, pIsPrefabField);
                     if (prefab && made != null) dress(made is GameObject ? (GameObject)made : ((Component)made).gameObject, made as Component, f, pIsPrefabField);
                     f.SetValue(pTarget, made);
                     if (made != null && Engine.SetUpBlank != null) Engine.SetUpBlank(pTarget, f, made);
@@ -119,6 +119,22 @@ namespace UnityEngine
                 Component c = child.AddComponent(extra);
                 if (!(c is Transform)) fillComponent(c, pIsPrefabField);
             }
+        }
+
+        // A component on the object behind another field of the same owner (Engine.SharesObjectWith), once that one is filled.
+        static Object shared(object pTarget, FieldInfo pField, Func<FieldInfo, bool> pIsPrefabField)
+        {
+            string other = Engine.SharesObjectWith == null ? null : Engine.SharesObjectWith(pField);
+            FieldInfo otherField = other == null ? null : fields(pTarget.GetType()).FirstOrDefault(f => f.Name == other);
+            object value = otherField == null ? null : otherField.GetValue(pTarget);
+            GameObject go = value as GameObject ?? (value as Component)?.gameObject;
+            if (go == null || !typeof(Component).IsAssignableFrom(pField.FieldType)) return null;
+            Component c = go.GetComponent(pField.FieldType);
+            if (c != null) return c;
+            c = go.AddComponent(pField.FieldType);
+            dress(go, c, pField, pIsPrefabField);
+            if (!(c is Transform)) fillComponent(c, pIsPrefabField);
+            return c;
         }
 
         static Object blank(Type pType, FieldInfo pField, GameObject pOwner, Func<FieldInfo, bool> pIsPrefabField)

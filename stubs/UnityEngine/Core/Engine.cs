@@ -27,10 +27,26 @@ namespace UnityEngine
         public static Func<FieldInfo, Type[]> ExtraChildren { get; set; }
         /// <summary>Which serialized references sit in a holder object of their own (the code shows and hides their parent).</summary>
         public static Func<FieldInfo, bool> IsHeld { get; set; }
+        /// <summary>For a component field: the name of another field of the same owner whose object carries it too (null: none).</summary>
+        public static Func<FieldInfo, string> SharesObjectWith { get; set; }
         /// <summary>Called for each blank FillBlankReferences makes: its owner (a component or [Serializable] value), the field and
         /// the blank, for the scene to set up as its file would.</summary>
         public static Action<object, FieldInfo, Object> SetUpBlank { get; set; }
         /// <summary>A persistent call on pEvent to pTarget's method pMethodName, as the editor sets one up (Instantiate copies it).</summary>
+        /// <summary>A state of an animator's controller asset: a clip of length seconds whose events (times, method names) go to the
+        /// animator's object; then next plays (none: it stays). With when set, the bool parameter of that name leads into it from any state.</summary>
+        [Serializable]
+        public sealed class AnimatorState
+        {
+            public string name = "";
+            public float length;
+            public string next = "";
+            public string when = "";
+            public float[] eventTimes = new float[0];
+            public string[] eventMethods = new string[0];
+        }
+        /// <summary>Gives pAnimator its controller: pStates, the first being the default state.</summary>
+        public static void SetAnimatorController(Animator pAnimator, params AnimatorState[] pStates) { pAnimator.setController(pStates); }
         public static void AddPersistentListener(Events.UnityEventBase pEvent, Object pTarget, string pMethodName) { pEvent.addPersistentCall(pTarget, pMethodName); }
         public static bool QuitRequested { get; internal set; }
         public static string ResourcesPath
@@ -47,6 +63,7 @@ namespace UnityEngine
             foreach (Transform root in SceneData.allRoots()) markGone(root);
             SceneData.reset();
             Lifecycle.reset();
+            Animator.reset();
             Coroutine.reset();
             sScenes = new List<KeyValuePair<string, Action>>();
             sPendingLoads = new List<Action>();
@@ -100,6 +117,7 @@ namespace UnityEngine
                 }
                 Time.endFixedSteps();
                 Lifecycle.runUpdate(h => h.Update);
+                Animator.advanceAll();
                 Lifecycle.runInvokes();
                 Coroutine.run(false, false);
                 Lifecycle.runUpdate(h => h.LateUpdate);
@@ -130,9 +148,10 @@ namespace UnityEngine
             sQuitDone = true;
             QuitRequested = true;
             Lifecycle.broadcast("OnApplicationQuit", null);
-            PlayerPrefs.Save();
             foreach (Transform root in SceneData.allRoots()) Lifecycle.destroyNow(root.gameObject);
             Lifecycle.sBehaviours.RemoveAll(b => b.mDestroyed);
+            // Written last, as the player does at shutdown, so what OnDestroy saves reaches the disk too.
+            PlayerPrefs.Save();
         }
 
         // Like a phone going to background (true) and back (false).

@@ -22,12 +22,14 @@ namespace UnityEngine.EventSystems
 
         /// <summary>
         /// A touch on pTarget: pointer down, up and click go to every active pointer handler on the object, as Unity's
-        /// event system sends them. Returns null when delivered, else why nothing happened ("inactive", "no handler",
+        /// event system sends them, and Input reports the touch. Returns null when delivered, else why nothing happened ("inactive", "no handler",
         /// "not interactable").
         /// </summary>
         public static string SimulateTap(GameObject pTarget)
         {
             if (!pTarget.activeInHierarchy) return "inactive";
+            // The finger touches the screen there whatever it hits: scripts reading Input see the touch in the next frame.
+            Input.queueTap(pTarget.transform.position);
             var handlers = new List<Component>();
             foreach (Component c in pTarget.GetComponents<Component>())
             {

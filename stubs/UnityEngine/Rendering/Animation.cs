@@ -1,4 +1,5 @@
 // Stand-in for Animator, ParticleSystem and AudioSource: they keep their parameters and play state; nothing is animated or heard.
+// An animator given its controller's states (Engine.SetAnimatorController) plays them in time and sends their clips' events.
 using System;
 using System.Collections.Generic;
 
@@ -14,8 +15,14 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
+        static readonly List<Animator> sPlaying = new List<Animator>();
         readonly Dictionary<string, object> mParameters = new Dictionary<string, object>();
         string mState = "";
+        // The controller's states (the first is the default one) and the time into the current one.
+        Engine.AnimatorState[] mStates = new Engine.AnimatorState[0];
+        [NonSerialized] float mStateTime;
+
+        public Animator() { lock (sPlaying) sPlaying.Add(this); }
 
         public float speed { get; set; } = 1f;
         public AnimatorUpdateMode updateMode { get; set; }
@@ -24,13 +31,78 @@ namespace UnityEngine
         public bool GetBool(string pName) { return mParameters.TryGetValue(pName, out object v) && v is bool b && b; }
         public void SetInteger(string pName, int pValue) { mParameters[pName] = pValue; }
         public int GetInteger(string pName) { return mParameters.TryGetValue(pName, out object v) && v is int i ? i : 0; }
-        public void Play(string pStateName, int pLayer = -1, float pNormalizedTime = 0f) { mState = pStateName; }
+        public void Play(string pStateName, int pLayer = -1, float pNormalizedTime = 0f)
+        {
+            mState = pStateName;
+            Engine.AnimatorState state = find(pStateName);
+            mStateTime = state != null ? pNormalizedTime * state.length : 0f;
+        }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int pLayer) { return new AnimatorStateInfo { mName = mState }; }
         // Back to the default state with the parameters cleared.
         public void Rebind()
         {
             mParameters.Clear();
-            mState = "";
+            mState = mStates.Length > 0 ? mStates[0].name : "";
+            mStateTime = 0f;
+        }
+
+        internal void setController(Engine.AnimatorState[] pStates)
+        {
+            mStates = pStates;
+            Rebind();
+        }
+
+        // As in Unity, an animator whose object becomes active starts again from its default state.
+        internal override void activeChanged(bool pActive)
+        {
+            if (pActive) Rebind();
+        }
+
+        Engine.AnimatorState find(string pName)
+        {
+            return Array.Find(mStates, s => s.name == pName);
+        }
+
+        internal static void reset() { lock (sPlaying) sPlaying.Clear(); }
+
+        // Every frame after Update: live animators advance, enter a state whose bool condition holds, send the events passed and
+        // go on to the next state at the end of a clip.
+        internal static void advanceAll()
+        {
+            Animator[] all;
+            lock (sPlaying)
+            {
+                sPlaying.RemoveAll(a => a.mDestroyed);
+                all = sPlaying.ToArray();
+            }
+            foreach (Animator a in all)
+            {
+                if (a.mStates.Length > 0 && !a.mDestroyed && a.gameObject.mScene != null && a.isActiveAndEnabled) a.advance((a.updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * a.speed);
+            }
+        }
+
+        void advance(float pDelta)
+        {
+            Engine.AnimatorState entered = Array.Find(mStates, s => !string.IsNullOrEmpty(s.when) && GetBool(s.when) && s.name != mState);
+            if (entered != null) Play(entered.name);
+            Engine.AnimatorState state = find(mState);
+            if (state == null) return;
+            float from = mStateTime;
+            mStateTime += pDelta;
+            for (int i = 0; i < state.eventTimes.Length && isActiveAndEnabled && mState == state.name; i++)
+            {
+                if (state.eventTimes[i] > from && state.eventTimes[i] <= mStateTime) send(state.eventMethods[i]);
+            }
+            if (mState == state.name && mStateTime >= state.length && !string.IsNullOrEmpty(state.next)) Play(state.next);
+        }
+
+        // An animation event: the method of that name on every script of the animator's object.
+        void send(string pMethod)
+        {
+            foreach (Component c in gameObject.GetComponents<Component>())
+            {
+                if (c is MonoBehaviour b && !b.mDestroyed) Lifecycle.call(b, Lifecycle.findMethod(b.GetType(), pMethod));
+            }
         }
     }
 
