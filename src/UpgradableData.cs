@@ -46,12 +46,8 @@ namespace IdleDefense
         /// </summary>
         public BigNumberAlpha calcUpgradeCost(int pLevel)
         {
-            BigNumberAlpha cost = BigNumberAlpha.Create(GameConstants.UNIT_COST_COEFFIENCE)
-                * BigNumberAlpha.Create(GameConstants.ALLIES_GROWTH_RATE / 100f).Pow(pLevel - 1);
-            if ((pLevel + 1) % GameConstants.LEVELS_PER_MILESTONE == 0)
-            {
-                cost = cost * GameConstants.MILESTONE_COST_MODIFIER;
-            }
+            BigNumberAlpha cost = LogicGeneral.calcCostToUpgrade(pLevel, BigNumberAlpha.Create(GameConstants.UNIT_COST_COEFFIENCE),
+                GameConstants.ALLIES_GROWTH_RATE, GameConstants.LEVELS_PER_MILESTONE, GameConstants.MILESTONE_COST_MODIFIER);
             return LogicGeneral.calcBonusValue(cost, getArtifactBonus(), getItemBonus(), ID.BUFF_LEVEL_UP_COST);
         }
 

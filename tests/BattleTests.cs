@@ -1,0 +1,101 @@
+using System;
+using System.Reflection;
+using IdleDefense;
+using Player;
+using ralderix;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The battle jobs run in the game as the player starts it (issue "The battle, and the start through to the Game scene").</summary>
+    public class BattleTests
+    {
+        private const string SLOT = "GameScene/upgradeButtonHub/alliesSlotPrefab(Clone)";
+
+        private static BigNumberAlpha gold()
+        {
+            return new BigNumberAlpha(GameData.getInstance().getCurrencyGroup().getCurrentGold());
+        }
+
+        private static string text(string pPath)
+        {
+            return Program.find(pPath).GetComponent<Text>().text;
+        }
+
+        [Fact]
+        public void J03_BattleKillsEnemiesAndPaysTheirBounty()
+        {
+            PlayerTests.startToTap();
+            PlayerTests.enterGame();
+            Assert.Equal(0, gold().CompareTo(0));
+            Program.wait(60);
+            // Enemies died on the allies' lanes and their coins reached the counter and the HUD.
+            Assert.True(gold().CompareTo(0) > 0);
+            Assert.Equal(gold().GetKKKString(), text("GameUI/mCurrencyHub/mTxGoldtAmount"));
+        }
+
+        [Fact]
+        public void J04_UpgradeIsPaidWithGoldAndRefusedWithout()
+        {
+            PlayerTests.startToTap();
+            PlayerTests.enterGame();
+            CharacterData hero = GameData.getInstance().getAlliesGroup().getUnitById(
+                GameData.getInstance().getGamePlayGroup().getEquippedAllies().getValueAt(0));
+            BigNumberAlpha cost = hero.getUpgradeCost();
+            GameData.getInstance().getCurrencyGroup().addGold(cost + 5);
+            BigNumberAlpha before = gold();
+
+            Assert.Equal("tapped " + SLOT + "/upgradeButton", Program.run("tap " + SLOT + "/upgradeButton"));
+            Program.wait(0.1f);
+            Assert.Equal(2, hero.getLevel());
+            Assert.Equal("2", text(SLOT + "/levelText"));
+            Assert.Equal(0, (before - cost).CompareTo(gold()));
+
+            // Too little gold for level 3: nothing changes.
+            BigNumberAlpha left = gold();
+            Program.run("tap " + SLOT + "/upgradeButton");
+            Program.wait(0.1f);
+            Assert.Equal(2, hero.getLevel());
+            Assert.Equal(0, left.CompareTo(gold()));
+        }
+
+        [Fact]
+        public void J22_OfflineGoldIsOfferedForTheTimeAway()
+        {
+            string dataPath = PlayerTests.startToTap();
+            PlayerTests.enterGame();
+            GameData data = GameData.getInstance();
+            // The offer comes after the first two tutorials, and waits while a tutorial runs: the intro one is done too.
+            data.tutGroup.setTutCompleted(0);
+            data.tutGroup.setTutCompleted(1);
+            data.tutGroup.setTutCompleted(9);
+            // The player left ten minutes ago: the last battle gold and the last offline check are stamped then.
+            GamePlayGroup play = data.getGamePlayGroup();
+            play.onGoldReceivedInBattle();
+            field<LongData>(play, "mLastLocalMsGoldReceivedInBattle").setValue(RGame.getInstance().getTimeManager().getMillisSinceBoot() - 600000);
+            field<StringData>(data.playTrackingGroup, "mLastTimeCheckOffilneGold").setValue(DateTime.UtcNow.AddMinutes(-10).ToString());
+            data.saveGame();
+            Program.run("quit");
+
+            PlayerTests.startToTap(dataPath);
+            PlayerTests.enterGame();
+            Program.wait(10);
+            GameObject popup = Program.find("MenuUI/mOfflineGoldPopup(Clone)");
+            Assert.NotNull(popup);
+            Assert.True(popup.activeInHierarchy);
+            Assert.Contains("gold", text("MenuUI/mOfflineGoldPopup(Clone)/mTxtMessage"));
+
+            BigNumberAlpha before = gold();
+            Assert.StartsWith("tapped", Program.run("tap MenuUI/mOfflineGoldPopup(Clone)/mBtnConfirm"));
+            Program.wait(5);
+            Assert.True(gold().CompareTo(before) > 0);
+        }
+
+        private static T field<T>(object pOwner, string pName)
+        {
+            return (T)pOwner.GetType().GetField(pName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pOwner);
+        }
+    }
+}
