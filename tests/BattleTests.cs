@@ -28,6 +28,7 @@ namespace Game.Tests
         public void J03_BattleKillsEnemiesAndPaysTheirBounty()
         {
             PlayerTests.startToTap();
+            PlayerTests.completeTutorials();
             PlayerTests.enterGame();
             Assert.Equal(0, gold().CompareTo(0));
             Program.wait(60);
@@ -67,10 +68,8 @@ namespace Game.Tests
             string dataPath = PlayerTests.startToTap();
             PlayerTests.enterGame();
             GameData data = GameData.getInstance();
-            // The offer comes after the first two tutorials, and waits while a tutorial runs: the intro one is done too.
-            data.tutGroup.setTutCompleted(0);
-            data.tutGroup.setTutCompleted(1);
-            data.tutGroup.setTutCompleted(9);
+            // The offer comes after the first two tutorials, and waits while a tutorial runs.
+            PlayerTests.completeTutorials();
             // The player left ten minutes ago: the last battle gold and the last offline check are stamped then.
             GamePlayGroup play = data.getGamePlayGroup();
             play.onGoldReceivedInBattle();

@@ -19,6 +19,12 @@ namespace Game.Tests
             return dataPath;
         }
 
+        /// <summary>A player who has been through the tutorials (they pause the battle until followed).</summary>
+        public static void completeTutorials()
+        {
+            for (int id = 0; id <= 12; id++) GameData.getInstance().tutGroup.setTutCompleted(id);
+        }
+
         public static void enterGame()
         {
             Assert.Equal("tapped LoadingScene/btnTapAnyWhere", Program.run("tap LoadingScene/btnTapAnyWhere"));
