@@ -107,6 +107,7 @@ namespace Player
             GameObject target = find(pPath);
             if (target == null) return "tap: no object at " + pPath;
             string why = EventSystem.SimulateTap(target);
+            if (why == "no handler") return "tapped " + pPath + " (no pointer handler there: a touch on the screen)";
             return why == null ? "tapped " + pPath : "tap: " + pPath + " " + why;
         }
 
