@@ -1,3 +1,4 @@
+// Stand-in for Google Play Games sign-in, leaderboards and achievements: never signed in unless the code fakes a user.
 using System;
 using UnityEngine;
 

@@ -1,3 +1,4 @@
+// Stand-in for the store billing service: every purchase answers unpaid (only a test's own call can change that).
 using System;
 using UnityEngine;
 

@@ -1,3 +1,4 @@
+// Stand-in for the native device plug-in: no other apps are installed; market links are built from the package name.
 using System;
 
 namespace ralderix

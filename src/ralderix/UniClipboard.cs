@@ -1,3 +1,4 @@
+// Stand-in for the device clipboard: a clipboard held in memory.
 namespace ralderix
 {
     /// <summary>

@@ -1,3 +1,4 @@
+// Stand-in for the device's local notifications: they are kept and logged.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
