@@ -97,6 +97,13 @@ namespace Player
             { "TabButton.background", "UnityEngine.UI.Text" },
         };
 
+        /// <summary>Scene objects that start inactive: the code shows them when it needs them.</summary>
+        private static readonly HashSet<string> INACTIVE = new HashSet<string>
+        {
+            // The intro overlay stops game time while it is on; playNewWorldIntro switches it on.
+            "SuperUI.introManager",
+        };
+
         /// <summary>Resets the engine on the data folder, registers the scenes and loads the first one.</summary>
         public static void start(string pDataPath)
         {
@@ -228,6 +235,13 @@ namespace Player
             }
             HashSet<GameObject> rootObjects = new HashSet<GameObject>(pRoots.Select(r => r.transform.root.gameObject));
             foreach (GameObject go in rootObjects) Engine.FillBlankReferences(go, isPrefabField);
+            foreach (Component owner in pRoots)
+            {
+                foreach (FieldInfo field in serializedFields(owner.GetType()))
+                {
+                    if (INACTIVE.Contains(field.DeclaringType.Name + "." + field.Name)) ((Component)field.GetValue(owner)).gameObject.SetActive(false);
+                }
+            }
             foreach (GameObject go in rootObjects) go.SetActive(true);
         }
 
