@@ -17,22 +17,22 @@ namespace IdleDefense
             if (items != null && items.Count > 0)
             {
                 // The notification only shows when at least one item dropped.
-                MenuUI.instance.showNewItemsNotification(items, transform);
+                MenuUI.instance.showNewItemsNotification(items);
             }
             // drop crystal
             LogicGeneral.dropCrystal(this);
 
             // objective
             var objectiveGroup = gameDataInst.objectiveGroup;
-            // Every enemy death counts toward the kill-enemies achievement.
+            // Every enemy death counts as a battle won.
             objectiveGroup.addAchievementCount(
-                ID.ID_ACHI_KILL_ENEMIES, 1);
+                ObjectiveData.ACH_BATTLE_WON, addValue: 1);
             if (getData().isBoss())
             {
                 objectiveGroup.addAchievementCount(
-                        ID.ID_ACHI_KILL_BOSSES, 1);
+                        ObjectiveData.ACH_WB_KILLED, addValue: 1);
                 // Bosses also count toward the boss achievement, the daily quest and tracking.
-                objectiveGroup.addDailyQuestCount(ID.ID_DAILY_Q_KILL_BOSSES, 1);
+                objectiveGroup.addDailyQuestCount(ObjectiveData.OBJ_WB_KILLED, addValue: 1);
 
                 // tracking
                 gameDataInst.playTrackingGroup.bossKillCount++;
