@@ -67,7 +67,7 @@ namespace IdleDefense
         /// Creates the viewer from the prefab on first use and reuses it afterwards. With no
         /// prefab, nothing is drawn and the instance is returned unchanged.
         /// </summary>
-        public static StarViewer showStar(ref StarViewer pInstance, int pStar, StarViewer pPrefab, Transform pParent, float pScale = 1)
+        public static StarViewer showStar(ref StarViewer pInstance, int pStar, StarViewer pPrefab, Transform pParent = null, float pScale = 1)
         {
             if (pPrefab)
             {
