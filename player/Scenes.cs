@@ -97,11 +97,15 @@ namespace Player
             { "TabButton.background", "UnityEngine.UI.Text" },
         };
 
-        /// <summary>Scene objects that start inactive: the code shows them when it needs them.</summary>
+        /// <summary>Scene objects and prefabs that start inactive: the code shows them when it needs them.</summary>
         private static readonly HashSet<string> INACTIVE = new HashSet<string>
         {
             // The intro overlay stops game time while it is on; playNewWorldIntro switches it on.
             "SuperUI.introManager",
+            // The processing layer and the question popup show only when called (showProcessingLayer, showQuestionPopup).
+            "SuperUI.processingLayer", "SuperUI.questionPopup",
+            // The store opens from showStorePanel; the two scene prefabs are made on first access and wait for it (the tutorials poll activeSelf).
+            "MenuUI.storePanel", "MenuUI.mArtifactScene", "MenuUI.mEquipCharacterScene",
         };
 
         /// <summary>Resets the engine on the data folder, registers the scenes and loads the first one.</summary>
@@ -197,7 +201,8 @@ namespace Player
                 if (go == null)
                 {
                     go = new GameObject(type.Name);
-                    if (pOwner is Transform) go.transform.SetParent((Transform)pOwner, false);
+                    // An object under a canvas is a UI object: it has a RectTransform.
+                    if (pOwner is Transform) go.AddComponent<RectTransform>().SetParent((Transform)pOwner, false);
                     else go.SetActive(false);
                 }
                 result.Add(go.AddComponent(type));
@@ -239,7 +244,9 @@ namespace Player
             {
                 foreach (FieldInfo field in serializedFields(owner.GetType()))
                 {
-                    if (INACTIVE.Contains(field.DeclaringType.Name + "." + field.Name)) ((Component)field.GetValue(owner)).gameObject.SetActive(false);
+                    if (!INACTIVE.Contains(field.DeclaringType.Name + "." + field.Name)) continue;
+                    object value = field.GetValue(owner);
+                    (value as GameObject ?? ((Component)value).gameObject).SetActive(false);
                 }
             }
             foreach (GameObject go in rootObjects) go.SetActive(true);

@@ -50,17 +50,30 @@ namespace UnityEngine.EventSystems
             };
             foreach (Component c in handlers)
             {
-                if (c is IPointerDownHandler h && receives(c)) h.OnPointerDown(data);
+                if (c is IPointerDownHandler h && receives(c)) execute(() => h.OnPointerDown(data), c);
             }
             foreach (Component c in handlers)
             {
-                if (c is IPointerUpHandler h && receives(c)) h.OnPointerUp(data);
+                if (c is IPointerUpHandler h && receives(c)) execute(() => h.OnPointerUp(data), c);
             }
             foreach (Component c in handlers)
             {
-                if (c is IPointerClickHandler h && receives(c)) h.OnPointerClick(data);
+                if (c is IPointerClickHandler h && receives(c)) execute(() => h.OnPointerClick(data), c);
             }
             return null;
+        }
+
+        // As Unity's ExecuteEvents: an exception in a handler is logged and the event goes on.
+        static void execute(System.Action pHandler, Component pTarget)
+        {
+            try
+            {
+                pHandler();
+            }
+            catch (System.Exception e)
+            {
+                Debug.LogException(e, pTarget);
+            }
         }
 
         // Unity sends events only to live components, and to behaviours only while active and enabled.
