@@ -112,6 +112,11 @@ namespace Player
         public static void start(string pDataPath)
         {
             Engine.Reset(pDataPath);
+            // The events the missing skeleton files carry, by animation: E20Bullet's "hit" fires "turnout", the intro's
+            // "play" fires "wait" then "end"; any other animation one "event" (egg explosion, artifact reveal).
+            Spine.SkeletonData.PlaceholderEvents["hit"] = new[] { "turnout" };
+            Spine.SkeletonData.PlaceholderEvents["play"] = new[] { "wait", "end" };
+            Spine.SkeletonData.PlaceholderEvents["*"] = new[] { "event" };
             Engine.ExtraComponents = f => EXTRA_COMPONENTS.TryGetValue(f.DeclaringType.Name + "." + f.Name, out Type[] extra)
                 || EXTRA_COMPONENTS.TryGetValue(elementType(f.FieldType).Name, out extra) ? extra : Type.EmptyTypes;
             Engine.ExtraChildren = f => CHILDREN.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string child) ? new[] { findType(child) } : Type.EmptyTypes;

@@ -70,18 +70,14 @@ namespace Spine
 
     /// <summary>
     /// Placeholder skeleton data: it holds the "default" skin plus every skin asked for by name, and makes each animation
-    /// asked for on first use. Animations last 1 s and carry the events src listens for by name, spread evenly through
-    /// them: E20Bullet's "hit" fires "turnout", the intro's "play" fires "wait" then "end"; any other animation fires one
-    /// "event" halfway, for callers that react to any event (egg explosion, artifact reveal).
+    /// asked for on first use. Animations last 1 s and carry the events PlaceholderEvents names, spread evenly through them.
     /// </summary>
     public class SkeletonData
     {
         public const float PlaceholderDuration = 1f;
-        static readonly Dictionary<string, string[]> sEventNames = new Dictionary<string, string[]>
-        {
-            { "hit", new[] { "turnout" } },
-            { "play", new[] { "wait", "end" } }
-        };
+        /// <summary>The events each placeholder animation carries, by animation name ("*": any other), as the host sets
+        /// them in place of the missing skeleton files.</summary>
+        public static readonly Dictionary<string, string[]> PlaceholderEvents = new Dictionary<string, string[]>();
 
         readonly ExposedList<Skin> mSkins = new ExposedList<Skin>();
         readonly Dictionary<string, Animation> mAnimations = new Dictionary<string, Animation>();
@@ -111,7 +107,7 @@ namespace Spine
             if (mAnimations.TryGetValue(pAnimationName, out animation)) return animation;
             animation = new Animation(pAnimationName, PlaceholderDuration);
             string[] names;
-            if (!sEventNames.TryGetValue(pAnimationName, out names)) names = new[] { "event" };
+            if (!PlaceholderEvents.TryGetValue(pAnimationName, out names) && !PlaceholderEvents.TryGetValue("*", out names)) names = new string[0];
             for (int i = 0; i < names.Length; i++)
             {
                 animation.events.Add(new Event(PlaceholderDuration * (i + 1) / (names.Length + 1), new EventData(names[i])));
