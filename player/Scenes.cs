@@ -133,6 +133,16 @@ namespace Player
         {
             string key = pField.DeclaringType.Name + "." + pField.Name;
             if (pBlank is Animator animator && ANIMATORS.TryGetValue(key, out Engine.AnimatorState[] states)) Engine.SetAnimatorController(animator, states);
+            // The courier's path: a right-to-left sweep about a screen wide.
+            if (pBlank is LeanTweenPath path && key == "GiftsManager.mTweenPath")
+            {
+                foreach (float x in new[] { 11f, 7f, 3f, 0f })
+                {
+                    GameObject node = new GameObject("node");
+                    node.transform.SetParent(path.transform, false);
+                    node.transform.localPosition = new Vector3(x, 0f, 0f);
+                }
+            }
             if (!(pOwner is Component owner) || !EVENT_TRIGGERS.TryGetValue(key, out string[] calls)) return;
             GameObject go = pBlank is GameObject ? (GameObject)pBlank : ((Component)pBlank).gameObject;
             EventTrigger trigger = go.AddComponent<EventTrigger>();

@@ -29,20 +29,10 @@ public class LeanTweenPath : MonoBehaviour
 {
     public Transform[] pts;
 
-    // The path's nodes: pts as set, else the child transforms; a path with neither gets a placeholder right-to-left
-    // sweep about a screen wide (4 nodes), since its real nodes come from the scene file.
+    // The path's nodes: pts as set, else the child transforms.
     Transform[] nodes()
     {
         if (pts != null && pts.Length > 0) return pts;
-        if (transform.childCount == 0)
-        {
-            foreach (float x in new[] { 11f, 7f, 3f, 0f })
-            {
-                var node = new GameObject("node");
-                node.transform.SetParent(transform, false);
-                node.transform.localPosition = new Vector3(x, 0f, 0f);
-            }
-        }
         var children = new List<Transform>();
         for (int i = 0; i < transform.childCount; i++) children.Add(transform.GetChild(i));
         pts = children.ToArray();
