@@ -133,6 +133,8 @@ namespace Player
         {
             string key = pField.DeclaringType.Name + "." + pField.Name;
             if (pBlank is Animator animator && ANIMATORS.TryGetValue(key, out Engine.AnimatorState[] states)) Engine.SetAnimatorController(animator, states);
+            // The game's UI skeletons (intro, chests, tutorials) play on while game time is frozen.
+            if (pBlank is Spine.Unity.SkeletonGraphic graphic) graphic.unscaledTime = true;
             // The courier's path: a right-to-left sweep about a screen wide.
             if (pBlank is LeanTweenPath path && key == "GiftsManager.mTweenPath")
             {

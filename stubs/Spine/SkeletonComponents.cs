@@ -120,8 +120,7 @@ namespace Spine.Unity
         public SkeletonDataAsset skeletonDataAsset;
         [SpineSkin] public string initialSkinName = "";
         public float timeScale = 1f;
-        // On by default here: the game's UI skeletons (intro, chests, tutorials) play while game time is frozen.
-        public bool unscaledTime = true;
+        public bool unscaledTime;
         [NonSerialized] Skeleton mSkeleton;
         [NonSerialized] AnimationState mState;
 
