@@ -55,6 +55,15 @@ namespace IdleDefense
             if (buttonText != null)
                 buttonText.material = pValue ? null : AssetsCollection.instance.greyCoatMat;
         }
+
+        /// <summary>
+        /// The medium green button, greyed out and disabled when pValue is false.
+        /// </summary>
+        public static void SwitchGreenButtonColor_M(this Button pButton, bool pValue)
+        {
+            pButton.SwitchButton(CommonConfig.ButtonType.GreenButtonM);
+            pButton.SwitchButtonColor(pValue);
+        }
     }
 
     public class PriceButton

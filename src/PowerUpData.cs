@@ -61,6 +61,14 @@ namespace IdleDefense
             return strDuration;
         }
 
+        /// <summary>
+        /// What one unit gives: its duration (for a gold pack, the offline time its gold is worth).
+        /// </summary>
+        public string getDescription()
+        {
+            return getDisplayDuration();
+        }
+
         public string getDetailDescription()
         {
             float origin = mDuration * 60;
@@ -234,6 +242,11 @@ namespace IdleDefense
         internal BigNumberAlpha calcOfflineGold()
         {
             return LogicGeneral.calcOfflineGold(getSecondsDuration());
+        }
+
+        public BigNumberAlpha getOfflineGold()
+        {
+            return calcOfflineGold();
         }
 
         public int getType()

@@ -112,6 +112,7 @@ namespace IdleDefense {
 		//============================================
 		// Member
 		//============================================
+		public List<Sprite> alliesBW = new List<Sprite>();
 		public List<Sprite> alliesColor = new List<Sprite>();
 		public List<Sprite> artifactIcons = new List<Sprite>();
 		public List<Sprite> itemIcons = new List<Sprite>();
@@ -126,12 +127,15 @@ namespace IdleDefense {
 		//=============================================
 		// Function
 		//=============================================
-		public Sprite GetAllyIcon (int pIndex) {
-			return alliesColor [pIndex];
+		/// <summary>
+		/// pIsBW picks the black-and-white list, whose sprites bear the names of the coloured ones.
+		/// </summary>
+		public Sprite GetAllyIcon (int pIndex, bool pIsBW = false) {
+			return pIsBW ? alliesBW [pIndex] : alliesColor [pIndex];
 		}
 
-		public Sprite GetAllyIcon (string pName) {
-			return GetImage (alliesColor, pName);
+		public Sprite GetAllyIcon (string pName, bool pIsBW = false) {
+			return GetImage (pIsBW ? alliesBW : alliesColor, pName);
 		}
 
 		public Sprite GetArtifactIcon (string pName) {
