@@ -60,15 +60,13 @@ namespace IdleDefense
 
         protected override bool hasTarget()
         {
-            return findNearestOpponent(getSkillData().getSkillRange()) != null;
+            return findNearestTarget(false) != null;
         }
 
         protected override void onSkillCast()
         {
-            GameCharacterController target = findNearestOpponent(getSkillData().getSkillRange());
-            if (target != null)
+            if (findNearestTarget(true) != null)
             {
-                findTargets(getCharacter().getOpponentArmy(), target.getCollisionRect().center, getSkillData().getAoe());
                 BigNumberAlpha damagePerSecond = calcSkillDamage(getSkillPower());
                 for (int i = 0, count = mTargets.Count; i < count; i++)
                 {

@@ -14,12 +14,12 @@ namespace IdleDefense
 
         protected override bool hasTarget()
         {
-            return findNearestOpponent(getSkillData().getSkillRange()) != null;
+            return findNearestTarget(false) != null;
         }
 
         protected override void onSkillCast()
         {
-            GameCharacterController target = findNearestOpponent(getSkillData().getSkillRange());
+            GameCharacterController target = findNearestTarget(false);
             BigNumberAlpha damage = calcSkillDamage(getSkillPower());
             for (int i = 0; i < BLOWS && target != null; i++)
             {

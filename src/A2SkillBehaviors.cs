@@ -11,7 +11,7 @@ namespace IdleDefense
 
         protected override bool hasTarget()
         {
-            return findNearestOpponent(getSkillData().getSkillRange()) != null;
+            return findNearestTarget(false) != null;
         }
 
         protected override void onSkillCast()

@@ -9,12 +9,12 @@ namespace IdleDefense
     {
         protected override bool hasTarget()
         {
-            return findNearestOpponent(getSkillData().getSkillRange()) != null;
+            return findNearestTarget(false) != null;
         }
 
         protected override void onSkillCast()
         {
-            GameCharacterController target = findNearestOpponent(getSkillData().getSkillRange());
+            GameCharacterController target = findNearestTarget(false);
             if (target != null)
             {
                 hit(target, calcSkillDamage(getSkillPower()), false);

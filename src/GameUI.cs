@@ -636,6 +636,59 @@ namespace IdleDefense
             RFirebaseManager.LogEvent("use_easter_shortcut_icon", false, true);
         }
 
+        /// <summary>
+        /// Credits the video ad views due at pServerTime (the store's video row credits them here too) and
+        /// returns the seconds until the next check.
+        /// </summary>
+        internal static int creditVideoAdViews(DateTime pServerTime)
+        {
+            int tinySec = 3600;
+            int maxViewAd = 5;
+            DateTime lastTimeAdViewTime = System.DateTime.MinValue;
+            // The credit period is fixed at one hour; each full hour elapsed since the
+            // last credit adds 3 views, capped at maxViewAd (5). Example: 2.5 hours
+            // elapsed gives newMaxViewAd 2, so 6 views are added and the total is clamped
+            // to 5.
+            int totalSecond = 3600;
+            if (System.DateTime.TryParse(FreeData.lastTimeAddViewAd, out lastTimeAdViewTime))
+            {
+                totalSecond = 3600;
+                double remainWaitTime = (pServerTime - lastTimeAdViewTime).TotalSeconds;
+                // The cast applies to remainWaitTime before the division, so this is
+                // integer division of whole seconds; a negative elapsed time (server clock
+                // earlier than the stored stamp) yields zero or less and takes the else
+                // branch.
+                int newMaxViewAd = (int)remainWaitTime / totalSecond;
+                if (newMaxViewAd > 0)
+                {
+                    var quantity = FreeData.remainingViewAd;
+                    quantity += newMaxViewAd * 3;
+                    quantity = quantity > maxViewAd ? maxViewAd : quantity;
+                    FreeData.remainingViewAd = quantity;
+                    FreeData.lastTimeAddViewAd = pServerTime.ToString();
+                    // The stamp is reset to now while the leftover part of the hour is
+                    // used only for the next wait. Example: 9000 s elapsed gives 9000 %
+                    // 3600 = 1800, so the next check runs in 1800 s.
+                    tinySec = totalSecond - (int)remainWaitTime % totalSecond;
+                }
+                else
+                {
+                    // Less than one full hour has passed, so the next check is scheduled
+                    // for when that hour completes. Example: 600 s elapsed gives a wait of
+                    // 3000 s.
+                    tinySec = totalSecond - (int)remainWaitTime;
+                }
+            }
+            else
+            {
+                // With no parseable stamp, the player starts at the cap and the credit
+                // clock starts now.
+                FreeData.remainingViewAd = maxViewAd;
+                FreeData.lastTimeAddViewAd = pServerTime.ToString();
+            }
+            return tinySec;
+        }
+
         private void SteadlyCheckVideoAdNotification()
         {
             float waitTime = 30;
@@ -645,50 +698,7 @@ namespace IdleDefense
             {
                 if (ServerTime.HasValue)
                 {
-                    int tinySec = 3600;
-                    int maxViewAd = 5;
-                    DateTime lastTimeAdViewTime = System.DateTime.MinValue;
-                    // The credit period is fixed at one hour; each full hour elapsed since the
-                    // last credit adds 3 views, capped at maxViewAd (5). Example: 2.5 hours
-                    // elapsed gives newMaxViewAd 2, so 6 views are added and the total is clamped
-                    // to 5.
-                    int totalSecond = 3600;
-                    if (System.DateTime.TryParse(FreeData.lastTimeAddViewAd, out lastTimeAdViewTime))
-                    {
-                        totalSecond = 3600;
-                        double remainWaitTime = (ServerTime.Value - lastTimeAdViewTime).TotalSeconds;
-                        // The cast applies to remainWaitTime before the division, so this is
-                        // integer division of whole seconds; a negative elapsed time (server clock
-                        // earlier than the stored stamp) yields zero or less and takes the else
-                        // branch.
-                        int newMaxViewAd = (int)remainWaitTime / totalSecond;
-                        if (newMaxViewAd > 0)
-                        {
-                            var quantity = FreeData.remainingViewAd;
-                            quantity += newMaxViewAd * 3;
-                            quantity = quantity > maxViewAd ? maxViewAd : quantity;
-                            FreeData.remainingViewAd = quantity;
-                            FreeData.lastTimeAddViewAd = ServerTime.Value.ToString();
-                            // The stamp is reset to now while the leftover part of the hour is
-                            // used only for the next wait. Example: 9000 s elapsed gives 9000 %
-                            // 3600 = 1800, so the next check runs in 1800 s.
-                            tinySec = totalSecond - (int)remainWaitTime % totalSecond;
-                        }
-                        else
-                        {
-                            // Less than one full hour has passed, so the next check is scheduled
-                            // for when that hour completes. Example: 600 s elapsed gives a wait of
-                            // 3000 s.
-                            tinySec = totalSecond - (int)remainWaitTime;
-                        }
-                    }
-                    else
-                    {
-                        // With no parseable stamp, the player starts at the cap and the credit
-                        // clock starts now.
-                        FreeData.remainingViewAd = maxViewAd;
-                        FreeData.lastTimeAddViewAd = ServerTime.Value.ToString();
-                    }
+                    int tinySec = creditVideoAdViews(ServerTime.Value);
 
                     if (FreeData.remainingViewAd > 0 && AdManager.getInstance().isAdReady())
                     {

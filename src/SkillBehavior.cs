@@ -244,6 +244,20 @@ namespace IdleDefense
             return nearest;
         }
 
+        /// <summary>
+        /// The nearest opponent within the skill range, or null; with pAround, mTargets is then filled with the
+        /// opponents in the aoe around it.
+        /// </summary>
+        protected GameCharacterController findNearestTarget(bool pAround)
+        {
+            GameCharacterController target = findNearestOpponent(mSkillData.getSkillRange());
+            if (target != null && pAround)
+            {
+                findTargets(mCharacter.getOpponentArmy(), target.getCollisionRect().center, mSkillData.getAoe());
+            }
+            return target;
+        }
+
         protected void hitTargets(BigNumberAlpha pDamage)
         {
             AttackInfo info = new AttackInfo(mCharacter, pDamage, false, true);

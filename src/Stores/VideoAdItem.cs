@@ -7,16 +7,14 @@ using UnityEngine.UI;
 namespace Stores
 {
     /// <summary>
-    /// The store row that pays gems for watching a video. At most MAX_VIEWS videos are on hand;
-    /// each full hour of server time since the last credit adds VIEWS_PER_HOUR more, the rule that
-    /// GameUI's ad badge follows too. Without server time the count is not refilled.
+    /// The store row that pays gems for watching a video. At most MAX_VIEWS videos are on hand,
+    /// credited by GameUI.creditVideoAdViews, as for GameUI's ad badge. Without server time the
+    /// count is not refilled.
     /// </summary>
     public class VideoAdItem : MonoBehaviour
     {
         public const int GEM_REWARD = 10;
         public const int MAX_VIEWS = 5;
-        public const int VIEWS_PER_HOUR = 3;
-        private const int CREDIT_PERIOD = 3600;
 
         [SerializeField] private Button mBtnWatch;
         [SerializeField] private Text mTxtReward;
@@ -68,26 +66,10 @@ namespace Stores
             DateTime? serverTime = RServer.getCurrentTime();
             if (serverTime.HasValue)
             {
-                DateTime lastCredit;
-                if (!DateTime.TryParse(FreeData.lastTimeAddViewAd, out lastCredit))
+                int secondsToCredit = GameUI.creditVideoAdViews(serverTime.Value);
+                if (FreeData.remainingViewAd <= 0)
                 {
-                    // First time: a full stock, and the credit clock starts now.
-                    FreeData.remainingViewAd = MAX_VIEWS;
-                    FreeData.lastTimeAddViewAd = serverTime.Value.ToString();
-                }
-                else
-                {
-                    double elapsed = (serverTime.Value - lastCredit).TotalSeconds;
-                    int hours = (int)elapsed / CREDIT_PERIOD;
-                    if (hours > 0)
-                    {
-                        FreeData.remainingViewAd = Mathf.Min(MAX_VIEWS, FreeData.remainingViewAd + hours * VIEWS_PER_HOUR);
-                        FreeData.lastTimeAddViewAd = serverTime.Value.ToString();
-                    }
-                    else if (FreeData.remainingViewAd <= 0)
-                    {
-                        wait = Utils.FormatTimeHHMMss((float)(CREDIT_PERIOD - elapsed), true);
-                    }
+                    wait = Utils.FormatTimeHHMMss(secondsToCredit, true);
                 }
             }
             int remaining = Mathf.Max(FreeData.remainingViewAd, 0);

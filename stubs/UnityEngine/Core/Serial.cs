@@ -90,16 +90,7 @@ namespace UnityEngine
             if (pType.IsArray || isListType(pType))
             {
                 Type e = elementType(pType);
-                var items = ((IEnumerable)pValue).Cast<object>().Select(x => copy(x, e, pMap, pDepth + 1)).ToList();
-                if (pType.IsArray)
-                {
-                    Array a = Array.CreateInstance(e, items.Count);
-                    for (int i = 0; i < items.Count; i++) a.SetValue(items[i], i);
-                    return a;
-                }
-                var list = (IList)Activator.CreateInstance(pType);
-                foreach (object x in items) list.Add(x);
-                return list;
+                return JsonUtility.collection(pType, ((IEnumerable)pValue).Cast<object>().Select(x => copy(x, e, pMap, pDepth + 1)).ToList());
             }
             if (pDepth >= 10) return null;
             object clone = create(pValue.GetType());
