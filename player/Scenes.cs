@@ -33,6 +33,14 @@ namespace Player
             "CourierPopup.mDisplayRewards", "DailyRewardPanel.mDailyRewardCards", "ResetDetailPopup.mResetNotes",
             "PackRewardShow.mImgIcons", "SoloBossInfoShow.mImgRewardIcons", "SpecialPackPopup.mRewardsShow", "txtDescriptions",
             "CurrencyView.mTxtGoldFXs", "CurrencyView.mTxtGemFXs",
+            "ChestRewardPopup.mRewardCards", "SkinManagerPanel.mSkinItems", "WorldBossFightEndPopup.mRewardsIcon",
+        };
+
+        /// <summary>Lists the prefab fills with a fixed number of entries.</summary>
+        private static readonly Dictionary<string, int> LIST_LENGTHS = new Dictionary<string, int>
+        {
+            // The gem, consumable and equipment groups of a limited pack; five rating stars; a bar colour per stage of a group of five.
+            { "LimitedPackShow.mRewardsShow", 3 }, { "ReviewRequestPopup.mReviewStars", 5 }, { "BigBossHp.hpFrames", 5 },
         };
 
         /// <summary>Objects that sit in a holder of their own: the code shows and hides their parent.</summary>
@@ -41,6 +49,7 @@ namespace Player
             "GameUI.btnRecommendAd", "ChestRewardPopup.mImgSkillIcon", "PurchaseCharacterPopup.mImgSkillIcon", "LimitedPackShow.mTxtFakePrice",
             "LimitedPackShow.mImgMainRewardIcon", "BasicPackShow.mTxtFakePrice", "ObjectiveProgress.mTxtRewardCurrency",
             "ObjectiveProgress.mImgProgressValue", "OfflineGoldPopup.mTxtGemValue", "PiggyInfo.txtLevel",
+            "ResetDetailPopup.mBtnResetWithCost", "AdventureInfoNote.mTxtDescription",
         };
 
         /// <summary>Objects that carry an EventTrigger sending pointer events (by type name) to methods of the field's owner.</summary>
@@ -48,6 +57,8 @@ namespace Player
         {
             { "AlliesSlot.upgradeButton", new[] { "PointerDown", "onUpgradePointerDown", "PointerUp", "onUpgradePointerUp" } },
             { "AlliesSlot.skillButton", new[] { "PointerDown", "onSkillPointerDown", "PointerUp", "onSkillPointerUp", "PointerExit", "onSkillPointerExit" } },
+            // The review stars send their own pointer events to themselves.
+            { "ReviewRequestPopup.mReviewStars", new[] { "PointerEnter", "onPointerEnter", "PointerClick", "onPoiterClick" } },
         };
 
         /// <summary>Components that sit on the object behind another field of the same owner (animation events reach only the animator's object).</summary>
@@ -84,6 +95,10 @@ namespace Player
             { "SoloBossInfoShow.mRewardBarRt", new[] { typeof(UnityEngine.UI.Image) } },
             { "CardInfoView.rankText", new[] { typeof(UnityEngine.UI.Outline) } },
             { "CharacterCard.rarityText", new[] { typeof(UnityEngine.UI.Outline) } },
+            { "ReviewRequestPopup.mReviewStars", new[] { typeof(UnityEngine.UI.Image) } },
+            { "NewItemNotificationPanel.mUIRootPrefab", new[] { typeof(UnityEngine.UI.Button) } },
+            { "GiftsManager.mCourierEggPrefab", new[] { typeof(IdleDefense.CourierEgg) } },
+            { "CasinoPanel.mItemPrefab", new[] { typeof(IdleDefense.CasinoItem) } },
             // Components whose objects carry an Image, wherever they stand.
             { "ArtifactCard", new[] { typeof(UnityEngine.UI.Image) } },
         };
@@ -95,6 +110,10 @@ namespace Player
             { "StorePanel.mMicsGrid", "IdleDefense.CrossAppItem" },
             // Tab and button backgrounds hold their label.
             { "TabButton.background", "UnityEngine.UI.Text" },
+            // The challenge button's first child is the icon of the mode it switches to (GameManager.startGame).
+            { "GameUI.btnChallengePanel", "UnityEngine.UI.Image" },
+            // The time-out popup's frame holds its reward ribbon.
+            { "ChallengeTimeOutPopup.rewardFrame", "UnityEngine.UI.Image" },
         };
 
         /// <summary>Scene objects and prefabs that start inactive: the code shows them when it needs them.</summary>
@@ -106,6 +125,17 @@ namespace Player
             "SuperUI.processingLayer", "SuperUI.questionPopup",
             // The store opens from showStorePanel; the two scene prefabs are made on first access and wait for it (the tutorials poll activeSelf).
             "MenuUI.storePanel", "MenuUI.mArtifactScene", "MenuUI.mEquipCharacterScene",
+            // The popup prefabs are saved hidden, so that their OnEnable runs once per show.
+            "MenuUI.mPayGemPopup", "MenuUI.mChestDetailPopup", "MenuUI.mChestRewardPopup", "MenuUI.mSelectItemPopup",
+            "MenuUI.mPurchaseArtifactPopup", "MenuUI.mRerollArtifactPopup", "MenuUI.mCasinoPanel", "MenuUI.mNewItemNotiPanel",
+            "MenuUI.mObjectivePanel", "MenuUI.mOfflineGoldPopup", "MenuUI.mSettingPanel", "MenuUI.mMilestonePopup",
+            "MenuUI.mServerNotiPopup", "MenuUI.mRewardPopup", "MenuUI.mCourierPopup", "MenuUI.mDailyRewardPanel",
+            "MenuUI.mLikeRequestPopup", "MenuUI.mBossPanel", "MenuUI.mQuitSessionPanel", "MenuUI.mTimeOutScene",
+            "MenuUI.mSpecialPackPopup", "MenuUI.mBasicPackPopup", "MenuUI.mReviewPopup", "MenuUI.mPiggyDealPopup",
+            "MenuUI.mPowerUpInfoPopup", "MenuUI.mWorldBossFightEndPopup", "MenuUI.mSkinManagerPanel", "MenuUI.mChristmasPopup",
+            "MenuUI.mEasterPopup",
+            // The crash popup shows only on an exception; the world boss card is a template the boss panel clones.
+            "SuperUI.messagePopup", "BossIntroductionPanel.mWorldBossesInfo",
         };
 
         /// <summary>Resets the engine on the data folder, registers the scenes and loads the first one.</summary>
@@ -121,6 +151,7 @@ namespace Player
                 || EXTRA_COMPONENTS.TryGetValue(elementType(f.FieldType).Name, out extra) ? extra : Type.EmptyTypes;
             Engine.ExtraChildren = f => CHILDREN.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string child) ? new[] { findType(child) } : Type.EmptyTypes;
             Engine.IsTemplateList = f => TEMPLATE_LISTS.Contains(f.DeclaringType.Name + "." + f.Name) || TEMPLATE_LISTS.Contains(f.Name);
+            Engine.ListLength = f => LIST_LENGTHS.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int length) ? length : 0;
             Engine.IsHeld = f => HELD_FIELDS.Contains(f.DeclaringType.Name + "." + f.Name);
             Engine.SharesObjectWith = f => SHARED_OBJECTS.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string other) ? other : null;
             Engine.SetUpBlank = setUpBlank;
@@ -135,6 +166,7 @@ namespace Player
             if (pBlank is Animator animator && ANIMATORS.TryGetValue(key, out Engine.AnimatorState[] states)) Engine.SetAnimatorController(animator, states);
             // The game's UI skeletons (intro, chests, tutorials) play on while game time is frozen.
             if (pBlank is Spine.Unity.SkeletonGraphic graphic) graphic.unscaledTime = true;
+            if (INACTIVE.Contains(key)) (pBlank as GameObject ?? (pBlank as Component)?.gameObject)?.SetActive(false);
             // The courier's path: a right-to-left sweep about a screen wide.
             if (pBlank is LeanTweenPath path && key == "GiftsManager.mTweenPath")
             {
@@ -151,7 +183,9 @@ namespace Player
             for (int i = 0; i < calls.Length; i += 2)
             {
                 EventTrigger.Entry entry = new EventTrigger.Entry { eventID = (EventTriggerType)Enum.Parse(typeof(EventTriggerType), calls[i]) };
-                Engine.AddPersistentListener(entry.callback, owner, calls[i + 1]);
+                // A method the blank's own component has goes to it (the review stars), any other to the field's owner.
+                Component target = pBlank is Component self && self.GetType().GetMethod(calls[i + 1]) != null ? self : owner;
+                Engine.AddPersistentListener(entry.callback, target, calls[i + 1]);
                 trigger.triggers.Add(entry);
             }
         }
@@ -171,8 +205,14 @@ namespace Player
 
         private static void buildLoading()
         {
-            finish(roots(null, "UnityEngine.EventSystems.EventSystem", "IdleDefense.GameInit", "IdleDefense.SuperUI", "IdleDefense.CanvasFX",
-                "IdleDefense.PreloadManager", "IdleDefense.LoadingScene"));
+            List<Component> scene = roots(null, "UnityEngine.EventSystems.EventSystem", "IdleDefense.GameInit", "IdleDefense.SuperUI", "IdleDefense.CanvasFX",
+                "IdleDefense.PreloadManager", "IdleDefense.LoadingScene");
+            // The global FX sit on the overlay's canvas, on from the start.
+            Component superUI = scene.First(c => c.GetType().Name == "SuperUI"), canvasFX = scene.First(c => c.GetType().Name == "CanvasFX");
+            superUI.gameObject.AddComponent<Canvas>();
+            canvasFX.gameObject.AddComponent<RectTransform>().SetParent(superUI.transform, false);
+            canvasFX.gameObject.SetActive(true);
+            finish(scene);
         }
 
         private static void buildGame()

@@ -69,17 +69,21 @@ namespace UnityEngine
                     f.SetValue(pTarget, current);
                 }
                 // A list whose first element the code clones as a template holds one blank element, as in the prefab.
-                if (current is System.Collections.IList list && list.Count == 0 && Engine.IsTemplateList != null && Engine.IsTemplateList(f))
+                // A list the prefab fills with a fixed number of entries (Engine.ListLength) holds that many.
+                int length = current is System.Collections.IList ? Engine.ListLength?.Invoke(f) ?? 0 : 0;
+                if (length == 0 && Engine.IsTemplateList != null && Engine.IsTemplateList(f)) length = 1;
+                if (current is System.Collections.IList list && list.Count == 0 && length > 0)
                 {
                     Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-                    Object template = blank(element, f, pOwner, pIsPrefabField);
-                    if (type.IsArray)
+                    Array entries = Array.CreateInstance(element, length);
+                    for (int i = 0; i < length; i++)
                     {
-                        Array array = Array.CreateInstance(element, 1);
-                        array.SetValue(template, 0);
-                        f.SetValue(pTarget, array);
+                        Object entry = blank(element, f, pOwner, pIsPrefabField);
+                        entries.SetValue(entry, i);
+                        if (entry != null && Engine.SetUpBlank != null) Engine.SetUpBlank(pTarget, f, entry);
                     }
-                    else list.Add(template);
+                    if (type.IsArray) f.SetValue(pTarget, entries);
+                    else foreach (object entry in entries) list.Add(entry);
                     continue;
                 }
                 if (!Serial.isPlainSerializable(current.GetType()) || sPath.Count >= MaxDepth || sPath.Contains(type)) continue;
@@ -101,23 +105,25 @@ namespace UnityEngine
         {
             if (pComponent is UI.Selectable selectable && selectable.targetGraphic == null)
                 selectable.targetGraphic = pObject.GetComponent<UI.Graphic>() ?? pObject.AddComponent<UI.Image>();
-            // ... and a button's label is a Text child.
+            if (Engine.ExtraComponents != null)
+                foreach (Type extra in Engine.ExtraComponents(pField))
+                    if (pObject.GetComponent(extra) == null) fillComponent(pObject.AddComponent(extra), pIsPrefabField);
+            if (Engine.ExtraChildren != null)
+            {
+                foreach (Type extra in Engine.ExtraChildren(pField))
+                {
+                    var child = new GameObject(extra.Name, pObject.mScene, true);
+                    child.transform.SetParent(pObject.transform, false);
+                    Component c = child.AddComponent(extra);
+                    if (!(c is Transform)) fillComponent(c, pIsPrefabField);
+                }
+            }
+            // ... and a button's label is a Text child, after the scene's own children.
             if (pComponent is UI.Button && pObject.GetComponentInChildren<UI.Text>(true) == null)
             {
                 var label = new GameObject("Text", pObject.mScene, true);
                 label.transform.SetParent(pObject.transform, false);
                 label.AddComponent<UI.Text>();
-            }
-            if (Engine.ExtraComponents != null)
-                foreach (Type extra in Engine.ExtraComponents(pField))
-                    if (pObject.GetComponent(extra) == null) pObject.AddComponent(extra);
-            if (Engine.ExtraChildren == null) return;
-            foreach (Type extra in Engine.ExtraChildren(pField))
-            {
-                var child = new GameObject(extra.Name, pObject.mScene, true);
-                child.transform.SetParent(pObject.transform, false);
-                Component c = child.AddComponent(extra);
-                if (!(c is Transform)) fillComponent(c, pIsPrefabField);
             }
         }
 

@@ -21,6 +21,8 @@ namespace UnityEngine
         public static bool LogStackTraces { get; set; }
         /// <summary>Which empty serialized lists FillBlankReferences gives one blank element (the template the code clones).</summary>
         public static Func<FieldInfo, bool> IsTemplateList { get; set; }
+        /// <summary>How many blank entries FillBlankReferences gives an empty serialized list the prefab fills with a fixed number (0: none).</summary>
+        public static Func<FieldInfo, int> ListLength { get; set; }
         /// <summary>Components the scene's object behind a field carries besides the field's own (FillBlankReferences adds them).</summary>
         public static Func<FieldInfo, Type[]> ExtraComponents { get; set; }
         /// <summary>Children (one per component type) that the scene's object behind a field holds; FillBlankReferences adds them.</summary>
