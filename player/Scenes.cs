@@ -116,6 +116,13 @@ namespace Player
             { "ChallengeTimeOutPopup.rewardFrame", "UnityEngine.UI.Image" },
         };
 
+        /// <summary>A child with children of its own that the object behind these fields holds: the child's component, then its children's.</summary>
+        private static readonly Dictionary<string, string[]> NESTED_CHILDREN = new Dictionary<string, string[]>
+        {
+            // The time-out popup's reward slot, cloned per reward: it plays its appear animation and shows the icon and the amount.
+            { "ChallengeTimeOutPopup.rewardList", new[] { "UnityEngine.Animator", "UnityEngine.UI.Image", "UnityEngine.UI.Text" } },
+        };
+
         /// <summary>Scene objects and prefabs that start inactive: the code shows them when it needs them.</summary>
         private static readonly HashSet<string> INACTIVE = new HashSet<string>
         {
@@ -167,6 +174,19 @@ namespace Player
             // The game's UI skeletons (intro, chests, tutorials) play on while game time is frozen.
             if (pBlank is Spine.Unity.SkeletonGraphic graphic) graphic.unscaledTime = true;
             if (INACTIVE.Contains(key)) (pBlank as GameObject ?? (pBlank as Component)?.gameObject)?.SetActive(false);
+            if (NESTED_CHILDREN.TryGetValue(key, out string[] nested))
+            {
+                Transform parent = ((Component)pBlank).transform;
+                foreach (string typeName in nested)
+                {
+                    Type type = findType(typeName);
+                    GameObject child = new GameObject(type.Name);
+                    child.AddComponent<RectTransform>().SetParent(parent, false);
+                    child.AddComponent(type);
+                    // The first is the child, the rest are its children.
+                    if (parent == ((Component)pBlank).transform) parent = child.transform;
+                }
+            }
             // The courier's path: a right-to-left sweep about a screen wide.
             if (pBlank is LeanTweenPath path && key == "GiftsManager.mTweenPath")
             {

@@ -29,7 +29,10 @@ namespace UnityEngine.EventSystems
         {
             if (!pTarget.activeInHierarchy) return "inactive";
             // The finger touches the screen there whatever it hits: scripts reading Input see the touch in the next frame.
-            Input.queueTap(pTarget.transform.position);
+            // A world object is touched where the main camera shows it; a UI object's position is taken as the screen point.
+            Vector3 at = pTarget.transform.position;
+            if (pTarget.GetComponentInParent<Canvas>() == null && Camera.main != null) at = Camera.main.WorldToScreenPoint(at);
+            Input.queueTap(at);
             var handlers = new List<Component>();
             foreach (Component c in pTarget.GetComponents<Component>())
             {
