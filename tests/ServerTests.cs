@@ -144,7 +144,7 @@ namespace Game.Tests
 
         private const string SETTINGS = "MenuUI/mSettingPanel(Clone)";
 
-        private string useCode(string pCode)
+        private static string useCode(string pCode)
         {
             Program.run("tap " + SETTINGS + "/mBtnGiftCode");
             Program.run("type " + SETTINGS + "/mFieldCode " + pCode);
@@ -169,6 +169,158 @@ namespace Game.Tests
             Assert.Equal("Code is not available!", useCode("GEMS50"));
             Assert.Equal("Code is not available!", useCode("NOSUCHCODE"));
             Assert.Equal(before + 50, gems());
+        }
+
+        /// <summary>Closes the offline-gold popup, after which the game looks for a seasonal event.</summary>
+        private static void closeOfflineGold()
+        {
+            MenuUI.instance.showOfflineGoldPanel(new ralderix.BigNumberAlpha(100L), 0f, false, 0);
+            Program.wait(1);
+            Assert.StartsWith("tapped", Program.run("tap MenuUI/mOfflineGoldPopup(Clone)/mBtnConfirm"));
+            Program.wait(2);
+        }
+
+        private static bool shown(string pPath)
+        {
+            UnityEngine.GameObject found = Program.find(pPath);
+            return found != null && found.activeInHierarchy;
+        }
+
+        [Fact]
+        public void J28_ChristmasPopupAndShortcutInsideTheWindow()
+        {
+            startServer(NOW, "2030-06-01 00:00:00");
+            startGame();
+            PlayerTests.completeTutorials();
+            PlayerTests.enterGame();
+            closeOfflineGold();
+            Assert.True(shown("MenuUI/mChristmasPopup(Clone)"));
+            Assert.True(shown("GameUI/btnChristmas"));
+            Assert.False(shown("GameUI/btnEaster"));
+        }
+
+        [Fact]
+        public void EventWindow_FollowsTheServerDate()
+        {
+            startServer(NOW);
+            startGame();
+            PlayerTests.completeTutorials();
+            PlayerTests.enterGame();
+            closeOfflineGold();
+            Assert.False(shown("MenuUI/mChristmasPopup(Clone)"));
+            Assert.False(shown("GameUI/btnChristmas"));
+
+            // The server's clock moves into Easter: the game reads it when it next asks the date.
+            writeConfig(new DateTime(2030, 4, 15));
+            RServer.getDate();
+            waitFor(() => RServer.getCurrentTime().Value.Month == 4);
+            Assert.True(ServerConfig.IsEaster());
+            Assert.False(ServerConfig.IsChristmas());
+            Assert.Equal((int)EventType.EASTER, ServerConfig.GetCurrentEvent().id);
+            writeConfig(new DateTime(2030, 4, 20, 0, 0, 1));
+            RServer.getDate();
+            waitFor(() => RServer.getCurrentTime().Value.Day == 20);
+            Assert.Null(ServerConfig.GetCurrentEvent());
+        }
+
+        /// <summary>Logs in as pUserId and posts pDamage for the current event, as a world boss fight's end does.</summary>
+        private static IdleDefense.Server.WBLeaderboardResult fight(string pUserId, string pName, string pDamage)
+        {
+            login(pUserId, pName);
+            OnlineEventGroup events = GameData.getInstance().onlineEventGroup;
+            WBEventDefinition current = null;
+            RServer.wbCheckEvent(e => current = e);
+            waitFor(() => current != null);
+            if (current.id_event != events.curWBEvent.id_event) events.initWBEvent(current, RServer.getCurrentTime().Value);
+            events.wbEventStartFight();
+            ralderix.BigNumberAlpha damage = new ralderix.BigNumberAlpha(pDamage);
+            IdleDefense.Server.WBLeaderboardResult posted = null;
+            RServer.wbPostScore(current.id_event, damage, (success, result) =>
+            {
+                events.wbEventSaveFightResult(result, damage);
+                posted = result;
+            });
+            waitFor(() => posted != null);
+            return posted;
+        }
+
+        private void moveServerClock(DateTime pNow)
+        {
+            writeConfig(pNow);
+            RServer.getDate();
+            waitFor(() => Math.Abs((RServer.getCurrentTime().Value - pNow).TotalMinutes) < 5);
+        }
+
+        [Fact]
+        public void J19_TwoPlayersPostSeeTheLeaderboardAndClaimOnce()
+        {
+            startServer(NOW);
+            startGame();
+            PlayerTests.completeTutorials();
+            PlayerTests.enterGame();
+            Assert.Equal(1, fight("user-a", "Ann", "2000").rank);
+            Assert.Equal(1, fight("user-b", "Ben", "5000").rank);
+            OnlineEventGroup events = GameData.getInstance().onlineEventGroup;
+            Assert.Equal(7, events.curWBEvent.id_event);
+
+            // The leaderboard lists both, best first.
+            MenuUI.instance.showBossPanel();
+            Program.wait(1);
+            LeaderboardPanel board = UnityEngine.Object.FindObjectOfType<LeaderboardPanel>(true);
+            board.gameObject.SetActive(false);
+            MenuUI.instance.bossPanel.showLeaderboard();
+            waitFor(() => board.getPlayerInfo(0)?.displayName == "Ben");
+            Assert.Equal("Ann", board.getPlayerInfo(1).displayName);
+            Assert.Equal(2, board.getPlayerInfo(1).rank);
+            Assert.Equal(1, events.curWbPlayerRank.rank);
+
+            // After the event (not before), Ben claims rank 1's reward, once.
+            Assert.Null(claim(events.curWBEvent.id_event));
+            moveServerClock(new DateTime(2030, 6, 21));
+            Assert.True(events.canClaimRewards());
+            Assert.Equal(300, claim(events.curWBEvent.id_event)[0].reward_amount);
+            Assert.Null(claim(events.curWBEvent.id_event));
+        }
+
+        /// <summary>The rewards the server grants, null when it refuses.</summary>
+        private static IdleDefense.Server.WBReward[] claim(int pEventId)
+        {
+            bool? success = null;
+            IdleDefense.Server.WBReward[] rewards = null;
+            RServer.wbClaimReward(pEventId, (ok, results) => { success = ok; rewards = results; });
+            waitFor(() => success != null);
+            return rewards;
+        }
+
+        private static IdleDefense.Server.WBLeaderboardResult[] around(int pEventId)
+        {
+            IdleDefense.Server.WBLeaderboardResult[] rows = null;
+            RServer.wbGetLeaderboardAround(pEventId, (success, results) => rows = results);
+            waitFor(() => rows != null);
+            return rows;
+        }
+
+        [Fact]
+        public void Ranking_BestScoreStandsAndAroundShowsThePlayersAboutThePlayer()
+        {
+            startServer(NOW);
+            startGame();
+            // 10^20 outranks 9900; a later, lower score leaves the best standing.
+            for (int i = 1; i <= 24; i++) fight("user-" + i, "P" + i, (10000 - i * 100).ToString());
+            Assert.Equal(1, fight("user-big", "Big", "1" + new string('0', 20)).rank);
+            Assert.Equal(1, fight("user-big", "Big", "5").rank);
+
+            // 20 rows about the player: P12 (rank 13) sits in the middle, P24 (rank 25) at the end of the last 20.
+            login("user-12", "P12");
+            IdleDefense.Server.WBLeaderboardResult[] rows = around(7);
+            Assert.Equal(20, rows.Length);
+            Assert.Equal(3, rows[0].rank);
+            Assert.Equal("P12", rows[10].displayName);
+            login("user-24", "P24");
+            rows = around(7);
+            Assert.Equal(6, rows[0].rank);
+            Assert.Equal("P24", rows[19].displayName);
+            Assert.Equal(25, rows[19].rank);
         }
     }
 }
