@@ -171,9 +171,12 @@ namespace Game.Tests
             Assert.Equal(before + 50, gems());
         }
 
-        /// <summary>Closes the offline-gold popup, after which the game looks for a seasonal event.</summary>
-        private static void closeOfflineGold()
+        /// <summary>Starts the game past its tutorials and closes the offline-gold popup, after which it looks for a seasonal event.</summary>
+        private void startAndCloseOfflineGold()
         {
+            startGame();
+            PlayerTests.completeTutorials();
+            PlayerTests.enterGame();
             MenuUI.instance.showOfflineGoldPanel(new ralderix.BigNumberAlpha(100L), 0f, false, 0);
             Program.wait(1);
             Assert.StartsWith("tapped", Program.run("tap MenuUI/mOfflineGoldPopup(Clone)/mBtnConfirm"));
@@ -190,10 +193,7 @@ namespace Game.Tests
         public void J28_ChristmasPopupAndShortcutInsideTheWindow()
         {
             startServer(NOW, "2030-06-01 00:00:00");
-            startGame();
-            PlayerTests.completeTutorials();
-            PlayerTests.enterGame();
-            closeOfflineGold();
+            startAndCloseOfflineGold();
             Assert.True(shown("MenuUI/mChristmasPopup(Clone)"));
             Assert.True(shown("GameUI/btnChristmas"));
             Assert.False(shown("GameUI/btnEaster"));
@@ -203,10 +203,7 @@ namespace Game.Tests
         public void EventWindow_FollowsTheServerDate()
         {
             startServer(NOW);
-            startGame();
-            PlayerTests.completeTutorials();
-            PlayerTests.enterGame();
-            closeOfflineGold();
+            startAndCloseOfflineGold();
             Assert.False(shown("MenuUI/mChristmasPopup(Clone)"));
             Assert.False(shown("GameUI/btnChristmas"));
 
