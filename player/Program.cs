@@ -24,6 +24,7 @@ namespace Player
             for (int i = 0; i < pArgs.Length - 1; i++)
             {
                 if (pArgs[i] == "--data") dataPath = Path.GetFullPath(pArgs[i + 1]);
+                if (pArgs[i] == "--player") IdleDefense.GPlayManager.localPlayer = pArgs[i + 1];
             }
             Engine.LogStackTraces = pArgs.Contains("--trace");
             Directory.CreateDirectory(dataPath);

@@ -495,8 +495,8 @@ namespace IdleDefense
     }
 
     /// <summary>
-    /// Unlocks the platform achievement once the tier passes rank. Both flags are set only in the
-    /// success callback, so a failed post is tried again on later claims or loads.
+    /// Unlocks the platform achievement once the tier passes rank. Both flags are set and saved only
+    /// in the success callback, so a failed post is tried again on later claims or loads.
     /// </summary>
     public void checkAndUnlockAchievement()
     {
@@ -513,6 +513,7 @@ namespace IdleDefense
               {
                 recheckAchievement = true;
                 achievementPosted = true;
+                save();
               }
             });
           }

@@ -1,13 +1,14 @@
-// Stand-in for Google Play Games sign-in, leaderboards and achievements: never signed in unless the code fakes a user.
+// Stand-in for Google Play Games sign-in, leaderboards and achievements: signs in the local player the program names;
+// scores posted and achievements unlocked while signed in, and the screens asked for, are logged.
 using System;
 using UnityEngine;
 
 namespace IdleDefense
 {
     /// <summary>
-    /// The platform game service: sign-in, leaderboard and achievements. No such service is
-    /// reachable here, so sign-in always reports false and posts report failure. fakeUser sets an
-    /// identity by hand, as the editor does for testing.
+    /// The platform game service: sign-in, leaderboard and achievements. Sign-in gives the local
+    /// player named by localPlayer (id and name that name); an empty name has nobody to sign in.
+    /// fakeUser sets an identity by hand, as the editor does for testing.
     /// </summary>
     public class GPlayManager
     {
@@ -18,6 +19,11 @@ namespace IdleDefense
 
         private static GPlayManager mInstance;
         private static bool mSignedIn;
+
+        /// <summary>
+        /// The player of this machine, set where the program starts.
+        /// </summary>
+        public static string localPlayer { get; set; } = "player";
 
         public static string userId { get; private set; } = string.Empty;
         public static string userName { get; private set; } = string.Empty;
@@ -48,8 +54,16 @@ namespace IdleDefense
 
         public void signIn(bool pSilent, Action<bool> pOnFinished)
         {
-            Debug.Log("GPlayManager: sign-in is not available");
-            pOnFinished.Raise(false);
+            if (string.IsNullOrEmpty(localPlayer))
+            {
+                Debug.Log("GPlayManager: no local player to sign in");
+                pOnFinished.Raise(false);
+                return;
+            }
+            Debug.Log("GPlayManager: signed in as " + localPlayer);
+            GameData.getInstance().getGamePlayGroup().onSignedIn();
+            setUser(localPlayer, localPlayer, localPlayer + "@localhost");
+            pOnFinished.Raise(true);
         }
 
         /// <summary>
@@ -57,10 +71,15 @@ namespace IdleDefense
         /// </summary>
         public void fakeUser(string pUserId, string pUserName)
         {
+            setUser(pUserId, pUserName, string.Empty);
+        }
+
+        private static void setUser(string pUserId, string pUserName, string pEmail)
+        {
             bool changed = userId != pUserId;
             userId = pUserId;
             userName = pUserName;
-            email = string.Empty;
+            email = pEmail;
             mSignedIn = hasUserId;
             if (changed)
             {
@@ -80,24 +99,24 @@ namespace IdleDefense
 
         public void postScore(int pScore, string pLeaderboardId, Action<bool> pOnFinished)
         {
-            Debug.Log(string.Format("GPlayManager: could not post score {0} to {1}", pScore, pLeaderboardId));
-            pOnFinished.Raise(false);
+            Debug.Log(string.Format(mSignedIn ? "GPlayManager: {0} posted score {1} to {2}" : "GPlayManager: not signed in, could not post score {1} to {2}", userName, pScore, pLeaderboardId));
+            pOnFinished.Raise(mSignedIn);
         }
 
         public void unlockAchievement(string pAchievementId, Action<bool> pOnFinished)
         {
-            Debug.Log("GPlayManager: could not unlock achievement " + pAchievementId);
-            pOnFinished.Raise(false);
+            Debug.Log(mSignedIn ? "GPlayManager: " + userName + " unlocked achievement " + pAchievementId : "GPlayManager: not signed in, could not unlock achievement " + pAchievementId);
+            pOnFinished.Raise(mSignedIn);
         }
 
         public void showLeaderboard(string pLeaderboardId)
         {
-            Debug.Log("GPlayManager: leaderboard " + pLeaderboardId + " is not available");
+            Debug.Log("GPlayManager: shows leaderboard " + pLeaderboardId);
         }
 
         public void showAchievement()
         {
-            Debug.Log("GPlayManager: achievements are not available");
+            Debug.Log("GPlayManager: shows achievements");
         }
     }
 }

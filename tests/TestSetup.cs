@@ -8,10 +8,10 @@ namespace Game.Tests
 {
     public static class TestSetup
     {
-        /// <summary>A fresh, empty data folder for one test.</summary>
+        /// <summary>A fresh, empty data folder for one test, alone in its folder so the cloud stand-ins beside it are its own.</summary>
         public static string newDataFolder()
         {
-            string path = Path.Combine(Path.GetTempPath(), "idle-tests", Path.GetRandomFileName());
+            string path = Path.Combine(Path.GetTempPath(), "idle-tests", Path.GetRandomFileName(), "data");
             Directory.CreateDirectory(path);
             return path;
         }

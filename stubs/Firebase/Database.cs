@@ -1,13 +1,13 @@
-// Stand-in for the Firebase Realtime Database: one JSON tree kept in a file under Application.persistentDataPath;
+// Stand-in for the Firebase Realtime Database: one JSON tree kept in a file in the cloud folder (see FirebaseApp);
 // reads and writes complete on a worker thread like the service's tasks.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
-using UnityEngine;
 
 namespace Firebase.Database
 {
@@ -28,7 +28,7 @@ namespace Firebase.Database
 
         static readonly object sLock = new object();
 
-        static string file { get { return Path.Combine(Application.persistentDataPath, "firebase-database.json"); } }
+        static string file { get { return Path.Combine(FirebaseApp.cloudPath, "database.json"); } }
 
         internal static object read(string[] pPath)
         {
@@ -75,8 +75,7 @@ namespace Firebase.Database
                         for (int i = chain.Count - 1; i > 0 && chain[i].Count == 0; i--) chain[i - 1].Remove(pPath[i - 1]);
                     }
                 }
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
-                File.WriteAllText(file, root.ToJsonString());
+                FirebaseApp.writeCloudFile(file, Encoding.UTF8.GetBytes(root.ToJsonString()));
             }
         }
 

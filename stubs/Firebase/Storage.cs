@@ -1,4 +1,4 @@
-// Stand-in for Firebase Storage: objects are files under Application.persistentDataPath/firebase-storage/<path>, each
+// Stand-in for Firebase Storage: objects are files under <cloud folder>/storage/<bucket>/<path> (see FirebaseApp), each
 // with its metadata in a "<file>.meta" JSON beside it; transfers complete on a worker thread like the service's tasks.
 using System;
 using System.Collections.Generic;
@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
-using UnityEngine;
 
 namespace Firebase.Storage
 {
@@ -60,7 +59,7 @@ namespace Firebase.Storage
         internal string name { get { return mPath.Substring(mPath.LastIndexOf('/') + 1); } }
         internal string bucket { get { return mBucket; } }
 
-        internal string file { get { return System.IO.Path.Combine(Application.persistentDataPath, "firebase-storage", mPath); } }
+        internal string file { get { return System.IO.Path.Combine(FirebaseApp.cloudPath, "storage", mBucket, mPath); } }
 
         public Task DeleteAsync()
         {
@@ -165,9 +164,8 @@ namespace Firebase.Storage
                     record.ContentLanguage = pChange.ContentLanguage;
                     if (pChange.CustomMetadata != null) record.Custom = new Dictionary<string, string>(pChange.CustomMetadata);
                 }
-                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
-                File.WriteAllBytes(file, pData);
-                File.WriteAllText(file + ".meta", JsonSerializer.Serialize(record));
+                FirebaseApp.writeCloudFile(file, pData);
+                FirebaseApp.writeCloudFile(file + ".meta", JsonSerializer.SerializeToUtf8Bytes(record));
                 metadata = new StorageMetadata(this, record);
             }
             if (pProgress != null) pProgress.Report(new UploadState());
