@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using IdleDefense;
 using Player;
@@ -28,15 +27,10 @@ namespace Game.Tests
             Assert.True(pDone());
         }
 
-        /// <summary>Starts pFolder signed in as pPlayer through the sync at start; the sign-in service, its listeners and the
-        /// device's settings start afresh, as in a new process.</summary>
+        /// <summary>Starts pFolder signed in as pPlayer through the sync at start.</summary>
         private static void startAs(string pFolder, string pPlayer)
         {
-            typeof(FreeSaver).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            GPlayManager.OnUserChanged = null;
-            GPlayManager.newInstance();
-            GPlayManager.localPlayer = pPlayer;
-            PlayerTests.startToTap(pFolder);
+            PlayerTests.startToTap(pFolder, pPlayer);
             waitFor(() => RFirebaseManager.storage.transferSuccess);
             Program.wait(1);
         }
@@ -96,10 +90,7 @@ namespace Game.Tests
             Assert.Equal(5, GameData.getInstance().getGamePlayGroup().highestStage);
             Assert.True(gold().CompareTo(1234) >= 0);
 
-            // Restore in the match rolls back to the backup. The mode button's icon is its first child in the scene file.
-            GameObject icon = new GameObject("icon", typeof(Image));
-            icon.transform.SetParent(Program.find("GameUI/btnChallengePanel").transform, false);
-            icon.transform.SetAsFirstSibling();
+            // Restore in the match rolls back to the backup.
             GameData.getInstance().getCurrencyGroup().addGold(new BigNumberAlpha(1000000L));
             openCloudSave();
             Program.run("tap " + SETTINGS + "/mBtnRestore");

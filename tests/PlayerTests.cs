@@ -1,4 +1,6 @@
+using System.Reflection;
 using IdleDefense;
+using ralderix;
 using Player;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,10 +11,15 @@ namespace Game.Tests
     /// <summary>The game started as the player starts it: its scene builders, its frames and its commands.</summary>
     public class PlayerTests
     {
-        /// <summary>Starts a fresh game in pDataPath (or a new folder) and runs its loading scene through to the tap button.</summary>
-        public static string startToTap(string pDataPath = null)
+        /// <summary>Starts a fresh game in pDataPath (or a new folder), signed in as pPlayer, and runs its loading scene through to
+        /// the tap button; the sign-in service, its listeners and the device's settings start afresh, as in a new process.</summary>
+        public static string startToTap(string pDataPath = null, string pPlayer = "player")
         {
             string dataPath = pDataPath ?? TestSetup.newDataFolder();
+            typeof(FreeSaver).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            GPlayManager.OnUserChanged = null;
+            GPlayManager.newInstance();
+            GPlayManager.localPlayer = pPlayer;
             Engine.LogToConsole = false;
             Scenes.start(dataPath);
             Program.wait(4);

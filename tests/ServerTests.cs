@@ -62,7 +62,7 @@ namespace Game.Tests
         {
             var config = new
             {
-                dateShiftDays = (pNow - DateTime.Now).TotalDays,
+                dateShiftDays = (pNow - GameServer.Host.clock).TotalDays,
                 keys = new Dictionary<string, string>
                 {
                     { "christmas_date_start", pChristmasStart }, { "christmas_date_end", "2031-01-03 00:00:00" },

@@ -25,6 +25,9 @@ namespace GameServer
     {
         private const string DATE_FORMAT = "yyyy-MM-dd HH:mm:ss";
 
+        /// <summary>The server's own clock, before the config's shift: the game's server keeps its times at UTC+7.</summary>
+        public static DateTime clock { get { return DateTime.UtcNow.AddHours(7); } }
+
         // RServer's key.
         private static readonly GameEncryption sEncryption = new GameEncryption(new byte[] { 0, 0, 0, 0, 0, 0, 0, 0 });
         private static readonly JsonSerializerOptions sJson = new JsonSerializerOptions { IncludeFields = true };
@@ -151,7 +154,7 @@ namespace GameServer
         private string reply(string pPath, Dictionary<string, string> pFields)
         {
             Config config = JsonSerializer.Deserialize<Config>(File.ReadAllText(mConfigPath), sJson);
-            DateTime now = DateTime.Now.AddDays(config.dateShiftDays);
+            DateTime now = clock.AddDays(config.dateShiftDays);
             switch (route(pPath))
             {
                 case "index":
