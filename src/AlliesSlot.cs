@@ -225,6 +225,11 @@ namespace IdleDefense {
                 updateSkillProgress(1.0f);
             }
 
+            // Auto skill taps the skill button for the player whenever the skill can be cast.
+            if (GameProperties.getInstance().isAutoSkill()) {
+                doSkill();
+            }
+
             if (mSkillHolding) {
                 mSkillHoldingSeconds += pSecondsElapsed;
                 // The range preview appears only after the skill button has been held for at least

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using IdleDefense;
 using Player;
@@ -70,15 +71,17 @@ namespace Game.Tests
             GameData data = GameData.getInstance();
             // The offer comes after the first two tutorials, and waits while a tutorial runs.
             PlayerTests.completeTutorials();
-            // The player left ten minutes ago: the last battle gold and the last offline check are stamped then.
-            GamePlayGroup play = data.getGamePlayGroup();
-            play.onGoldReceivedInBattle();
-            field<LongData>(play, "mLastLocalMsGoldReceivedInBattle").setValue(RGame.getInstance().getTimeManager().getMillisSinceBoot() - 600000);
+            // The player quits with the last battle gold stamped now; the last offline check was ten minutes ago.
+            data.getGamePlayGroup().onGoldReceivedInBattle();
             field<StringData>(data.playTrackingGroup, "mLastTimeCheckOffilneGold").setValue(DateTime.UtcNow.AddMinutes(-10).ToString());
             data.saveGame();
             Program.run("quit");
+            // Ten minutes pass: the device's clocks, kept at quit, have lain that long.
+            string clock = Path.Combine(dataPath, RNative.CLOCK_FILE);
+            File.SetLastWriteTimeUtc(clock, File.GetLastWriteTimeUtc(clock).AddMinutes(-10));
 
             PlayerTests.startToTap(dataPath);
+            Assert.InRange(GameData.getInstance().getGamePlayGroup().getOfflineSeconds(), 600, 630);
             PlayerTests.enterGame();
             Program.wait(10);
             GameObject popup = Program.find("MenuUI/mOfflineGoldPopup(Clone)");

@@ -21,7 +21,7 @@ namespace ralderix
 
         public TimeManager()
         {
-            mStartTime = DateTime.UtcNow;
+            mStartTime = RNative.getUtcNow();
             mStartMillisSinceBoot = RNative.getMillisSinceBoot();
             mStartRealtime = Time.realtimeSinceStartup;
             RServer.onReceivedServerTime += onReceivedServerTime;

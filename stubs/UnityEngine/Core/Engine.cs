@@ -141,13 +141,14 @@ namespace UnityEngine
             else Quit();
         }
 
-        // OnApplicationQuit everywhere, PlayerPrefs saved, then every object destroyed (OnDisable/OnDestroy); once per world.
+        // OnApplicationQuit everywhere, Application.quitting, PlayerPrefs saved, then every object destroyed (OnDisable/OnDestroy); once per world.
         public static void Quit()
         {
             if (sQuitDone) return;
             sQuitDone = true;
             QuitRequested = true;
             Lifecycle.broadcast("OnApplicationQuit", null);
+            Application.raiseQuitting();
             foreach (Transform root in SceneData.allRoots()) Lifecycle.destroyNow(root.gameObject);
             Lifecycle.sBehaviours.RemoveAll(b => b.mDestroyed);
             // Written last, as the player does at shutdown, so what OnDestroy saves reaches the disk too.

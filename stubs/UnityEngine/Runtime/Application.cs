@@ -23,11 +23,13 @@ namespace UnityEngine
         static string sPersistentDataPath = Path.Combine(AppContext.BaseDirectory, "PersistentData");
 
         public static event LogCallback logMessageReceived;
+        public static event Action quitting;
 
         internal static void reset(string pDataPath)
         {
             sPersistentDataPath = pDataPath;
             logMessageReceived = null;
+            quitting = null;
             targetFrameRate = -1;
             internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
@@ -48,6 +50,7 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
 
         public static void Quit() { Engine.requestQuit(); }
+        internal static void raiseQuitting() { quitting?.Invoke(); }
         public static void OpenURL(string pUrl) { Debug.Log("OpenURL: " + pUrl); }
     }
 
