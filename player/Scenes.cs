@@ -171,8 +171,11 @@ namespace Player
 
         private static void buildLoading()
         {
-            finish(roots(null, "UnityEngine.EventSystems.EventSystem", "IdleDefense.GameInit", "IdleDefense.SuperUI", "IdleDefense.CanvasFX",
-                "IdleDefense.PreloadManager", "IdleDefense.LoadingScene"));
+            List<Component> scene = roots(null, "UnityEngine.EventSystems.EventSystem", "IdleDefense.GameInit", "IdleDefense.SuperUI",
+                "IdleDefense.PreloadManager", "IdleDefense.LoadingScene");
+            // CanvasFX is a canvas under SuperUI: it moves itself to its parent's last place to draw above the others.
+            scene.AddRange(roots(scene.First(c => c.GetType().Name == "SuperUI").transform, "IdleDefense.CanvasFX"));
+            finish(scene);
         }
 
         private static void buildGame()

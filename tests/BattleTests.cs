@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using IdleDefense;
@@ -61,6 +62,39 @@ namespace Game.Tests
             Program.wait(0.1f);
             Assert.Equal(2, hero.getLevel());
             Assert.Equal(0, left.CompareTo(gold()));
+        }
+
+        [Fact]
+        public void J14_AutoPlayCastsEachHerosSkillAsItsCooldownEnds()
+        {
+            PlayerTests.startToTap();
+            PlayerTests.completeTutorials();
+            PlayerTests.enterGame();
+            GameData.getInstance().getCurrencyGroup().addGem(new BigNumberAlpha(10L));
+            Program.run("tap GameUI/btnStorePanel");
+            Program.wait(3);
+            Program.run("tap MenuUI/StorePanel/mPowersupGrid/mBuyPowerupPrefab(Clone)[2]/mBtnBuy");
+            Program.wait(1);
+            Assert.Equal("Auto Play", text("MenuUI/mPowerUpInfoPopup(Clone)/mTxtTitle"));
+            Program.run("tap MenuUI/mPowerUpInfoPopup(Clone)/mBtnConfirm");
+            Program.run("tap MenuUI/mPowerUpInfoPopup(Clone)/mBtnClose");
+            Program.run("tap MenuUI/StorePanel/mBtnClose");
+
+            // A cast refills the cooldown: count each hero's refills over 40 s.
+            Dictionary<GameCharacterController, int> casts = new Dictionary<GameCharacterController, int>();
+            Dictionary<GameCharacterController, float> last = new Dictionary<GameCharacterController, float>();
+            for (int second = 0; second < 40; second++)
+            {
+                Program.wait(1);
+                foreach (GameCharacterController hero in GameManager.instance.getAliveTroops())
+                {
+                    float fill = hero.getSkillController().getActiveSkill().getFillPercentage();
+                    if (fill > last.GetValueOrDefault(hero) + 0.5f) casts[hero] = casts.GetValueOrDefault(hero) + 1;
+                    last[hero] = fill;
+                }
+            }
+            Assert.NotEmpty(GameManager.instance.getAliveTroops());
+            Assert.All(GameManager.instance.getAliveTroops(), hero => Assert.True(casts.GetValueOrDefault(hero) >= 2));
         }
 
         [Fact]
