@@ -105,17 +105,18 @@ namespace Game.Tests
             GameData data = GameData.getInstance();
             // The offer comes after the first two tutorials, and waits while a tutorial runs.
             PlayerTests.completeTutorials();
-            // The player quits with the last battle gold stamped now; the last offline check was ten minutes ago.
+            // The player quits with the last battle gold stamped now, and ten minutes pass: the device's clocks, kept at
+            // quit, have lain that long, and so has the last offline check the quit recorded.
             data.getGamePlayGroup().onGoldReceivedInBattle();
-            field<StringData>(data.playTrackingGroup, "mLastTimeCheckOffilneGold").setValue(DateTime.UtcNow.AddMinutes(-10).ToString());
-            data.saveGame();
             Program.run("quit");
-            // Ten minutes pass: the device's clocks, kept at quit, have lain that long.
             string clock = Path.Combine(dataPath, RNative.CLOCK_FILE);
             File.SetLastWriteTimeUtc(clock, File.GetLastWriteTimeUtc(clock).AddMinutes(-10));
 
             PlayerTests.startToTap(dataPath);
-            Assert.InRange(GameData.getInstance().getGamePlayGroup().getOfflineSeconds(), 600, 630);
+            data = GameData.getInstance();
+            Assert.InRange(data.getGamePlayGroup().getOfflineSeconds(), 600, 630);
+            StringData lastCheck = field<StringData>(data.playTrackingGroup, "mLastTimeCheckOffilneGold");
+            lastCheck.setValue(DateTime.Parse(lastCheck.getValue()).AddMinutes(-10).ToString());
             PlayerTests.enterGame();
             Program.wait(10);
             GameObject popup = Program.find("MenuUI/mOfflineGoldPopup(Clone)");

@@ -141,12 +141,14 @@ namespace UnityEngine
             else Quit();
         }
 
-        // OnApplicationQuit everywhere, Application.quitting, PlayerPrefs saved, then every object destroyed (OnDisable/OnDestroy); once per world.
+        // As an Android app closes: focus lost and paused (Pause(true)), then OnApplicationQuit everywhere, Application.quitting,
+        // PlayerPrefs saved, then every object destroyed (OnDisable/OnDestroy); once per world.
         public static void Quit()
         {
             if (sQuitDone) return;
             sQuitDone = true;
             QuitRequested = true;
+            Pause(true);
             Lifecycle.broadcast("OnApplicationQuit", null);
             Application.raiseQuitting();
             foreach (Transform root in SceneData.allRoots()) Lifecycle.destroyNow(root.gameObject);
