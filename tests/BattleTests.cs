@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using IdleDefense;
 using Player;
@@ -63,6 +65,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J14_AutoPlayCastsEachHerosSkillAsItsCooldownEnds()
+        {
+            PlayerTests.startToTap();
+            PlayerTests.completeTutorials();
+            PlayerTests.enterGame();
+            GameData.getInstance().getCurrencyGroup().addGem(new BigNumberAlpha(10L));
+            Program.run("tap GameUI/btnStorePanel");
+            Program.wait(3);
+            Program.run("tap MenuUI/StorePanel/mPowersupGrid/mBuyPowerupPrefab(Clone)[2]/mBtnBuy");
+            Program.wait(1);
+            Assert.Equal("Auto Play", text("MenuUI/mPowerUpInfoPopup(Clone)/mTxtTitle"));
+            Program.run("tap MenuUI/mPowerUpInfoPopup(Clone)/mBtnConfirm");
+            Program.run("tap MenuUI/mPowerUpInfoPopup(Clone)/mBtnClose");
+            Program.run("tap MenuUI/StorePanel/mBtnClose");
+
+            // A cast refills the cooldown: count each hero's refills over 40 s.
+            Dictionary<GameCharacterController, int> casts = new Dictionary<GameCharacterController, int>();
+            Dictionary<GameCharacterController, float> last = new Dictionary<GameCharacterController, float>();
+            for (int second = 0; second < 40; second++)
+            {
+                Program.wait(1);
+                foreach (GameCharacterController hero in GameManager.instance.getAliveTroops())
+                {
+                    float fill = hero.getSkillController().getActiveSkill().getFillPercentage();
+                    if (fill > last.GetValueOrDefault(hero) + 0.5f) casts[hero] = casts.GetValueOrDefault(hero) + 1;
+                    last[hero] = fill;
+                }
+            }
+            Assert.NotEmpty(GameManager.instance.getAliveTroops());
+            Assert.All(GameManager.instance.getAliveTroops(), hero => Assert.True(casts.GetValueOrDefault(hero) >= 2));
+        }
+
+        [Fact]
         public void J22_OfflineGoldIsOfferedForTheTimeAway()
         {
             string dataPath = PlayerTests.startToTap();
@@ -70,15 +105,18 @@ namespace Game.Tests
             GameData data = GameData.getInstance();
             // The offer comes after the first two tutorials, and waits while a tutorial runs.
             PlayerTests.completeTutorials();
-            // The player left ten minutes ago: the last battle gold and the last offline check are stamped then.
-            GamePlayGroup play = data.getGamePlayGroup();
-            play.onGoldReceivedInBattle();
-            field<LongData>(play, "mLastLocalMsGoldReceivedInBattle").setValue(RGame.getInstance().getTimeManager().getMillisSinceBoot() - 600000);
-            field<StringData>(data.playTrackingGroup, "mLastTimeCheckOffilneGold").setValue(DateTime.UtcNow.AddMinutes(-10).ToString());
-            data.saveGame();
+            // The player quits with the last battle gold stamped now, and ten minutes pass: the device's clocks, kept at
+            // quit, have lain that long, and so has the last offline check the quit recorded.
+            data.getGamePlayGroup().onGoldReceivedInBattle();
             Program.run("quit");
+            string clock = Path.Combine(dataPath, RNative.CLOCK_FILE);
+            File.SetLastWriteTimeUtc(clock, File.GetLastWriteTimeUtc(clock).AddMinutes(-10));
 
             PlayerTests.startToTap(dataPath);
+            data = GameData.getInstance();
+            Assert.InRange(data.getGamePlayGroup().getOfflineSeconds(), 600, 630);
+            StringData lastCheck = field<StringData>(data.playTrackingGroup, "mLastTimeCheckOffilneGold");
+            lastCheck.setValue(DateTime.Parse(lastCheck.getValue()).AddMinutes(-10).ToString());
             PlayerTests.enterGame();
             Program.wait(10);
             GameObject popup = Program.find("MenuUI/mOfflineGoldPopup(Clone)");
