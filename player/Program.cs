@@ -107,6 +107,8 @@ namespace Player
             GameObject target = find(pPath);
             if (target == null) return "tap: no object at " + pPath;
             string why = EventSystem.SimulateTap(target);
+            // The touch takes a frame: the scripts' Update sees it, then the pointer events arrive.
+            wait(FRAME);
             if (why == "no handler") return "tapped " + pPath + " (no pointer handler there: a touch on the screen)";
             return why == null ? "tapped " + pPath : "tap: " + pPath + " " + why;
         }

@@ -97,6 +97,47 @@ namespace Player
             { "TabButton.background", "UnityEngine.UI.Text" },
         };
 
+        /// <summary>A child the scene's object holds: count copies, each with these components (UI or game class names) and children.</summary>
+        private sealed class Child
+        {
+            public int count = 1;
+            public string[] components = new string[0];
+            public Child[] children = new Child[0];
+        }
+
+        private static Child child(int pCount, string pComponents, params Child[] pChildren)
+        {
+            return new Child { count = pCount, components = pComponents.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), children = pChildren };
+        }
+
+        /// <summary>Children, with their own components and children, that the objects behind these fields hold: the code fetches them by position.</summary>
+        private static readonly Dictionary<string, Child[]> HIERARCHIES = new Dictionary<string, Child[]>
+        {
+            // The five places of the team's equip slots (EquipCharacterView.create).
+            { "EquipCharacterView.equipSlotsRoot", new[] { child(5, "") } },
+            // The item board: weapon, armour and accessory icons with their pieces label; one row of name, current and next value
+            // (cloned for more); each tab toggle holds its off look and a holder of its on look.
+            { "ItemInfoBoard.itemSlot", new[] { child(3, "Image Button", child(1, "Text")) } },
+            { "ItemInfoBoard.tInfoHub", new[] { child(1, "", child(3, "Text")) } },
+            { "ItemInfoBoard.bLevelUpTab", new[] { child(1, "Image"), child(1, "", child(1, "Image")) } },
+            { "ItemInfoBoard.bRankUpTab", new[] { child(1, "Image"), child(1, "", child(1, "Image")) } },
+        };
+
+        /// <summary>Objects that sit under the object behind another field of the same owner: the code shows and hides them with it.</summary>
+        private static readonly Dictionary<string, string> PARENTS = new Dictionary<string, string>
+        {
+            // The tutorial's board, message, focus and arrow go when a step hides the input blocker (setSceneVisible).
+            { "TutorialUI.focusFX", "blockInputLayer" }, { "TutorialUI.messageBoard", "blockInputLayer" },
+            { "TutorialUI.message", "messageBoard" }, { "TutorialUI.tutArrow", "blockInputLayer" },
+        };
+
+        /// <summary>The collections Resources holds, by type: the asset a field of that type refers to.</summary>
+        private static readonly Dictionary<string, string> COLLECTIONS = new Dictionary<string, string>
+        {
+            { "PrefabCollection", "Collections/PrefabsCollection" }, { "SpritesCollection", "Collections/SpritesCollection" },
+            { "SoundsCollection", "Collections/SoundsCollection" }, { "AssetsCollection", "Collections/AssetsCollection" },
+        };
+
         /// <summary>Scene objects and prefabs that start inactive: the code shows them when it needs them.</summary>
         private static readonly HashSet<string> INACTIVE = new HashSet<string>
         {
@@ -104,8 +145,11 @@ namespace Player
             "SuperUI.introManager",
             // The processing layer and the question popup show only when called (showProcessingLayer, showQuestionPopup).
             "SuperUI.processingLayer", "SuperUI.questionPopup",
-            // The store opens from showStorePanel; the two scene prefabs are made on first access and wait for it (the tutorials poll activeSelf).
-            "MenuUI.storePanel", "MenuUI.mArtifactScene", "MenuUI.mEquipCharacterScene",
+            // The store opens from showStorePanel; the artifact scene prefab is made on first access and waits for it (the tutorials poll
+            // activeSelf). The team scene is active in its prefab: showEquipCharacterScene refreshes it before it shows it.
+            "MenuUI.storePanel", "MenuUI.mArtifactScene",
+            // The item boards show when an item slot is tapped (ItemSlot.create); ArtifactView's stats panel when its button is.
+            "ItemSlot.itemInfoBoard", "EquipCharacterView.itemInfoBoard", "ArtifactView.mAttributesStaticPanel",
         };
 
         /// <summary>Resets the engine on the data folder, registers the scenes and loads the first one.</summary>
@@ -135,6 +179,8 @@ namespace Player
             if (pBlank is Animator animator && ANIMATORS.TryGetValue(key, out Engine.AnimatorState[] states)) Engine.SetAnimatorController(animator, states);
             // The game's UI skeletons (intro, chests, tutorials) play on while game time is frozen.
             if (pBlank is Spine.Unity.SkeletonGraphic graphic) graphic.unscaledTime = true;
+            // A collection that Resources holds is that asset wherever a field refers to it.
+            if (pBlank is ScriptableObject && COLLECTIONS.TryGetValue(pBlank.GetType().Name, out string asset)) pField.SetValue(pOwner, Resources.Load(asset, pBlank.GetType()));
             // The courier's path: a right-to-left sweep about a screen wide.
             if (pBlank is LeanTweenPath path && key == "GiftsManager.mTweenPath")
             {
@@ -145,8 +191,11 @@ namespace Player
                     node.transform.localPosition = new Vector3(x, 0f, 0f);
                 }
             }
+            GameObject go = pBlank is GameObject ? (GameObject)pBlank : (pBlank as Component)?.gameObject;
+            if (go != null && HIERARCHIES.TryGetValue(key, out Child[] children)) addChildren(go.transform, children);
+            if (go != null && INACTIVE.Contains(key)) go.SetActive(false);
+            if (pOwner is Component holder) placeUnderParents(holder);
             if (!(pOwner is Component owner) || !EVENT_TRIGGERS.TryGetValue(key, out string[] calls)) return;
-            GameObject go = pBlank is GameObject ? (GameObject)pBlank : ((Component)pBlank).gameObject;
             EventTrigger trigger = go.AddComponent<EventTrigger>();
             for (int i = 0; i < calls.Length; i += 2)
             {
@@ -154,6 +203,38 @@ namespace Player
                 Engine.AddPersistentListener(entry.callback, owner, calls[i + 1]);
                 trigger.triggers.Add(entry);
             }
+        }
+
+        private static void addChildren(Transform pParent, Child[] pChildren)
+        {
+            foreach (Child spec in pChildren)
+            {
+                for (int i = 0; i < spec.count; i++)
+                {
+                    GameObject go = new GameObject(spec.components.Length > 0 ? spec.components[0] : "child");
+                    go.AddComponent<RectTransform>().SetParent(pParent, false);
+                    foreach (string component in spec.components) go.AddComponent(findType("UnityEngine.UI." + component) ?? findType("IdleDefense." + component));
+                    addChildren(go.transform, spec.children);
+                }
+            }
+        }
+
+        /// <summary>Moves the owner's objects named in PARENTS under their parent object, once both are there.</summary>
+        private static void placeUnderParents(Component pOwner)
+        {
+            foreach (KeyValuePair<string, string> entry in PARENTS)
+            {
+                string[] names = entry.Key.Split('.');
+                if (names[0] != pOwner.GetType().Name) continue;
+                Transform child = transformOf(pOwner, names[1]), parent = transformOf(pOwner, entry.Value);
+                if (child != null && parent != null && child.parent != parent) child.SetParent(parent, false);
+            }
+        }
+
+        private static Transform transformOf(Component pOwner, string pField)
+        {
+            object value = pOwner.GetType().GetField(pField)?.GetValue(pOwner);
+            return (value as Component)?.transform ?? (value as GameObject)?.transform;
         }
 
         private static Type elementType(Type pType)

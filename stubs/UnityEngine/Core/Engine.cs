@@ -74,6 +74,7 @@ namespace UnityEngine
             QuitRequested = false;
             Time.reset();
             Input.reset();
+            EventSystems.EventSystem.reset();
             Resources.reset();
             Application.reset(pDataPath);
             PlayerPrefs.load();
@@ -117,6 +118,7 @@ namespace UnityEngine
                 }
                 Time.endFixedSteps();
                 Lifecycle.runUpdate(h => h.Update);
+                EventSystems.EventSystem.deliverPendingTaps();
                 Animator.advanceAll();
                 Lifecycle.runInvokes();
                 Coroutine.run(false, false);

@@ -20,16 +20,22 @@ namespace UnityEngine.EventSystems
         protected virtual void OnEnable() { sSystems.Add(this); }
         protected virtual void OnDisable() { sSystems.Remove(this); }
 
+        static readonly List<System.Action> sPendingTaps = new List<System.Action>();
+
         /// <summary>
-        /// A touch on pTarget: pointer down, up and click go to every active pointer handler on the object, as Unity's
-        /// event system sends them, and Input reports the touch. Returns null when delivered, else why nothing happened ("inactive", "no handler",
-        /// "not interactable").
+        /// A touch on pTarget in the next frame: Input reports it to the scripts' Update, then pointer down, up and click go to every
+        /// active pointer handler on the object, as Unity's event system sends them once the finger is lifted. Returns null when it
+        /// will be delivered, else why nothing happens ("inactive", "no handler", "not interactable").
         /// </summary>
         public static string SimulateTap(GameObject pTarget)
         {
             if (!pTarget.activeInHierarchy) return "inactive";
-            // The finger touches the screen there whatever it hits: scripts reading Input see the touch in the next frame.
-            Input.queueTap(pTarget.transform.position);
+            // The finger touches the screen there whatever it hits: the point the camera of the object's canvas (else the main
+            // camera) shows it at.
+            Canvas canvas = pTarget.GetComponentInParent<Canvas>();
+            Camera camera = canvas != null && canvas.worldCamera != null ? canvas.worldCamera : Camera.main;
+            Vector3 world = pTarget.transform.position;
+            Input.queueTap(camera != null ? (Vector2)camera.WorldToScreenPoint(world) : (Vector2)world);
             var handlers = new List<Component>();
             foreach (Component c in pTarget.GetComponents<Component>())
             {
@@ -38,6 +44,22 @@ namespace UnityEngine.EventSystems
             if (handlers.Count == 0) return "no handler";
             if (handlers.TrueForAll(c => !receives(c) || (c is Selectable s && !s.IsInteractable()))) return "not interactable";
 
+            sPendingTaps.Add(() => deliver(pTarget, handlers));
+            return null;
+        }
+
+        internal static void reset() { sPendingTaps.Clear(); }
+
+        // Called by Engine.Step after the scripts' Update: the pointer events of the touch queued before the frame.
+        internal static void deliverPendingTaps()
+        {
+            var taps = sPendingTaps.ToArray();
+            sPendingTaps.Clear();
+            foreach (System.Action tap in taps) tap();
+        }
+
+        static void deliver(GameObject pTarget, List<Component> handlers)
+        {
             Vector2 pos = pTarget.transform.position;
             var data = new PointerEventData(current)
             {
@@ -60,7 +82,6 @@ namespace UnityEngine.EventSystems
             {
                 if (c is IPointerClickHandler h && receives(c)) execute(() => h.OnPointerClick(data), c);
             }
-            return null;
         }
 
         // As Unity's ExecuteEvents: an exception in a handler is logged and the event goes on.
