@@ -33,6 +33,8 @@ namespace Player
             "CourierPopup.mDisplayRewards", "DailyRewardPanel.mDailyRewardCards", "ResetDetailPopup.mResetNotes",
             "PackRewardShow.mImgIcons", "SoloBossInfoShow.mImgRewardIcons", "SpecialPackPopup.mRewardsShow", "txtDescriptions",
             "CurrencyView.mTxtGoldFXs", "CurrencyView.mTxtGemFXs",
+            // The artifact star rows (SpritesCollection.PopulateStars15 clones stars[0]).
+            "PurchaseArtifactPopup.mStars", "ArtifactCard.stars", "RerollArtifactPopup.mImgStars1", "RerollArtifactPopup.mImgStars2",
         };
 
         /// <summary>Objects that sit in a holder of their own: the code shows and hides their parent.</summary>
