@@ -43,6 +43,7 @@ namespace Player
             "GameUI.btnRecommendAd", "ChestRewardPopup.mImgSkillIcon", "PurchaseCharacterPopup.mImgSkillIcon", "LimitedPackShow.mTxtFakePrice",
             "LimitedPackShow.mImgMainRewardIcon", "BasicPackShow.mTxtFakePrice", "ObjectiveProgress.mTxtRewardCurrency",
             "ObjectiveProgress.mImgProgressValue", "OfflineGoldPopup.mTxtGemValue", "PiggyInfo.txtLevel",
+            "SkinItem.mTxtPrice", "SkinManagerPanel.mTxtSkinCost",
         };
 
         /// <summary>Objects that carry an EventTrigger sending pointer events (by type name) to methods of the field's owner.</summary>
@@ -125,6 +126,13 @@ namespace Player
             { "ItemInfoBoard.bRankUpTab", new[] { child(1, "Image"), child(1, "", child(1, "Image")) } },
         };
 
+        /// <summary>Components that objects behind fields of a [Serializable] value carry, by "Owner.valueField.field".</summary>
+        private static readonly Dictionary<string, string> VALUE_COMPONENTS = new Dictionary<string, string>
+        {
+            // The Credits sub-panel scrolls its credits (SettingPanel.btnCredit_Pressed shows it).
+            { "SettingPanel.mCreditPanel.content", "IdleDefense.CreditSubPanel" },
+        };
+
         /// <summary>Objects that sit under the object behind another field of the same owner: the code shows and hides them with it.</summary>
         private static readonly Dictionary<string, string> PARENTS = new Dictionary<string, string>
         {
@@ -163,6 +171,10 @@ namespace Player
             Spine.SkeletonData.PlaceholderEvents["hit"] = new[] { "turnout" };
             Spine.SkeletonData.PlaceholderEvents["play"] = new[] { "wait", "end" };
             Spine.SkeletonData.PlaceholderEvents["*"] = new[] { "event" };
+            // The skins the missing skeleton files hold: those the game's skin data names.
+            Spine.SkeletonData.PlaceholderSkins.Clear();
+            foreach (IdleDefense.SkinDefinition skin in IdleDefense.JsonHelper.getJsonList<IdleDefense.SkinDefinition>(IdleDefense.ParserUtils.getTextContent("Data/Skins", true)))
+                if (!Spine.SkeletonData.PlaceholderSkins.Contains(skin.skinName)) Spine.SkeletonData.PlaceholderSkins.Add(skin.skinName);
             Engine.ExtraComponents = f => EXTRA_COMPONENTS.TryGetValue(f.DeclaringType.Name + "." + f.Name, out Type[] extra)
                 || EXTRA_COMPONENTS.TryGetValue(elementType(f.FieldType).Name, out extra) ? extra : Type.EmptyTypes;
             Engine.ExtraChildren = f => CHILDREN.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string child) ? new[] { findType(child) } : Type.EmptyTypes;
@@ -195,6 +207,11 @@ namespace Player
             }
             GameObject go = pBlank is GameObject ? (GameObject)pBlank : (pBlank as Component)?.gameObject;
             if (go != null && HIERARCHIES.TryGetValue(key, out Child[] children)) addChildren(go.transform, children);
+            if (go != null && !(pOwner is Component) && VALUE_COMPONENTS.TryGetValue(valueKey(pOwner, go) + "." + pField.Name, out string extra))
+            {
+                go.AddComponent(findType(extra));
+                Engine.FillBlankReferences(go, isPrefabField);
+            }
             if (go != null && INACTIVE.Contains(key)) go.SetActive(false);
             if (pOwner is Component holder) placeUnderParents(holder);
             if (!(pOwner is Component owner) || !EVENT_TRIGGERS.TryGetValue(key, out string[] calls)) return;
@@ -231,6 +248,17 @@ namespace Player
                 Transform child = transformOf(pOwner, names[1]), parent = transformOf(pOwner, entry.Value);
                 if (child != null && parent != null && child.parent != parent) child.SetParent(parent, false);
             }
+        }
+
+        /// <summary>"Owner.field" of the component above pBlank whose field holds the [Serializable] value pValue.</summary>
+        private static string valueKey(object pValue, GameObject pBlank)
+        {
+            foreach (Component c in pBlank.GetComponentsInParent<Component>(true))
+            {
+                FieldInfo field = c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).FirstOrDefault(f => f.GetValue(c) == pValue);
+                if (field != null) return c.GetType().Name + "." + field.Name;
+            }
+            return "";
         }
 
         private static Transform transformOf(Component pOwner, string pField)

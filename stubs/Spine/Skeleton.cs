@@ -69,8 +69,9 @@ namespace Spine
     }
 
     /// <summary>
-    /// Placeholder skeleton data: it holds the "default" skin plus every skin asked for by name, and makes each animation
-    /// asked for on first use. Animations last 1 s and carry the events PlaceholderEvents names, spread evenly through them.
+    /// Placeholder skeleton data: it holds the "default" skin and the skins PlaceholderSkins names, plus every skin asked for
+    /// by name, and makes each animation asked for on first use. Animations last 1 s and carry the events PlaceholderEvents
+    /// names, spread evenly through them.
     /// </summary>
     public class SkeletonData
     {
@@ -78,6 +79,9 @@ namespace Spine
         /// <summary>The events each placeholder animation carries, by animation name ("*": any other), as the host sets
         /// them in place of the missing skeleton files.</summary>
         public static readonly Dictionary<string, string[]> PlaceholderEvents = new Dictionary<string, string[]>();
+        /// <summary>The skins every placeholder skeleton data holds from the start, as the host sets them in place of the missing
+        /// skeleton files.</summary>
+        public static readonly List<string> PlaceholderSkins = new List<string>();
 
         readonly ExposedList<Skin> mSkins = new ExposedList<Skin>();
         readonly Dictionary<string, Animation> mAnimations = new Dictionary<string, Animation>();
@@ -85,6 +89,7 @@ namespace Spine
         public SkeletonData()
         {
             DefaultSkin = FindSkin("default");
+            foreach (string skin in PlaceholderSkins) FindSkin(skin);
         }
 
         public ExposedList<Skin> Skins { get { return mSkins; } }
