@@ -139,6 +139,9 @@ namespace Player
             // The tutorial's board, message, focus and arrow go when a step hides the input blocker (setSceneVisible).
             { "TutorialUI.focusFX", "blockInputLayer" }, { "TutorialUI.messageBoard", "blockInputLayer" },
             { "TutorialUI.message", "messageBoard" }, { "TutorialUI.tutArrow", "blockInputLayer" },
+            // ".." is the owner's own parent. The intro's skip button sits beside the intro overlay, above it (iEPlayIntro): it
+            // keeps its label when the overlay closes.
+            { "IntroManager.mBtnSkip", ".." },
         };
 
         /// <summary>The collections Resources holds, by type: the asset a field of that type refers to.</summary>
@@ -160,6 +163,8 @@ namespace Player
             "MenuUI.storePanel", "MenuUI.mArtifactScene",
             // The item boards show when an item slot is tapped (ItemSlot.create); ArtifactView's stats panel when its button is.
             "ItemSlot.itemInfoBoard", "EquipCharacterView.itemInfoBoard", "ArtifactView.mAttributesStaticPanel",
+            // The intro's skip button shows for an intro seen before, or once the intro waits (IntroManager.iEPlayIntro).
+            "IntroManager.mBtnSkip",
         };
 
         /// <summary>Resets the engine on the data folder, registers the scenes and loads the first one.</summary>
@@ -245,7 +250,7 @@ namespace Player
             {
                 string[] names = entry.Key.Split('.');
                 if (names[0] != pOwner.GetType().Name) continue;
-                Transform child = transformOf(pOwner, names[1]), parent = transformOf(pOwner, entry.Value);
+                Transform child = transformOf(pOwner, names[1]), parent = entry.Value == ".." ? pOwner.transform.parent : transformOf(pOwner, entry.Value);
                 if (child != null && parent != null && child.parent != parent) child.SetParent(parent, false);
             }
         }
@@ -263,7 +268,7 @@ namespace Player
 
         private static Transform transformOf(Component pOwner, string pField)
         {
-            object value = pOwner.GetType().GetField(pField)?.GetValue(pOwner);
+            object value = pOwner.GetType().GetField(pField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(pOwner);
             return (value as Component)?.transform ?? (value as GameObject)?.transform;
         }
 

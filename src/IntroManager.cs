@@ -187,7 +187,7 @@ namespace IdleDefense {
         /// </summary>
         void fadeInOutButtonSkip()
         {
-            Text txtSkip = mBtnSkip.GetComponentInChildren<Text>(true);
+            Text txtSkip = mBtnSkip.GetComponentInChildren<Text>();
             float start = 0, end = 1;
             if (fadeIn)
             {
