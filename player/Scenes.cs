@@ -57,6 +57,8 @@ namespace Player
         private static readonly Dictionary<string, string> SHARED_OBJECTS = new Dictionary<string, string>
         {
             { "StageTransitionFXController.fxListener", "animator" },
+            // The tutorial arrow's animator plays on the arrow.
+            { "TutorialUI.arrowAnimator", "tutArrow" },
         };
 
         /// <summary>
