@@ -167,6 +167,8 @@ namespace Player
             "ItemSlot.itemInfoBoard", "EquipCharacterView.itemInfoBoard", "ArtifactView.mAttributesStaticPanel",
             // The intro's skip button shows for an intro seen before, or once the intro waits (IntroManager.iEPlayIntro).
             "IntroManager.mBtnSkip",
+            // The tutorial overlay shows when a step starts (TutorialUI.setSceneVisible).
+            "TutorialUI.blockInputLayer",
         };
 
         /// <summary>Resets the engine on the data folder, registers the scenes and loads the first one.</summary>
