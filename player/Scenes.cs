@@ -214,16 +214,17 @@ namespace Player
                     node.transform.localPosition = new Vector3(x, 0f, 0f);
                 }
             }
-            GameObject go = pBlank is GameObject ? (GameObject)pBlank : (pBlank as Component)?.gameObject;
-            if (go != null && HIERARCHIES.TryGetValue(key, out Child[] children)) addChildren(go.transform, children);
-            if (go != null && !(pOwner is Component) && VALUE_COMPONENTS.TryGetValue(valueKey(pOwner, go) + "." + pField.Name, out string extra))
+            GameObject blankObject = pBlank is GameObject ? (GameObject)pBlank : (pBlank as Component)?.gameObject;
+            if (blankObject != null && HIERARCHIES.TryGetValue(key, out Child[] children)) addChildren(blankObject.transform, children);
+            if (blankObject != null && !(pOwner is Component) && VALUE_COMPONENTS.TryGetValue(valueKey(pOwner, blankObject) + "." + pField.Name, out string extra))
             {
-                go.AddComponent(findType(extra));
-                Engine.FillBlankReferences(go, isPrefabField);
+                blankObject.AddComponent(findType(extra));
+                Engine.FillBlankReferences(blankObject, isPrefabField);
             }
-            if (go != null && INACTIVE.Contains(key)) go.SetActive(false);
+            if (blankObject != null && INACTIVE.Contains(key)) blankObject.SetActive(false);
             if (pOwner is Component holder) placeUnderParents(holder);
             if (!(pOwner is Component owner) || !EVENT_TRIGGERS.TryGetValue(key, out string[] calls)) return;
+            GameObject go = pBlank is GameObject ? (GameObject)pBlank : ((Component)pBlank).gameObject;
             EventTrigger trigger = go.AddComponent<EventTrigger>();
             for (int i = 0; i < calls.Length; i += 2)
             {
