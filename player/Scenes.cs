@@ -144,6 +144,19 @@ namespace Player
             // ".." is the owner's own parent. The intro's skip button sits beside the intro overlay, above it (iEPlayIntro): it
             // keeps its label when the overlay closes.
             { "IntroManager.mBtnSkip", ".." },
+            // The settings screens: each sub-panel's content holds its controls (SettingPanel.PushPanel shows one at a time).
+            { "SettingPanel.mToggleMusic", "mOptionsPanel.content" }, { "SettingPanel.mToggleSound", "mOptionsPanel.content" },
+            { "SettingPanel.mToggleNotification", "mOptionsPanel.content" }, { "SettingPanel.mBtnCloudSave", "mOptionsPanel.content" },
+            { "SettingPanel.mBtnLanguage", "mOptionsPanel.content" }, { "SettingPanel.mBtnAchievement", "mOptionsPanel.content" },
+            { "SettingPanel.mBtnLeaderboard", "mOptionsPanel.content" }, { "SettingPanel.mBtnFacebook", "mOptionsPanel.content" },
+            { "SettingPanel.mBtnCommunity", "mOptionsPanel.content" }, { "SettingPanel.mBtnGiftCode", "mOptionsPanel.content" },
+            { "SettingPanel.mBtnCredit", "mOptionsPanel.content" }, { "SettingPanel.mBtnFeedback", "mOptionsPanel.content" },
+            { "SettingPanel.mBtnConfimCode", "mGiftCodePanel.content" }, { "SettingPanel.mFieldCode", "mGiftCodePanel.content" },
+            { "SettingPanel.mTxtCodeMessage", "mGiftCodePanel.content" }, { "SettingPanel.mBtnPasteCode", "mGiftCodePanel.content" },
+            { "SettingPanel.mTxtPlayerName", "mRestorePanel.content" }, { "SettingPanel.mTxtSyncTime", "mRestorePanel.content" },
+            { "SettingPanel.mTxtHighestStage", "mRestorePanel.content" }, { "SettingPanel.mTxtCurrentStage", "mRestorePanel.content" },
+            { "SettingPanel.mTxtResetTime", "mRestorePanel.content" }, { "SettingPanel.mBtnRestore", "mRestorePanel.content" },
+            { "SettingPanel.mBtnBackUp", "mRestorePanel.content" },
         };
 
         /// <summary>The collections Resources holds, by type: the asset a field of that type refers to.</summary>
@@ -169,6 +182,8 @@ namespace Player
             "IntroManager.mBtnSkip",
             // The tutorial overlay shows when a step starts (TutorialUI.setSceneVisible).
             "TutorialUI.blockInputLayer",
+            // The settings' debug menu: nothing shows it.
+            "SettingPanel.mDebugMenu",
         };
 
         /// <summary>Resets the engine on the data folder, registers the scenes and loads the first one.</summary>
@@ -271,9 +286,12 @@ namespace Player
             return "";
         }
 
+        /// <summary>The object behind a field of pOwner; "value.field" reaches into a [Serializable] value.</summary>
         private static Transform transformOf(Component pOwner, string pField)
         {
-            object value = pOwner.GetType().GetField(pField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(pOwner);
+            object value = pOwner;
+            foreach (string name in pField.Split('.'))
+                value = value?.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(value);
             return (value as Component)?.transform ?? (value as GameObject)?.transform;
         }
 
