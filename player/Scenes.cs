@@ -144,6 +144,8 @@ namespace Player
             // ".." is the owner's own parent. The intro's skip button sits beside the intro overlay, above it (iEPlayIntro): it
             // keeps its label when the overlay closes.
             { "IntroManager.mBtnSkip", ".." },
+            // The question popup's answer labels are its buttons' (showOnlySelectAnswer hides one button).
+            { "QuestionPopup.mTxtYes", "mBtnYes" }, { "QuestionPopup.mTxtNo", "mBtnNo" },
             // The settings screens: each sub-panel's content holds its controls (SettingPanel.PushPanel shows one at a time).
             { "SettingPanel.mToggleMusic", "mOptionsPanel.content" }, { "SettingPanel.mToggleSound", "mOptionsPanel.content" },
             { "SettingPanel.mToggleNotification", "mOptionsPanel.content" }, { "SettingPanel.mBtnCloudSave", "mOptionsPanel.content" },
