@@ -135,30 +135,24 @@ namespace Player
             { "SettingPanel.mCreditPanel.content", "IdleDefense.CreditSubPanel" },
         };
 
-        /// <summary>Objects that sit under the object behind another field of the same owner: the code shows and hides them with it.</summary>
-        private static readonly Dictionary<string, string> PARENTS = new Dictionary<string, string>
+        /// <summary>
+        /// Objects that sit under the object behind another field of the same owner, by "Owner.parentField" ("value.field" reaches
+        /// into a [Serializable] value, "(parent)" is the owner's own parent): the code shows and hides them with it.
+        /// </summary>
+        private static readonly Dictionary<string, string[]> PARENTS = new Dictionary<string, string[]>
         {
             // The tutorial's board, message, focus and arrow go when a step hides the input blocker (setSceneVisible).
-            { "TutorialUI.focusFX", "blockInputLayer" }, { "TutorialUI.messageBoard", "blockInputLayer" },
-            { "TutorialUI.message", "messageBoard" }, { "TutorialUI.tutArrow", "blockInputLayer" },
-            // ".." is the owner's own parent. The intro's skip button sits beside the intro overlay, above it (iEPlayIntro): it
-            // keeps its label when the overlay closes.
-            { "IntroManager.mBtnSkip", ".." },
+            { "TutorialUI.blockInputLayer", new[] { "focusFX", "messageBoard", "tutArrow" } }, { "TutorialUI.messageBoard", new[] { "message" } },
+            // The intro's skip button sits beside the intro overlay, above it (iEPlayIntro): it keeps its label when the overlay closes.
+            { "IntroManager.(parent)", new[] { "mBtnSkip" } },
             // The question popup's answer labels are its buttons' (showOnlySelectAnswer hides one button).
-            { "QuestionPopup.mTxtYes", "mBtnYes" }, { "QuestionPopup.mTxtNo", "mBtnNo" },
+            { "QuestionPopup.mBtnYes", new[] { "mTxtYes" } }, { "QuestionPopup.mBtnNo", new[] { "mTxtNo" } },
             // The settings screens: each sub-panel's content holds its controls (SettingPanel.PushPanel shows one at a time).
-            { "SettingPanel.mToggleMusic", "mOptionsPanel.content" }, { "SettingPanel.mToggleSound", "mOptionsPanel.content" },
-            { "SettingPanel.mToggleNotification", "mOptionsPanel.content" }, { "SettingPanel.mBtnCloudSave", "mOptionsPanel.content" },
-            { "SettingPanel.mBtnLanguage", "mOptionsPanel.content" }, { "SettingPanel.mBtnAchievement", "mOptionsPanel.content" },
-            { "SettingPanel.mBtnLeaderboard", "mOptionsPanel.content" }, { "SettingPanel.mBtnFacebook", "mOptionsPanel.content" },
-            { "SettingPanel.mBtnCommunity", "mOptionsPanel.content" }, { "SettingPanel.mBtnGiftCode", "mOptionsPanel.content" },
-            { "SettingPanel.mBtnCredit", "mOptionsPanel.content" }, { "SettingPanel.mBtnFeedback", "mOptionsPanel.content" },
-            { "SettingPanel.mBtnConfimCode", "mGiftCodePanel.content" }, { "SettingPanel.mFieldCode", "mGiftCodePanel.content" },
-            { "SettingPanel.mTxtCodeMessage", "mGiftCodePanel.content" }, { "SettingPanel.mBtnPasteCode", "mGiftCodePanel.content" },
-            { "SettingPanel.mTxtPlayerName", "mRestorePanel.content" }, { "SettingPanel.mTxtSyncTime", "mRestorePanel.content" },
-            { "SettingPanel.mTxtHighestStage", "mRestorePanel.content" }, { "SettingPanel.mTxtCurrentStage", "mRestorePanel.content" },
-            { "SettingPanel.mTxtResetTime", "mRestorePanel.content" }, { "SettingPanel.mBtnRestore", "mRestorePanel.content" },
-            { "SettingPanel.mBtnBackUp", "mRestorePanel.content" },
+            { "SettingPanel.mOptionsPanel.content", new[] { "mToggleMusic", "mToggleSound", "mToggleNotification", "mBtnCloudSave", "mBtnLanguage",
+                "mBtnAchievement", "mBtnLeaderboard", "mBtnFacebook", "mBtnCommunity", "mBtnGiftCode", "mBtnCredit", "mBtnFeedback" } },
+            { "SettingPanel.mGiftCodePanel.content", new[] { "mBtnConfimCode", "mFieldCode", "mTxtCodeMessage", "mBtnPasteCode" } },
+            { "SettingPanel.mRestorePanel.content", new[] { "mTxtPlayerName", "mTxtSyncTime", "mTxtHighestStage", "mTxtCurrentStage", "mTxtResetTime",
+                "mBtnRestore", "mBtnBackUp" } },
         };
 
         /// <summary>The collections Resources holds, by type: the asset a field of that type refers to.</summary>
@@ -268,12 +262,16 @@ namespace Player
         /// <summary>Moves the owner's objects named in PARENTS under their parent object, once both are there.</summary>
         private static void placeUnderParents(Component pOwner)
         {
-            foreach (KeyValuePair<string, string> entry in PARENTS)
+            string prefix = pOwner.GetType().Name + ".";
+            foreach (KeyValuePair<string, string[]> entry in PARENTS.Where(e => e.Key.StartsWith(prefix)))
             {
-                string[] names = entry.Key.Split('.');
-                if (names[0] != pOwner.GetType().Name) continue;
-                Transform child = transformOf(pOwner, names[1]), parent = entry.Value == ".." ? pOwner.transform.parent : transformOf(pOwner, entry.Value);
-                if (child != null && parent != null && child.parent != parent) child.SetParent(parent, false);
+                string path = entry.Key.Substring(prefix.Length);
+                Transform parent = path == "(parent)" ? pOwner.transform.parent : transformOf(pOwner, path);
+                foreach (string name in entry.Value)
+                {
+                    Transform child = transformOf(pOwner, name);
+                    if (child != null && parent != null && child.parent != parent) child.SetParent(parent, false);
+                }
             }
         }
 
