@@ -33,6 +33,8 @@ namespace Player
             "CourierPopup.mDisplayRewards", "DailyRewardPanel.mDailyRewardCards", "ResetDetailPopup.mResetNotes",
             "PackRewardShow.mImgIcons", "SoloBossInfoShow.mImgRewardIcons", "SpecialPackPopup.mRewardsShow", "txtDescriptions",
             "CurrencyView.mTxtGoldFXs", "CurrencyView.mTxtGemFXs",
+            // The artifact star rows (SpritesCollection.PopulateStars15 clones stars[0]).
+            "PurchaseArtifactPopup.mStars", "ArtifactCard.stars", "RerollArtifactPopup.mImgStars1", "RerollArtifactPopup.mImgStars2",
             "ChestRewardPopup.mRewardCards", "SkinManagerPanel.mSkinItems", "WorldBossFightEndPopup.mRewardsIcon",
         };
 
@@ -50,6 +52,7 @@ namespace Player
             "LimitedPackShow.mImgMainRewardIcon", "BasicPackShow.mTxtFakePrice", "ObjectiveProgress.mTxtRewardCurrency",
             "ObjectiveProgress.mImgProgressValue", "OfflineGoldPopup.mTxtGemValue", "PiggyInfo.txtLevel",
             "ResetDetailPopup.mBtnResetWithCost", "AdventureInfoNote.mTxtDescription",
+            "SkinItem.mTxtPrice", "SkinManagerPanel.mTxtSkinCost",
         };
 
         /// <summary>Objects that carry an EventTrigger sending pointer events (by type name) to methods of the field's owner.</summary>
@@ -65,6 +68,8 @@ namespace Player
         private static readonly Dictionary<string, string> SHARED_OBJECTS = new Dictionary<string, string>
         {
             { "StageTransitionFXController.fxListener", "animator" },
+            // The tutorial arrow's animator plays on the arrow.
+            { "TutorialUI.arrowAnimator", "tutArrow" },
         };
 
         /// <summary>
@@ -123,6 +128,66 @@ namespace Player
             { "ChallengeTimeOutPopup.rewardList", new[] { "UnityEngine.Animator", "UnityEngine.UI.Image", "UnityEngine.UI.Text" } },
         };
 
+        /// <summary>A child the scene's object holds: count copies, each with these components (UI or game class names) and children.</summary>
+        private sealed class Child
+        {
+            public int count = 1;
+            public string[] components = new string[0];
+            public Child[] children = new Child[0];
+        }
+
+        private static Child child(int pCount, string pComponents, params Child[] pChildren)
+        {
+            return new Child { count = pCount, components = pComponents.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), children = pChildren };
+        }
+
+        /// <summary>Children, with their own components and children, that the objects behind these fields hold: the code fetches them by position.</summary>
+        private static readonly Dictionary<string, Child[]> HIERARCHIES = new Dictionary<string, Child[]>
+        {
+            // The five places of the team's equip slots (EquipCharacterView.create).
+            { "EquipCharacterView.equipSlotsRoot", new[] { child(5, "") } },
+            // The item board: weapon, armour and accessory icons with their pieces label; one row of name, current and next value
+            // (cloned for more); each tab toggle holds its off look and a holder of its on look.
+            { "ItemInfoBoard.itemSlot", new[] { child(3, "Image Button", child(1, "Text")) } },
+            { "ItemInfoBoard.tInfoHub", new[] { child(1, "", child(3, "Text")) } },
+            { "ItemInfoBoard.bLevelUpTab", new[] { child(1, "Image"), child(1, "", child(1, "Image")) } },
+            { "ItemInfoBoard.bRankUpTab", new[] { child(1, "Image"), child(1, "", child(1, "Image")) } },
+        };
+
+        /// <summary>Components that objects behind fields of a [Serializable] value carry, by "Owner.valueField.field".</summary>
+        private static readonly Dictionary<string, string> VALUE_COMPONENTS = new Dictionary<string, string>
+        {
+            // The Credits sub-panel scrolls its credits (SettingPanel.btnCredit_Pressed shows it).
+            { "SettingPanel.mCreditPanel.content", "IdleDefense.CreditSubPanel" },
+        };
+
+        /// <summary>
+        /// Objects that sit under the object behind another field of the same owner, by "Owner.parentField" ("value.field" reaches
+        /// into a [Serializable] value, "(parent)" is the owner's own parent): the code shows and hides them with it.
+        /// </summary>
+        private static readonly Dictionary<string, string[]> PARENTS = new Dictionary<string, string[]>
+        {
+            // The tutorial's board, message, focus and arrow go when a step hides the input blocker (setSceneVisible).
+            { "TutorialUI.blockInputLayer", new[] { "focusFX", "messageBoard", "tutArrow" } }, { "TutorialUI.messageBoard", new[] { "message" } },
+            // The intro's skip button sits beside the intro overlay, above it (iEPlayIntro): it keeps its label when the overlay closes.
+            { "IntroManager.(parent)", new[] { "mBtnSkip" } },
+            // The question popup's answer labels are its buttons' (showOnlySelectAnswer hides one button).
+            { "QuestionPopup.mBtnYes", new[] { "mTxtYes" } }, { "QuestionPopup.mBtnNo", new[] { "mTxtNo" } },
+            // The settings screens: each sub-panel's content holds its controls (SettingPanel.PushPanel shows one at a time).
+            { "SettingPanel.mOptionsPanel.content", new[] { "mToggleMusic", "mToggleSound", "mToggleNotification", "mBtnCloudSave", "mBtnLanguage",
+                "mBtnAchievement", "mBtnLeaderboard", "mBtnFacebook", "mBtnCommunity", "mBtnGiftCode", "mBtnCredit", "mBtnFeedback" } },
+            { "SettingPanel.mGiftCodePanel.content", new[] { "mBtnConfimCode", "mFieldCode", "mTxtCodeMessage", "mBtnPasteCode" } },
+            { "SettingPanel.mRestorePanel.content", new[] { "mTxtPlayerName", "mTxtSyncTime", "mTxtHighestStage", "mTxtCurrentStage", "mTxtResetTime",
+                "mBtnRestore", "mBtnBackUp" } },
+        };
+
+        /// <summary>The collections Resources holds, by type: the asset a field of that type refers to.</summary>
+        private static readonly Dictionary<string, string> COLLECTIONS = new Dictionary<string, string>
+        {
+            { "PrefabCollection", "Collections/PrefabsCollection" }, { "SpritesCollection", "Collections/SpritesCollection" },
+            { "SoundsCollection", "Collections/SoundsCollection" }, { "AssetsCollection", "Collections/AssetsCollection" },
+        };
+
         /// <summary>Scene objects and prefabs that start inactive: the code shows them when it needs them.</summary>
         private static readonly HashSet<string> INACTIVE = new HashSet<string>
         {
@@ -130,8 +195,9 @@ namespace Player
             "SuperUI.introManager",
             // The processing layer and the question popup show only when called (showProcessingLayer, showQuestionPopup).
             "SuperUI.processingLayer", "SuperUI.questionPopup",
-            // The store opens from showStorePanel; the two scene prefabs are made on first access and wait for it (the tutorials poll activeSelf).
-            "MenuUI.storePanel", "MenuUI.mArtifactScene", "MenuUI.mEquipCharacterScene",
+            // The store opens from showStorePanel; the artifact scene prefab is made on first access and waits for it (the tutorials poll
+            // activeSelf). The team scene is active in its prefab: showEquipCharacterScene refreshes it before it shows it.
+            "MenuUI.storePanel", "MenuUI.mArtifactScene",
             // The popup prefabs are saved hidden, so that their OnEnable runs once per show.
             "MenuUI.mPayGemPopup", "MenuUI.mChestDetailPopup", "MenuUI.mChestRewardPopup", "MenuUI.mSelectItemPopup",
             "MenuUI.mPurchaseArtifactPopup", "MenuUI.mRerollArtifactPopup", "MenuUI.mCasinoPanel", "MenuUI.mNewItemNotiPanel",
@@ -143,6 +209,14 @@ namespace Player
             "MenuUI.mEasterPopup",
             // The crash popup shows only on an exception; the world boss card is a template the boss panel clones.
             "SuperUI.messagePopup", "BossIntroductionPanel.mWorldBossesInfo",
+            // The item boards show when an item slot is tapped (ItemSlot.create); ArtifactView's stats panel when its button is.
+            "ItemSlot.itemInfoBoard", "EquipCharacterView.itemInfoBoard", "ArtifactView.mAttributesStaticPanel",
+            // The intro's skip button shows for an intro seen before, or once the intro waits (IntroManager.iEPlayIntro).
+            "IntroManager.mBtnSkip",
+            // The tutorial overlay shows when a step starts (TutorialUI.setSceneVisible).
+            "TutorialUI.blockInputLayer",
+            // The settings' debug menu: nothing shows it.
+            "SettingPanel.mDebugMenu",
         };
 
         /// <summary>Resets the engine on the data folder, registers the scenes and loads the first one.</summary>
@@ -154,6 +228,10 @@ namespace Player
             Spine.SkeletonData.PlaceholderEvents["hit"] = new[] { "turnout" };
             Spine.SkeletonData.PlaceholderEvents["play"] = new[] { "wait", "end" };
             Spine.SkeletonData.PlaceholderEvents["*"] = new[] { "event" };
+            // The skins the missing skeleton files hold: those the game's skin data names.
+            Spine.SkeletonData.PlaceholderSkins.Clear();
+            foreach (IdleDefense.SkinDefinition skin in IdleDefense.JsonHelper.getJsonList<IdleDefense.SkinDefinition>(IdleDefense.ParserUtils.getTextContent("Data/Skins", true)))
+                if (!Spine.SkeletonData.PlaceholderSkins.Contains(skin.skinName)) Spine.SkeletonData.PlaceholderSkins.Add(skin.skinName);
             Engine.ExtraComponents = f => EXTRA_COMPONENTS.TryGetValue(f.DeclaringType.Name + "." + f.Name, out Type[] extra)
                 || EXTRA_COMPONENTS.TryGetValue(elementType(f.FieldType).Name, out extra) ? extra : Type.EmptyTypes;
             Engine.ExtraChildren = f => CHILDREN.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string child) ? new[] { findType(child) } : Type.EmptyTypes;
@@ -173,7 +251,8 @@ namespace Player
             if (pBlank is Animator animator && ANIMATORS.TryGetValue(key, out Engine.AnimatorState[] states)) Engine.SetAnimatorController(animator, states);
             // The game's UI skeletons (intro, chests, tutorials) play on while game time is frozen.
             if (pBlank is Spine.Unity.SkeletonGraphic graphic) graphic.unscaledTime = true;
-            if (INACTIVE.Contains(key)) (pBlank as GameObject ?? (pBlank as Component)?.gameObject)?.SetActive(false);
+            // A collection that Resources holds is that asset wherever a field refers to it.
+            if (pBlank is ScriptableObject && COLLECTIONS.TryGetValue(pBlank.GetType().Name, out string asset)) pField.SetValue(pOwner, Resources.Load(asset, pBlank.GetType()));
             if (NESTED_CHILDREN.TryGetValue(key, out string[] nested))
             {
                 Transform parent = ((Component)pBlank).transform;
@@ -197,6 +276,15 @@ namespace Player
                     node.transform.localPosition = new Vector3(x, 0f, 0f);
                 }
             }
+            GameObject blankObject = pBlank is GameObject ? (GameObject)pBlank : (pBlank as Component)?.gameObject;
+            if (blankObject != null && HIERARCHIES.TryGetValue(key, out Child[] children)) addChildren(blankObject.transform, children);
+            if (blankObject != null && !(pOwner is Component) && VALUE_COMPONENTS.TryGetValue(valueKey(pOwner, blankObject) + "." + pField.Name, out string extra))
+            {
+                blankObject.AddComponent(findType(extra));
+                Engine.FillBlankReferences(blankObject, isPrefabField);
+            }
+            if (blankObject != null && INACTIVE.Contains(key)) blankObject.SetActive(false);
+            if (pOwner is Component holder) placeUnderParents(holder);
             if (!(pOwner is Component owner) || !EVENT_TRIGGERS.TryGetValue(key, out string[] calls)) return;
             GameObject go = pBlank is GameObject ? (GameObject)pBlank : ((Component)pBlank).gameObject;
             EventTrigger trigger = go.AddComponent<EventTrigger>();
@@ -208,6 +296,56 @@ namespace Player
                 Engine.AddPersistentListener(entry.callback, target, calls[i + 1]);
                 trigger.triggers.Add(entry);
             }
+        }
+
+        private static void addChildren(Transform pParent, Child[] pChildren)
+        {
+            foreach (Child spec in pChildren)
+            {
+                for (int i = 0; i < spec.count; i++)
+                {
+                    GameObject go = new GameObject(spec.components.Length > 0 ? spec.components[0] : "child");
+                    go.AddComponent<RectTransform>().SetParent(pParent, false);
+                    foreach (string component in spec.components) go.AddComponent(findType("UnityEngine.UI." + component) ?? findType("IdleDefense." + component));
+                    addChildren(go.transform, spec.children);
+                }
+            }
+        }
+
+        /// <summary>Moves the owner's objects named in PARENTS under their parent object, once both are there.</summary>
+        private static void placeUnderParents(Component pOwner)
+        {
+            string prefix = pOwner.GetType().Name + ".";
+            foreach (KeyValuePair<string, string[]> entry in PARENTS.Where(e => e.Key.StartsWith(prefix)))
+            {
+                string path = entry.Key.Substring(prefix.Length);
+                Transform parent = path == "(parent)" ? pOwner.transform.parent : transformOf(pOwner, path);
+                foreach (string name in entry.Value)
+                {
+                    Transform child = transformOf(pOwner, name);
+                    if (child != null && parent != null && child.parent != parent) child.SetParent(parent, false);
+                }
+            }
+        }
+
+        /// <summary>"Owner.field" of the component above pBlank whose field holds the [Serializable] value pValue.</summary>
+        private static string valueKey(object pValue, GameObject pBlank)
+        {
+            foreach (Component c in pBlank.GetComponentsInParent<Component>(true))
+            {
+                FieldInfo field = c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).FirstOrDefault(f => f.GetValue(c) == pValue);
+                if (field != null) return c.GetType().Name + "." + field.Name;
+            }
+            return "";
+        }
+
+        /// <summary>The object behind a field of pOwner; "value.field" reaches into a [Serializable] value.</summary>
+        private static Transform transformOf(Component pOwner, string pField)
+        {
+            object value = pOwner;
+            foreach (string name in pField.Split('.'))
+                value = value?.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(value);
+            return (value as Component)?.transform ?? (value as GameObject)?.transform;
         }
 
         private static Type elementType(Type pType)

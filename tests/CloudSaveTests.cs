@@ -54,7 +54,7 @@ namespace Game.Tests
         {
             Program.run("tap GameUI/btnSettingPanel");
             Program.wait(1);
-            Program.run("tap " + SETTINGS + "/mBtnCloudSave");
+            Program.run("tap " + SETTINGS + "/content/mBtnCloudSave");
             Program.wait(1);
         }
 
@@ -77,9 +77,9 @@ namespace Game.Tests
             enterAtStage(5);
             GameData.getInstance().getCurrencyGroup().addGold(new BigNumberAlpha(1234L));
             openCloudSave();
-            Assert.Equal("alice", Program.find(SETTINGS + "/mTxtPlayerName").GetComponent<Text>().text);
-            Assert.Equal("tapped " + SETTINGS + "/mBtnBackUp", Program.run("tap " + SETTINGS + "/mBtnBackUp"));
-            waitFor(() => Program.find(SETTINGS + "/mTxtHighestStage").GetComponent<Text>().text == "Highest Stage: 5");
+            Assert.Equal("alice", Program.find(SETTINGS + "/content[4]/mTxtPlayerName").GetComponent<Text>().text);
+            Assert.Equal("tapped " + SETTINGS + "/content[4]/mBtnBackUp", Program.run("tap " + SETTINGS + "/content[4]/mBtnBackUp"));
+            waitFor(() => Program.find(SETTINGS + "/content[4]/mTxtHighestStage").GetComponent<Text>().text == "Highest Stage: 5");
             Program.run("quit");
 
             startAs(Path.Combine(root, "tablet"), "alice");
@@ -93,7 +93,7 @@ namespace Game.Tests
             // Restore in the match rolls back to the backup.
             GameData.getInstance().getCurrencyGroup().addGold(new BigNumberAlpha(1000000L));
             openCloudSave();
-            Program.run("tap " + SETTINGS + "/mBtnRestore");
+            Program.run("tap " + SETTINGS + "/content[4]/mBtnRestore");
             Program.wait(1);
             Assert.Equal("Restore", question());
             Program.run("tap " + QUESTION + "/mBtnYes");
@@ -130,16 +130,17 @@ namespace Game.Tests
         [Fact]
         public void Backup_NeedsStageThreeANewerSaveAndItsCooldown()
         {
-            Func<bool> backupOn = () => Program.find(SETTINGS + "/mBtnBackUp").GetComponent<Button>().enabled;
+            Func<bool> backupOn = () => Program.find(SETTINGS + "/content[4]/mBtnBackUp").GetComponent<Button>().enabled;
             startAs(TestSetup.newDataFolder(), "alice");
             enterAtStage(2);
             openCloudSave();
             Assert.False(backupOn());
 
             GameData.getInstance().getGamePlayGroup().highestStage = 3;
-            Program.run("tap " + SETTINGS + "/mBtnCloudSave");
+            Program.run("tap " + SETTINGS + "/mBtnClose");
+            openCloudSave();
             Assert.True(backupOn());
-            Program.run("tap " + SETTINGS + "/mBtnBackUp");
+            Program.run("tap " + SETTINGS + "/content[4]/mBtnBackUp");
             waitFor(() => RFirebaseManager.instance.lastTimeSentData > 0);
             Assert.False(backupOn());
 

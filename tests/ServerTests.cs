@@ -146,11 +146,11 @@ namespace Game.Tests
 
         private static string useCode(string pCode)
         {
-            Program.run("tap " + SETTINGS + "/mBtnGiftCode");
-            Program.run("type " + SETTINGS + "/mFieldCode " + pCode);
-            Assert.StartsWith("tapped", Program.run("tap " + SETTINGS + "/mBtnConfimCode"));
-            waitFor(() => Program.find(SETTINGS + "/mTxtCodeMessage").GetComponent<Text>().enabled || !Program.find(SETTINGS).activeSelf);
-            return Program.find(SETTINGS + "/mTxtCodeMessage").GetComponent<Text>().text;
+            Program.run("tap " + SETTINGS + "/content/mBtnGiftCode");
+            Program.run("type " + SETTINGS + "/content[2]/mFieldCode " + pCode);
+            Assert.StartsWith("tapped", Program.run("tap " + SETTINGS + "/content[2]/mBtnConfimCode"));
+            waitFor(() => Program.find(SETTINGS + "/content[2]/mTxtCodeMessage").GetComponent<Text>().enabled || !Program.find(SETTINGS).activeSelf);
+            return Program.find(SETTINGS + "/content[2]/mTxtCodeMessage").GetComponent<Text>().text;
         }
 
         [Fact]

@@ -76,6 +76,7 @@ namespace UnityEngine
             QuitRequested = false;
             Time.reset();
             Input.reset();
+            EventSystems.EventSystem.reset();
             Resources.reset();
             Application.reset(pDataPath);
             PlayerPrefs.load();
@@ -119,6 +120,7 @@ namespace UnityEngine
                 }
                 Time.endFixedSteps();
                 Lifecycle.runUpdate(h => h.Update);
+                EventSystems.EventSystem.deliverPendingTaps();
                 Animator.advanceAll();
                 Lifecycle.runInvokes();
                 Coroutine.run(false, false);
