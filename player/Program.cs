@@ -12,7 +12,7 @@ namespace Player
 {
     /// <summary>
     /// The start: does the Unity player's part. Builds the first scene, runs frames and takes one command a line on
-    /// standard input: wait S, tap PATH, type PATH TEXT, show [PATH], quit.
+    /// standard input: wait S, tap PATH, hold PATH S, type PATH TEXT, back, background, foreground, show [PATH], quit.
     /// </summary>
     public static class Program
     {
@@ -58,6 +58,22 @@ namespace Player
                     return "waited " + seconds + " s (frame " + Time.frameCount + ")";
                 case "tap":
                     return tap(arg);
+                case "hold":
+                    int space = arg.LastIndexOf(' ');
+                    float held;
+                    if (space < 0 || !float.TryParse(arg.Substring(space + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out held))
+                        return "hold: needs a path and seconds";
+                    return hold(arg.Substring(0, space).Trim(), held);
+                case "back":
+                    Engine.PressKey(KeyCode.Escape);
+                    frames(1);
+                    return "pressed back";
+                case "background":
+                    Engine.Pause(true);
+                    return "the app is in the background";
+                case "foreground":
+                    Engine.Pause(false);
+                    return "the app is in front";
                 case "type":
                     string[] typeArgs = arg.Split(new[] { ' ' }, 2);
                     return type(typeArgs[0], typeArgs.Length > 1 ? typeArgs[1] : "");
@@ -67,15 +83,16 @@ namespace Player
                     Engine.Quit();
                     return "quitting";
                 default:
-                    return "unknown command: " + parts[0] + " (wait S | tap PATH | type PATH TEXT | show [PATH] | quit)";
+                    return "unknown command: " + parts[0] + " (wait S | tap PATH | hold PATH S | type PATH TEXT | back | background | foreground | show [PATH] | quit)";
             }
         }
 
         /// <summary>Runs S seconds of game time in frames of 1/60 s, giving outside replies a moment each frame.</summary>
-        public static void wait(float pSeconds)
+        public static void wait(float pSeconds) { frames(Mathf.Max(1, Mathf.RoundToInt(pSeconds / FRAME))); }
+
+        public static void frames(int pCount)
         {
-            int frames = Mathf.Max(1, Mathf.RoundToInt(pSeconds / FRAME));
-            for (int i = 0; i < frames && !Engine.QuitRequested; i++)
+            for (int i = 0; i < pCount && !Engine.QuitRequested; i++)
             {
                 Engine.Step(FRAME);
                 Thread.Yield();
@@ -102,13 +119,35 @@ namespace Player
             return found.gameObject;
         }
 
+        /// <summary>A touch on the object at pPath: the finger lands in one frame and lifts in the next.</summary>
         public static string tap(string pPath)
         {
             GameObject target = find(pPath);
             if (target == null) return "tap: no object at " + pPath;
             string why = EventSystem.SimulateTap(target);
-            if (why == "no handler") return "tapped " + pPath + " (no pointer handler there: a touch on the screen)";
-            return why == null ? "tapped " + pPath : "tap: " + pPath + " " + why;
+            if (why != "inactive") frames(2);
+            return said("tap", "tapped " + pPath, pPath, why);
+        }
+
+        /// <summary>The finger lands on the object at pPath, stays for pSeconds of frames and lifts in the frame after.</summary>
+        public static string hold(string pPath, float pSeconds)
+        {
+            GameObject target = find(pPath);
+            if (target == null) return "hold: no object at " + pPath;
+            string why = EventSystem.SimulatePress(target);
+            if (why == "inactive") return said("hold", "", pPath, why);
+            wait(pSeconds);
+            EventSystem.SimulateRelease();
+            frames(1);
+            return said("hold", "held " + pPath + " for " + pSeconds + " s", pPath, why);
+        }
+
+        // What a touch command prints given the event system's answer.
+        private static string said(string pCommand, string pDone, string pPath, string pWhy)
+        {
+            if (pWhy == null) return pDone;
+            if (pWhy == "no handler") return pDone + " (no pointer handler there: a touch on the screen)";
+            return pCommand + ": " + pPath + " " + pWhy;
         }
 
         public static string type(string pPath, string pText)

@@ -9,10 +9,13 @@ namespace SimpleJSON
 {
     public static class JSON
     {
-        /// <summary>Null for blank text; malformed text throws.</summary>
+        /// <summary>Null for blank text; a malformed object or array throws.</summary>
         public static JSONNode Parse(string aJSON)
         {
             if (string.IsNullOrWhiteSpace(aJSON)) return null;
+            // As SimpleJSON does, text that is no object, array or quoted string (a plain-text reply) reads as one value.
+            string text = aJSON.Trim();
+            if ("{[\"".IndexOf(text[0]) < 0) return new JSONNode(new JValue(text));
             using (var reader = new JsonTextReader(new StringReader(aJSON)) { DateParseHandling = DateParseHandling.None })
             {
                 return new JSONNode(JToken.ReadFrom(reader));

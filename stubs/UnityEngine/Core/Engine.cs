@@ -191,8 +191,12 @@ namespace UnityEngine
 
         public static GameObject[] AllRootObjects() { return SceneData.allRoots().Select(t => t.gameObject).ToArray(); }
 
-        // Input for the next Step only: a tap/click at a screen position, or a key press.
-        public static void Tap(Vector2 pScreenPosition) { Input.queueTap(pScreenPosition); }
+        // Input for the coming Steps: a tap at a screen position (down in the next Step, up in the one after), or a key press (next Step).
+        public static void Tap(Vector2 pScreenPosition)
+        {
+            Input.queuePress(null, pScreenPosition);
+            Input.queueRelease();
+        }
         public static void PressKey(KeyCode pKey) { Input.queueKey(pKey); }
     }
 }

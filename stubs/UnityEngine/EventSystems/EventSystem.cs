@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.EventSystems.EventSystem: the current event system, and SimulateTap, the host's way to touch an object.
+// Stand-in for UnityEngine.EventSystems.EventSystem: the current event system, which sends pointer events for the touches Input
+// reports, and SimulatePress/Release/Tap, the host's way to touch an object.
 using System.Collections.Generic;
 using UnityEngine.UI;
 
@@ -21,37 +22,75 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDisable() { sSystems.Remove(this); }
 
         /// <summary>
-        /// A touch on pTarget: pointer down, up and click go to every active pointer handler on the object, as Unity's
-        /// event system sends them, and Input reports the touch. Returns null when delivered, else why nothing happened ("inactive", "no handler",
-        /// "not interactable").
+        /// A finger lands on pTarget in the next frame: Input reports the touch where the camera shows the object, and in the same
+        /// frame the event system sends pointer down to every active pointer handler on it. Returns null when queued, else why it
+        /// reaches no handler: "inactive" (nothing happens), "no handler" or "not interactable" (the finger touches the screen).
         /// </summary>
-        public static string SimulateTap(GameObject pTarget)
+        public static string SimulatePress(GameObject pTarget)
         {
             if (!pTarget.activeInHierarchy) return "inactive";
-            // The finger touches the screen there whatever it hits: scripts reading Input see the touch in the next frame.
-            Input.queueTap(pTarget.transform.position);
+            Input.queuePress(pTarget, Vector2.zero);
+            var handlers = handlersOn(pTarget);
+            if (handlers.Count == 0) return "no handler";
+            if (handlers.TrueForAll(c => !receives(c) || (c is Selectable s && !s.IsInteractable()))) return "not interactable";
+            return null;
+        }
+
+        /// <summary>The finger lifts in the frame after the ones queued: pointer up and click go to the pressed object.</summary>
+        public static void SimulateRelease() { Input.queueRelease(); }
+
+        /// <summary>A tap: the finger lands (as SimulatePress, whose answer this returns) and lifts in the frame after.</summary>
+        public static string SimulateTap(GameObject pTarget)
+        {
+            string why = SimulatePress(pTarget);
+            if (why != "inactive") SimulateRelease();
+            return why;
+        }
+
+        // Where the camera shows pTarget on the screen: through its canvas's camera for a UI object (an overlay canvas's
+        // positions are screen points already), through the main camera for an object in the world.
+        internal static Vector2 screenPoint(GameObject pTarget)
+        {
+            Vector3 position = pTarget.transform.position;
+            Canvas canvas = pTarget.GetComponentInParent<Canvas>();
+            Camera camera = canvas != null ? canvas.worldCamera : Camera.main;
+            return camera != null ? (Vector2)camera.WorldToScreenPoint(position) : (Vector2)position;
+        }
+
+        static List<Component> handlersOn(GameObject pTarget)
+        {
             var handlers = new List<Component>();
             foreach (Component c in pTarget.GetComponents<Component>())
             {
                 if (c is IPointerDownHandler || c is IPointerUpHandler || c is IPointerClickHandler) handlers.Add(c);
             }
-            if (handlers.Count == 0) return "no handler";
-            if (handlers.TrueForAll(c => !receives(c) || (c is Selectable s && !s.IsInteractable()))) return "not interactable";
+            return handlers;
+        }
 
-            Vector2 pos = pTarget.transform.position;
-            var data = new PointerEventData(current)
+        // As the input module in Unity's event system: the frame the finger lands brings pointer down to the object under
+        // it, the frame it lifts pointer up and click.
+        protected virtual void Update()
+        {
+            GameObject target = Input.pressTarget;
+            if (this != current || target == null) return;
+            var data = new PointerEventData(this)
             {
                 pointerId = -1,
-                position = pos,
-                pressPosition = pos,
+                position = Input.mousePosition,
+                pressPosition = Input.mousePosition,
                 button = PointerEventData.InputButton.Left,
                 clickCount = 1,
-                pointerPress = pTarget
+                pointerPress = target
             };
-            foreach (Component c in handlers)
+            var handlers = handlersOn(target);
+            if (Input.GetMouseButtonDown(0))
             {
-                if (c is IPointerDownHandler h && receives(c)) execute(() => h.OnPointerDown(data), c);
+                foreach (Component c in handlers)
+                {
+                    if (c is IPointerDownHandler h && receives(c)) execute(() => h.OnPointerDown(data), c);
+                }
             }
+            if (!Input.GetMouseButtonUp(0)) return;
             foreach (Component c in handlers)
             {
                 if (c is IPointerUpHandler h && receives(c)) execute(() => h.OnPointerUp(data), c);
@@ -60,7 +99,6 @@ namespace UnityEngine.EventSystems
             {
                 if (c is IPointerClickHandler h && receives(c)) execute(() => h.OnPointerClick(data), c);
             }
-            return null;
         }
 
         // As Unity's ExecuteEvents: an exception in a handler is logged and the event goes on.
