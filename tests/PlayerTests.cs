@@ -1,6 +1,8 @@
 using IdleDefense;
+using IdleDefense.UpgradeUI;
 using Player;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -77,6 +79,85 @@ namespace Game.Tests
 
             startToTap(dataPath);
             Assert.True(new ralderix.BigNumberAlpha(GameData.getInstance().getCurrencyGroup().getCurrentGold()).CompareTo(1234) >= 0);
+        }
+
+        private const string SLOT = "GameScene/upgradeButtonHub/alliesSlotPrefab(Clone)";
+
+        [Fact]
+        public void J04_J05_HoldingBuysLevelsOnAndPreviewsTheSkillRange()
+        {
+            startLaunched();
+            CharacterData hero = GameData.getInstance().getAlliesGroup().getUnitById(
+                GameData.getInstance().getGamePlayGroup().getEquippedAllies().getValueAt(0));
+            GameData.getInstance().getCurrencyGroup().addGold(new ralderix.BigNumberAlpha(1000000000L));
+            untilInputIsFree();
+            // Repeats speed up while held, and after 3 s a repeat buys all the levels the gold allows.
+            Assert.Equal("held " + SLOT + "/upgradeButton for 3.5 s", Program.run("hold " + SLOT + "/upgradeButton 3.5"));
+            Assert.True(hero.getLevel() > 20);
+            Assert.True(new ralderix.BigNumberAlpha(GameData.getInstance().getCurrencyGroup().getCurrentGold()).CompareTo(hero.getUpgradeCost()) < 0);
+
+            // The skill button shows the range once held for half a second, and hides it on release.
+            SkillRangeViewer range = Object.FindObjectOfType<SkillRangeViewer>();
+            System.Func<bool> shown = () => range.normalRangeView.gameObject.activeSelf || range.fullRangeView.gameObject.activeSelf;
+            // A skill is held only for a hero on the field (not dead, not walking in).
+            GameCharacterController troop = System.Array.Find(Object.FindObjectsOfType<TroopController>(), t => t.getData() == hero);
+            for (int i = 0; i < 600 && !troop.canBeTarget(); i++) Program.wait(0.1f);
+            Assert.Null(EventSystem.SimulatePress(Program.find(SLOT + "/skillButton")));
+            Program.wait(0.3f);
+            Assert.False(shown());
+            Program.wait(0.4f);
+            Assert.True(shown());
+            EventSystem.SimulateRelease();
+            Program.wait(0.1f);
+            Assert.False(shown());
+        }
+
+        /// <summary>A game launched anew: the intro that opens it plays once a launch (the scene starts behind the transition's black layer).</summary>
+        private static void startLaunched()
+        {
+            typeof(IntroManager).GetField("mJustStartedGame", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
+            startToTap();
+            completeTutorials();
+            enterGame();
+        }
+
+        // The intro holds game time, and it and the stage transitions take no input (nor the back key), while they play.
+        private static void untilInputIsFree()
+        {
+            for (int i = 0; i < 600 && SuperUI.instance.isLockInput(); i++) Program.wait(0.1f);
+        }
+
+        [Fact]
+        public void J31_J35_BackgroundSchedulesTheReminderAndBackClosesThenAsksToQuit()
+        {
+            startLaunched();
+            untilInputIsFree();
+            Program.run("background");
+            Assert.Single(LocalNotification.pendingNotifications);
+            Program.run("foreground");
+            Assert.Empty(LocalNotification.pendingNotifications);
+
+            // Notifications switched off in Settings: none is scheduled.
+            Program.run("tap GameUI/btnSettingPanel");
+            Program.run("tap MenuUI/mSettingPanel(Clone)/mToggleNotification/mButton");
+            Program.run("background");
+            Program.run("foreground");
+            Assert.Empty(LocalNotification.pendingNotifications);
+            Program.wait(1);
+
+            // The back key closes the settings, then asks to quit, then closes the question.
+            untilInputIsFree();
+            Program.run("back");
+            Program.wait(1);
+            Assert.False(Program.find("MenuUI/mSettingPanel(Clone)").activeSelf);
+            untilInputIsFree();
+            Program.run("back");
+            Assert.True(Program.find("SuperUI/questionPopup").activeSelf);
+            Assert.Equal(Lang.get(334), Program.find("SuperUI/questionPopup/mTxtQuestion").GetComponent<Text>().text);
+            untilInputIsFree();
+            Program.run("back");
+            Program.wait(1);
+            Assert.False(Program.find("SuperUI/questionPopup").activeSelf);
         }
     }
 }
