@@ -113,11 +113,11 @@ namespace Game.Tests
             return FreeData.playerId;
         }
 
-        /// <summary>Starts the game to its tap button and waits for the server's date and config.</summary>
+        /// <summary>Starts the game to its tap button and waits for the server's date, config and the signed-in player's login.</summary>
         private void startGame()
         {
             PlayerTests.startToTap(mFolder);
-            waitFor(() => RServer.getCurrentTime() != null && GameConfig.enableWorldBoss);
+            waitFor(() => RServer.getCurrentTime() != null && GameConfig.enableWorldBoss && RServer.connected);
         }
 
         [Fact]
