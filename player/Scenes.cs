@@ -246,7 +246,8 @@ namespace Player
             GameObject menu = new GameObject("MenuUI");
             menu.SetActive(false);
             menu.AddComponent<Canvas>().worldCamera = camera;
-            List<Component> scene = roots(null, "UnityEngine.EventSystems.EventSystem", "IdleDefense.GameScene", "IdleDefense.GameManager",
+            // GameResolutionManager sizes the camera to the game's 19.2-unit-wide view before anything measures it.
+            List<Component> scene = roots(null, "UnityEngine.EventSystems.EventSystem", "IdleDefense.GameResolutionManager", "IdleDefense.GameScene", "IdleDefense.GameManager",
                 "IdleDefense.CameraRenderer", "IdleDefense.PoolsManager", "IdleDefense.UpgradeUI.GameBackgroundManager", "IdleDefense.GameUI",
                 "IdleDefense.TutorialUI", "IdleDefense.WaveStateProgress", "IdleDefense.BigBossHp", "IdleDefense.GiftsManager",
                 "ralderix.FXController", "IdleDefense.DebugManager");
