@@ -13,6 +13,8 @@ namespace Game.Tests
     public class BattleTests
     {
         private const string SLOT = "GameScene/upgradeButtonHub/alliesSlotPrefab(Clone)";
+        private const string BOSS_CARD = "MenuUI/mBossPanel(Clone)/mBossesInfo";
+        private const string TIME_OUT = "MenuUI/mTimeOutScene(Clone)";
 
         private static BigNumberAlpha gold()
         {
@@ -90,6 +92,39 @@ namespace Game.Tests
             Assert.StartsWith("tapped", Program.run("tap MenuUI/mOfflineGoldPopup(Clone)/mBtnConfirm"));
             Program.wait(5);
             Assert.True(gold().CompareTo(before) > 0);
+        }
+
+        [Fact]
+        public void J18_BossFightHitsBothSidesAndPaysTheClearedBars()
+        {
+            PlayerTests.startToTap();
+            PlayerTests.completeTutorials();
+            PlayerTests.enterGame();
+            GameData data = GameData.getInstance();
+            // A player at the stage-100 milestone: it unlocks the boss, and the heroes are levelled as there.
+            LogicGeneral.collectRewards(REWARD_TYPE.UNLOCK_MODE, 1, 0);
+            for (int i = 0; i < 2; i++) data.getAlliesGroup().getUnitById(data.getGamePlayGroup().getEquippedAllies().getValueAt(i)).setLevel(100);
+            int heroHits = 0;
+            Action<GameCharacterGetHit> onHit = e => heroHits += e.character is TroopController ? 1 : 0;
+            RGame.addListener(onHit);
+
+            Program.run("tap GameUI/btnChallengePanel");
+            Program.wait(1);
+            Assert.Equal("tapped " + BOSS_CARD + "/mBtnFight", Program.run("tap " + BOSS_CARD + "/mBtnFight"));
+            Assert.Equal(4, data.getTicketGroup().getTotalTickets());
+            // The minute runs from the arena's start, after the mode change's transition.
+            for (int i = 0; i < 90 && !(Program.find(TIME_OUT)?.activeInHierarchy ?? false); i++) Program.wait(1);
+            RGame.removeListener(onHit);
+
+            // The boss fought the heroes in view, the heroes emptied bars, and the cleared bars' rewards were paid (the first: 20 gems).
+            Assert.True(heroHits > 0);
+            BossFightInfo boss = data.getBossFightManager().getCurrentBossFight();
+            Assert.Contains("You dealt " + boss.calcTotalDamage().GetKKKString() + " damage", text(TIME_OUT + "/textDescription"));
+            Assert.True(boss.getStageIndex() > 0);
+            Assert.True(new BigNumberAlpha(data.getCurrencyGroup().getCurrentGem()).CompareTo(20) >= 0);
+            Assert.StartsWith("tapped", Program.run("tap " + TIME_OUT + "/btnQuit"));
+            Program.wait(1);
+            Assert.Equal(0, GameManager.instance.getCurrentGameMode());
         }
 
         private static T field<T>(object pOwner, string pName)
