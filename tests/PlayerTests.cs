@@ -121,6 +121,25 @@ namespace Game.Tests
             Assert.False(shown());
         }
 
+        [Fact]
+        public void J06_ACardTappedThenASlotEquipsItWithWaitsBetween()
+        {
+            startToTap();
+            completeTutorials();
+            enterGame();
+            GameData.getInstance().getAlliesGroup().getUnitById(2).unlock();
+            const string VIEW = "MenuUI/mEquipCharacterScene(Clone)/framePrefabs(Clone)/contentHub/equipCharacterView(Clone)";
+            Program.run("tap GameUI/btnCharactersPanel");
+            Program.wait(1);
+            Program.run("tap " + VIEW + "/characterListRoot/slot_2/Card_Lina/button");
+            Program.wait(1);
+            // Slot 2 sits under the fourth child of the slots' root.
+            Program.run("tap " + VIEW + "/equipSlotsRoot/child[3]/btnNav(Clone)");
+            Program.wait(1);
+            Program.run("tap MenuUI/mEquipCharacterScene(Clone)/framePrefabs(Clone)/headerHub/headerPrefab(Clone)/buttonClose");
+            Assert.Equal(2, GameData.getInstance().getGamePlayGroup().getEquippedAllies().getValueAt(2));
+        }
+
         /// <summary>A game launched anew: the intro that opens it plays once a launch (the scene starts behind the transition's black layer).</summary>
         private static void startLaunched()
         {
@@ -148,10 +167,10 @@ namespace Game.Tests
 
             // Notifications switched off in Settings: none is scheduled.
             Program.run("tap GameUI/btnSettingPanel");
-            Program.run("tap MenuUI/mSettingPanel(Clone)/mToggleNotification/mButton");
+            Program.run("tap MenuUI/mSettingPanel(Clone)/content/mToggleNotification/mButton");
             Program.run("background");
-            Program.run("foreground");
             Assert.Empty(LocalNotification.pendingNotifications);
+            Program.run("foreground");
             Program.wait(1);
 
             // The back key closes the settings, then asks to quit, then closes the question.
