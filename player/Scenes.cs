@@ -209,6 +209,8 @@ namespace Player
             "MenuUI.mEasterPopup",
             // The crash popup shows only on an exception; the world boss card is a template the boss panel clones.
             "SuperUI.messagePopup", "BossIntroductionPanel.mWorldBossesInfo",
+            // The world boss leaderboard shows from showLeaderboard, once the card knows the event its OnEnable loads.
+            "BossIntroductionPanel.mLeaderboardPanel",
             // The item boards show when an item slot is tapped (ItemSlot.create); ArtifactView's stats panel when its button is.
             "ItemSlot.itemInfoBoard", "EquipCharacterView.itemInfoBoard", "ArtifactView.mAttributesStaticPanel",
             // The intro's skip button shows for an intro seen before, or once the intro waits (IntroManager.iEPlayIntro).

@@ -248,16 +248,27 @@ namespace Game.Tests
             waitFor(() => Math.Abs((RServer.getCurrentTime().Value - pNow).TotalMinutes) < 5);
         }
 
+        private const string WORLD_BOSS_CARD = "MenuUI/mBossPanel(Clone)/mWorldBossesInfo";
+
         [Fact]
         public void J19_TwoPlayersPostSeeTheLeaderboardAndClaimOnce()
         {
             startServer(NOW);
             startGame();
             PlayerTests.completeTutorials();
+            // The world boss card opens past stage 200.
+            GameData.getInstance().getGamePlayGroup().highestStage = 201;
             PlayerTests.enterGame();
-            Assert.Equal(1, fight("user-a", "Ann", "2000").rank);
-            Assert.Equal(1, fight("user-b", "Ben", "5000").rank);
             OnlineEventGroup events = GameData.getInstance().onlineEventGroup;
+
+            // The signed-in player fights from the card: its minute runs, then the score is posted and the result shown.
+            Program.run("tap GameUI/btnChallengePanel");
+            waitFor(() => shown(WORLD_BOSS_CARD + "/mBtnFight") && !shown(WORLD_BOSS_CARD + "/mLoadingLayer"));
+            Assert.StartsWith("tapped", Program.run("tap " + WORLD_BOSS_CARD + "/mBtnFight"));
+            waitFor(() => shown("MenuUI/mWorldBossFightEndPopup(Clone)"));
+            Assert.Equal(1, events.curWbPlayerRank.rank);
+            Program.run("tap MenuUI/mWorldBossFightEndPopup(Clone)/mBtnQuit");
+            Assert.Equal(1, fight("user-b", "Ben", "1" + new string('0', 9)).rank);
             Assert.Equal(7, events.curWBEvent.id_event);
 
             // The leaderboard lists both, best first.
@@ -267,7 +278,7 @@ namespace Game.Tests
             board.gameObject.SetActive(false);
             MenuUI.instance.bossPanel.showLeaderboard();
             waitFor(() => board.getPlayerInfo(0)?.displayName == "Ben");
-            Assert.Equal("Ann", board.getPlayerInfo(1).displayName);
+            Assert.Equal("player", board.getPlayerInfo(1).displayName);
             Assert.Equal(2, board.getPlayerInfo(1).rank);
             Assert.Equal(1, events.curWbPlayerRank.rank);
 
