@@ -36,6 +36,14 @@ namespace Player
             // The artifact star rows (SpritesCollection.PopulateStars15 clones stars[0]).
             "PurchaseArtifactPopup.mStars", "ArtifactCard.stars", "RerollArtifactPopup.mImgStars1", "RerollArtifactPopup.mImgStars2",
             "ChestRewardPopup.mRewardCards", "SkinManagerPanel.mSkinItems", "WorldBossFightEndPopup.mRewardsIcon",
+            "LeaderboardRewardLine.mImgRewardIcons",
+        };
+
+        /// <summary>The row that the item template of these scroll views is: the leaderboard's rows read their panel by index.</summary>
+        private static readonly Dictionary<string, Type> SCROLL_ROWS = new Dictionary<string, Type>
+        {
+            { "LeaderboardPanel.mPlayerScrollView", typeof(IdleDefense.LeaderboardPlayerInfo) },
+            { "LeaderboardPanel.mRewardSCrollView", typeof(IdleDefense.LeaderboardRewardLine) },
         };
 
         /// <summary>Lists the prefab fills with a fixed number of entries.</summary>
@@ -285,6 +293,7 @@ namespace Player
                 blankObject.AddComponent(findType(extra));
                 Engine.FillBlankReferences(blankObject, isPrefabField);
             }
+            if (pBlank is Utilities.Components.OptimizedVerticalScrollView list && SCROLL_ROWS.TryGetValue(key, out Type row)) makeRows(pOwner, list, row);
             if (blankObject != null && INACTIVE.Contains(key)) blankObject.SetActive(false);
             if (pOwner is Component holder) placeUnderParents(holder);
             if (!(pOwner is Component owner) || !EVENT_TRIGGERS.TryGetValue(key, out string[] calls)) return;
@@ -331,6 +340,19 @@ namespace Player
         }
 
         /// <summary>"Owner.field" of the component above pBlank whose field holds the [Serializable] value pValue.</summary>
+        /// <summary>Makes pList's item template a pRow of pPanel in place of the blank base item.</summary>
+        private static void makeRows(object pPanel, Utilities.Components.OptimizedVerticalScrollView pList, Type pRow)
+        {
+            const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.NonPublic;
+            FieldInfo template = pList.GetType().GetField("mItemTemplate", FIELDS);
+            Component blank = (Component)template.GetValue(pList);
+            Component item = blank.gameObject.AddComponent(pRow);
+            pRow.GetField("mLeaderboardPanel", FIELDS).SetValue(item, pPanel);
+            Engine.FillBlankReferences(blank.gameObject, isPrefabField);
+            template.SetValue(pList, item);
+            UnityEngine.Object.DestroyImmediate(blank);
+        }
+
         private static string valueKey(object pValue, GameObject pBlank)
         {
             foreach (Component c in pBlank.GetComponentsInParent<Component>(true))
