@@ -170,6 +170,8 @@ namespace Player
             {
                 GameObject target = find(pPath);
                 if (target == null) return "show: no object at " + pPath;
+                // A hidden parent hides the object with it: nothing under pPath is on screen.
+                if (!target.activeInHierarchy) return "show: " + pPath + " is hidden (it or a parent is inactive)";
                 describe(target.transform, pPath.Trim('/'), sb);
             }
             else
