@@ -40,7 +40,8 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Rect rect { get; internal set; }
+        // A placeholder holds no pixels: it keeps the 100x100 of a new UI image, so SetNativeSize leaves its image touchable.
+        public Rect rect { get; internal set; } = new Rect(0f, 0f, 100f, 100f);
         // In world units at Unity's default 100 pixels per unit, centred on the pivot.
         public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / 100f, rect.height / 100f, 0f)); } }
     }
