@@ -213,6 +213,8 @@ namespace Player
             "ItemSlot.itemInfoBoard", "EquipCharacterView.itemInfoBoard", "ArtifactView.mAttributesStaticPanel",
             // The intro's skip button shows for an intro seen before, or once the intro waits (IntroManager.iEPlayIntro).
             "IntroManager.mBtnSkip",
+            // The tutorial's skip button: every message hides it (TutorialUI.showMessage, no step lets one skip).
+            "TutorialUI.btnSkipTutorial",
             // The tutorial overlay shows when a step starts (TutorialUI.setSceneVisible).
             "TutorialUI.blockInputLayer",
             // The settings' debug menu: nothing shows it.
