@@ -112,6 +112,8 @@ namespace Player
             { "NewItemNotificationPanel.mUIRootPrefab", new[] { typeof(UnityEngine.UI.Button) } },
             { "GiftsManager.mCourierEggPrefab", new[] { typeof(IdleDefense.CourierEgg) } },
             { "CasinoPanel.mItemPrefab", new[] { typeof(IdleDefense.CasinoItem) } },
+            // The intro's skip button shows its "Skip" label itself (IntroManager.fadeInOutButtonSkip fades it).
+            { "IntroManager.mBtnSkip", new[] { typeof(UnityEngine.UI.Text) } },
             // Components whose objects carry an Image, wherever they stand.
             { "ArtifactCard", new[] { typeof(UnityEngine.UI.Image) } },
         };
@@ -177,8 +179,8 @@ namespace Player
         {
             // The tutorial's board, message, focus and arrow go when a step hides the input blocker (setSceneVisible).
             { "TutorialUI.blockInputLayer", new[] { "focusFX", "messageBoard", "tutArrow" } }, { "TutorialUI.messageBoard", new[] { "message" } },
-            // The intro's skip button sits beside the intro overlay, above it (iEPlayIntro): it keeps its label when the overlay closes.
-            { "IntroManager.(parent)", new[] { "mBtnSkip" } },
+            // A milestone row not reached hides its bar (ObjectiveProgress.setData), and the progress text on it.
+            { "ObjectiveProgress.mProcessBar", new[] { "mTxtProgress" } },
             // The question popup's answer labels are its buttons' (showOnlySelectAnswer hides one button).
             { "QuestionPopup.mBtnYes", new[] { "mTxtYes" } }, { "QuestionPopup.mBtnNo", new[] { "mTxtNo" } },
             // The settings screens: each sub-panel's content holds its controls (SettingPanel.PushPanel shows one at a time).
@@ -187,6 +189,12 @@ namespace Player
             { "SettingPanel.mGiftCodePanel.content", new[] { "mBtnConfimCode", "mFieldCode", "mTxtCodeMessage", "mBtnPasteCode" } },
             { "SettingPanel.mRestorePanel.content", new[] { "mTxtPlayerName", "mTxtSyncTime", "mTxtHighestStage", "mTxtCurrentStage", "mTxtResetTime",
                 "mBtnRestore", "mBtnBackUp" } },
+        };
+
+        /// <summary>Fields a prefab leaves unset: the team's list card (also cloned into the team places) has no item slots; only the big card's open the item board.</summary>
+        private static readonly Dictionary<string, string[]> UNSET = new Dictionary<string, string[]>
+        {
+            { "EquipCharacterView.characterCard", new[] { "weaponSlot", "armorSlot", "accessorySlot" } },
         };
 
         /// <summary>The collections Resources holds, by type: the asset a field of that type refers to.</summary>
@@ -289,6 +297,15 @@ namespace Player
                 }
             }
             GameObject blankObject = pBlank is GameObject ? (GameObject)pBlank : (pBlank as Component)?.gameObject;
+            if (UNSET.TryGetValue(key, out string[] unset))
+            {
+                foreach (string name in unset)
+                {
+                    FieldInfo field = pBlank.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    UnityEngine.Object.DestroyImmediate(((Component)field.GetValue(pBlank)).gameObject);
+                    field.SetValue(pBlank, null);
+                }
+            }
             if (blankObject != null && HIERARCHIES.TryGetValue(key, out Child[] children)) addChildren(blankObject.transform, children);
             if (blankObject != null && !(pOwner is Component) && VALUE_COMPONENTS.TryGetValue(valueKey(pOwner, blankObject) + "." + pField.Name, out string extra))
             {

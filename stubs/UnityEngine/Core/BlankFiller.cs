@@ -99,15 +99,15 @@ namespace UnityEngine
             return Serial.fields(pType).Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField), true));
         }
 
-        // What the editor gives such an object besides the field's own component: a button draws itself with an Image, its
-        // target graphic; the scene's own extras come from Engine.ExtraComponents.
+        // What the editor gives such an object besides the field's own component: the scene's own extras come from
+        // Engine.ExtraComponents; a button draws itself with its graphic among them, else an Image, its target graphic.
         static void dress(GameObject pObject, Component pComponent, FieldInfo pField, Func<FieldInfo, bool> pIsPrefabField)
         {
-            if (pComponent is UI.Selectable selectable && selectable.targetGraphic == null)
-                selectable.targetGraphic = pObject.GetComponent<UI.Graphic>() ?? pObject.AddComponent<UI.Image>();
             if (Engine.ExtraComponents != null)
                 foreach (Type extra in Engine.ExtraComponents(pField))
                     if (pObject.GetComponent(extra) == null) fillComponent(pObject.AddComponent(extra), pIsPrefabField);
+            if (pComponent is UI.Selectable selectable && selectable.targetGraphic == null)
+                selectable.targetGraphic = pObject.GetComponent<UI.Graphic>() ?? pObject.AddComponent<UI.Image>();
             if (Engine.ExtraChildren != null)
             {
                 foreach (Type extra in Engine.ExtraChildren(pField))

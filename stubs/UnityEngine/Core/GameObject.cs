@@ -108,9 +108,12 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool pIncludeInactive) { return (T)(object)GetComponentInChildren(typeof(T), pIncludeInactive); }
         public Component GetComponentInChildren(Type pType) { return GetComponentInChildren(pType, false); }
+        // As Unity documents it: the object it is called on is always searched, active or not; its children only while active
+        // (or with pIncludeInactive).
         public Component GetComponentInChildren(Type pType, bool pIncludeInactive)
         {
-            return componentsInChildren(pType, pIncludeInactive).FirstOrDefault();
+            return componentsOf(pType).FirstOrDefault() ?? transform.mChildren.ToList()
+                .Select(c => c.gameObject.componentsInChildren(pType, pIncludeInactive).FirstOrDefault()).FirstOrDefault(c => c != null);
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool pIncludeInactive) { return componentsInChildren(typeof(T), pIncludeInactive).Cast<T>().ToArray(); }
