@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -91,12 +92,17 @@ namespace Player
         /// <summary>Runs S seconds of game time in frames of 1/60 s, giving outside replies a moment each frame.</summary>
         public static void wait(float pSeconds) { frames(Mathf.Max(1, Mathf.RoundToInt(pSeconds / FRAME))); }
 
+        /// <summary>Runs frames as fast as they go, but while a web request or a service's task is out no faster than real time,
+        /// as its reply comes in real time.</summary>
         public static void frames(int pCount)
         {
             for (int i = 0; i < pCount && !Engine.QuitRequested; i++)
             {
+                long start = Stopwatch.GetTimestamp();
                 Engine.Step(FRAME);
-                Thread.Yield();
+                TimeSpan left = TimeSpan.FromSeconds(FRAME) - Stopwatch.GetElapsedTime(start);
+                if (Engine.OutsideWorkPending && left > TimeSpan.Zero) Thread.Sleep(left);
+                else Thread.Yield();
             }
         }
 
@@ -126,7 +132,7 @@ namespace Player
             GameObject target = find(pPath);
             if (target == null) return "tap: no object at " + pPath;
             string why = EventSystem.SimulateTap(target);
-            if (why != "inactive") frames(2);
+            if (why != "inactive" && why != "off screen") frames(2);
             return said("tap", "tapped " + pPath, pPath, why);
         }
 
@@ -136,7 +142,7 @@ namespace Player
             GameObject target = find(pPath);
             if (target == null) return "hold: no object at " + pPath;
             string why = EventSystem.SimulatePress(target);
-            if (why == "inactive") return said("hold", "", pPath, why);
+            if (why == "inactive" || why == "off screen") return said("hold", "", pPath, why);
             wait(pSeconds);
             EventSystem.SimulateRelease();
             frames(1);

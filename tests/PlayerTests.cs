@@ -156,7 +156,29 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J31_J35_BackgroundSchedulesTheReminderAndBackClosesThenAsksToQuit()
+        public void J20_TheCourierIsTouchedOnlyWhileTheCameraShowsIt()
+        {
+            startLaunched();
+            // The chicken comes after a minute and crosses the screen, out of view at each end.
+            const string COURIER = "mTempPool/mCourier(Clone)";
+            System.Func<bool> inView = () =>
+            {
+                Vector3 point = Camera.main.WorldToScreenPoint(Program.find(COURIER).transform.position);
+                return point.x >= 0 && point.x <= Screen.width;
+            };
+            for (int i = 0; i < 1500 && !(Program.find(COURIER)?.activeInHierarchy == true && !inView()); i++) Program.wait(0.1f);
+            Assert.Equal("tap: " + COURIER + " off screen", Program.run("tap " + COURIER));
+            Courier courier = Program.find(COURIER).GetComponent<Courier>();
+            Assert.True(courier.allowGetHit);
+
+            for (int i = 0; i < 300 && !inView(); i++) Program.wait(0.1f);
+            untilInputIsFree();
+            Assert.StartsWith("tapped " + COURIER, Program.run("tap " + COURIER));
+            Assert.False(courier.allowGetHit);
+        }
+
+        [Fact]
+        public void J31_J35_BackgroundSchedulesTheReminderAndBackClosesThenAsksToQuitEachTime()
         {
             startLaunched();
             untilInputIsFree();
@@ -186,6 +208,10 @@ namespace Game.Tests
             Program.run("back");
             Program.wait(1);
             Assert.False(Program.find("SuperUI/questionPopup").activeSelf);
+            // It asks again each time back is pressed there (the press that shows it does not answer it).
+            untilInputIsFree();
+            Program.run("back");
+            Assert.True(Program.find("SuperUI/questionPopup").activeSelf);
         }
     }
 }

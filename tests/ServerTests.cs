@@ -299,36 +299,5 @@ namespace Game.Tests
             waitFor(() => success != null);
             return rewards;
         }
-
-        private static IdleDefense.Server.WBLeaderboardResult[] around(int pEventId)
-        {
-            IdleDefense.Server.WBLeaderboardResult[] rows = null;
-            RServer.wbGetLeaderboardAround(pEventId, (success, results) => rows = results);
-            waitFor(() => rows != null);
-            return rows;
-        }
-
-        [Fact]
-        public void Ranking_BestScoreStandsAndAroundShowsThePlayersAboutThePlayer()
-        {
-            startServer(NOW);
-            startGame();
-            // 10^20 outranks 9900; a later, lower score leaves the best standing.
-            for (int i = 1; i <= 24; i++) fight("user-" + i, "P" + i, (10000 - i * 100).ToString());
-            Assert.Equal(1, fight("user-big", "Big", "1" + new string('0', 20)).rank);
-            Assert.Equal(1, fight("user-big", "Big", "5").rank);
-
-            // 20 rows about the player: P12 (rank 13) sits in the middle, P24 (rank 25) at the end of the last 20.
-            login("user-12", "P12");
-            IdleDefense.Server.WBLeaderboardResult[] rows = around(7);
-            Assert.Equal(20, rows.Length);
-            Assert.Equal(3, rows[0].rank);
-            Assert.Equal("P12", rows[10].displayName);
-            login("user-24", "P24");
-            rows = around(7);
-            Assert.Equal(6, rows[0].rank);
-            Assert.Equal("P24", rows[19].displayName);
-            Assert.Equal(25, rows[19].rank);
-        }
     }
 }

@@ -36,7 +36,7 @@ namespace Firebase.Auth
         // The same id on every sign-in from this data folder, as the service remembers the device's anonymous account.
         public Task<FirebaseUser> SignInAnonymouslyAsync()
         {
-            return Task.Run(() =>
+            return UnityEngine.Engine.Outside(Task.Run(() =>
             {
                 lock (sLock)
                 {
@@ -51,7 +51,7 @@ namespace Firebase.Auth
                     CurrentUser = new FirebaseUser(id);
                     return CurrentUser;
                 }
-            });
+            }));
         }
 
         public void Dispose()

@@ -110,7 +110,7 @@ namespace Firebase.Database
 
         public Task<DataSnapshot> GetValueAsync()
         {
-            return Task.Run(() => new DataSnapshot(FirebaseDatabase.read(mPath)));
+            return UnityEngine.Engine.Outside(Task.Run(() => new DataSnapshot(FirebaseDatabase.read(mPath))));
         }
     }
 
@@ -120,9 +120,9 @@ namespace Firebase.Database
 
         public DatabaseReference Child(string pathString) { return new DatabaseReference(mPath.Concat(split(pathString)).ToArray()); }
 
-        public Task SetValueAsync(object value) { return Task.Run(() => FirebaseDatabase.write(mPath, value)); }
+        public Task SetValueAsync(object value) { return UnityEngine.Engine.Outside(Task.Run(() => FirebaseDatabase.write(mPath, value))); }
 
-        public Task RemoveValueAsync() { return Task.Run(() => FirebaseDatabase.write(mPath, null)); }
+        public Task RemoveValueAsync() { return UnityEngine.Engine.Outside(Task.Run(() => FirebaseDatabase.write(mPath, null))); }
 
         internal static string[] split(string pPath)
         {

@@ -54,7 +54,7 @@ namespace Firebase
 
         public static Task<DependencyStatus> CheckAndFixDependenciesAsync()
         {
-            return Task.Run(() => DependencyStatus.Available);
+            return UnityEngine.Engine.Outside(Task.Run(() => DependencyStatus.Available));
         }
     }
 }

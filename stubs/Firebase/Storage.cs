@@ -63,7 +63,7 @@ namespace Firebase.Storage
 
         public Task DeleteAsync()
         {
-            return Task.Run(() =>
+            return UnityEngine.Engine.Outside(Task.Run(() =>
             {
                 lock (sLock)
                 {
@@ -71,58 +71,58 @@ namespace Firebase.Storage
                     File.Delete(file);
                     File.Delete(file + ".meta");
                 }
-            });
+            }));
         }
 
         // A maximum of 0 or less sets no limit.
         public Task<byte[]> GetBytesAsync(long maxDownloadSizeBytes, StorageProgress<DownloadState> progressHandler, CancellationToken cancelToken)
         {
-            return Task.Run(() =>
+            return UnityEngine.Engine.Outside(Task.Run(() =>
             {
                 byte[] data = download(progressHandler, cancelToken);
                 if (maxDownloadSizeBytes > 0 && data.Length > maxDownloadSizeBytes)
                     throw new StorageException(StorageException.ErrorDownloadSizeExceeded, 0, "The download exceeded the maximum allowed size of " + maxDownloadSizeBytes + " bytes.");
                 return data;
-            }, cancelToken);
+            }, cancelToken));
         }
 
         public Task GetStreamAsync(Action<Stream> streamProcessor, StorageProgress<DownloadState> progressHandler, CancellationToken cancelToken)
         {
-            return Task.Run(() =>
+            return UnityEngine.Engine.Outside(Task.Run(() =>
             {
                 using (var stream = new MemoryStream(download(progressHandler, cancelToken))) streamProcessor(stream);
-            }, cancelToken);
+            }, cancelToken));
         }
 
         public Task GetFileAsync(string destinationFilePath, StorageProgress<DownloadState> progressHandler, CancellationToken cancelToken)
         {
-            return Task.Run(() =>
+            return UnityEngine.Engine.Outside(Task.Run(() =>
             {
                 byte[] data = download(progressHandler, cancelToken);
                 string target = localPath(destinationFilePath);
                 Directory.CreateDirectory(System.IO.Path.GetDirectoryName(target));
                 File.WriteAllBytes(target, data);
-            }, cancelToken);
+            }, cancelToken));
         }
 
         public Task<StorageMetadata> PutBytesAsync(byte[] bytes, MetadataChange customMetadata, StorageProgress<UploadState> progressHandler, CancellationToken cancelToken)
         {
-            return Task.Run(() => upload(bytes, customMetadata, progressHandler, cancelToken), cancelToken);
+            return UnityEngine.Engine.Outside(Task.Run(() => upload(bytes, customMetadata, progressHandler, cancelToken), cancelToken));
         }
 
         public Task<StorageMetadata> PutStreamAsync(Stream stream, MetadataChange customMetadata, StorageProgress<UploadState> progressHandler, CancellationToken cancelToken)
         {
-            return Task.Run(() =>
+            return UnityEngine.Engine.Outside(Task.Run(() =>
             {
                 var buffer = new MemoryStream();
                 stream.CopyTo(buffer);
                 return upload(buffer.ToArray(), customMetadata, progressHandler, cancelToken);
-            }, cancelToken);
+            }, cancelToken));
         }
 
         public Task<StorageMetadata> PutFileAsync(string filePath, MetadataChange customMetadata, StorageProgress<UploadState> progressHandler, CancellationToken cancelToken)
         {
-            return Task.Run(() => upload(File.ReadAllBytes(localPath(filePath)), customMetadata, progressHandler, cancelToken), cancelToken);
+            return UnityEngine.Engine.Outside(Task.Run(() => upload(File.ReadAllBytes(localPath(filePath)), customMetadata, progressHandler, cancelToken), cancelToken));
         }
 
         byte[] download(StorageProgress<DownloadState> pProgress, CancellationToken pCancel)

@@ -51,6 +51,17 @@ namespace UnityEngine
         public static void SetAnimatorController(Animator pAnimator, params AnimatorState[] pStates) { pAnimator.setController(pStates); }
         public static void AddPersistentListener(Events.UnityEventBase pEvent, Object pTarget, string pMethodName) { pEvent.addPersistentCall(pTarget, pMethodName); }
         public static bool QuitRequested { get; internal set; }
+
+        static int sOutsideWork;
+        /// <summary>Whether a web request or an outside service's task is out: its reply comes in real time.</summary>
+        public static bool OutsideWorkPending { get { return System.Threading.Volatile.Read(ref sOutsideWork) > 0; } }
+        /// <summary>Counts pTask (a web request, an outside service's task) as outside work until it ends.</summary>
+        public static T Outside<T>(T pTask) where T : System.Threading.Tasks.Task
+        {
+            System.Threading.Interlocked.Increment(ref sOutsideWork);
+            pTask.ContinueWith(t => System.Threading.Interlocked.Decrement(ref sOutsideWork), System.Threading.Tasks.TaskContinuationOptions.ExecuteSynchronously);
+            return pTask;
+        }
         public static string ResourcesPath
         {
             get { return sResourcesPath ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }

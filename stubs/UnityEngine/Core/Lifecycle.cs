@@ -135,9 +135,10 @@ namespace UnityEngine
                 }
             }
         }
+        // A pass calls the behaviours enabled when it begins: one enabled during it gets its call from the next frame.
         internal static void runUpdate(Func<Hooks, MethodInfo> pPick)
         {
-            foreach (MonoBehaviour b in sBehaviours.ToArray())
+            foreach (MonoBehaviour b in sBehaviours.Where(b => b.mEnableCalled).ToArray())
             {
                 if (b.mDestroyed || !b.mStarted || !b.mEnableCalled) continue;
                 MethodInfo m = pPick(hooks(b));

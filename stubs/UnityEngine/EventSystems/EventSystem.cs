@@ -24,11 +24,17 @@ namespace UnityEngine.EventSystems
         /// <summary>
         /// A finger lands on pTarget in the next frame: Input reports the touch where the camera shows the object, and in the same
         /// frame the event system sends pointer down to every active pointer handler on it. Returns null when queued, else why it
-        /// reaches no handler: "inactive" (nothing happens), "no handler" or "not interactable" (the finger touches the screen).
+        /// reaches no handler: "inactive" or "off screen" (a world object the camera does not show; nothing happens), "no handler"
+        /// or "not interactable" (the finger touches the screen).
         /// </summary>
         public static string SimulatePress(GameObject pTarget)
         {
             if (!pTarget.activeInHierarchy) return "inactive";
+            if (pTarget.GetComponentInParent<Canvas>() == null && Camera.main != null)
+            {
+                Vector2 point = screenPoint(pTarget);
+                if (point.x < 0 || point.x > Screen.width || point.y < 0 || point.y > Screen.height) return "off screen";
+            }
             Input.queuePress(pTarget, Vector2.zero);
             var handlers = handlersOn(pTarget);
             if (handlers.Count == 0) return "no handler";
@@ -43,7 +49,7 @@ namespace UnityEngine.EventSystems
         public static string SimulateTap(GameObject pTarget)
         {
             string why = SimulatePress(pTarget);
-            if (why != "inactive") SimulateRelease();
+            if (why != "inactive" && why != "off screen") SimulateRelease();
             return why;
         }
 

@@ -106,7 +106,7 @@ namespace UnityEngine.Networking
             if (mOperation != null) return mOperation;
             mOperation = new UnityWebRequestAsyncOperation { webRequest = this };
             mCancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
-            Task<Action> task = run(mCancel.Token);
+            Task<Action> task = Engine.Outside(run(mCancel.Token));
             mOperation.mUpdate = () =>
             {
                 if (!task.IsCompleted) return;
