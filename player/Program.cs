@@ -132,7 +132,7 @@ namespace Player
             GameObject target = find(pPath);
             if (target == null) return "tap: no object at " + pPath;
             string why = EventSystem.SimulateTap(target);
-            if (why != "inactive" && why != "off screen") frames(2);
+            if (!EventSystem.TouchesNothing(why)) frames(2);
             return said("tap", "tapped " + pPath, pPath, why);
         }
 
@@ -142,7 +142,7 @@ namespace Player
             GameObject target = find(pPath);
             if (target == null) return "hold: no object at " + pPath;
             string why = EventSystem.SimulatePress(target);
-            if (why == "inactive" || why == "off screen") return said("hold", "", pPath, why);
+            if (EventSystem.TouchesNothing(why)) return said("hold", "", pPath, why);
             wait(pSeconds);
             EventSystem.SimulateRelease();
             frames(1);

@@ -112,8 +112,7 @@ namespace UnityEngine
         // (or with pIncludeInactive).
         public Component GetComponentInChildren(Type pType, bool pIncludeInactive)
         {
-            return componentsOf(pType).FirstOrDefault() ?? transform.mChildren.ToList()
-                .Select(c => c.gameObject.componentsInChildren(pType, pIncludeInactive).FirstOrDefault()).FirstOrDefault(c => c != null);
+            return componentsOf(pType).FirstOrDefault() ?? componentsInChildren(pType, pIncludeInactive).FirstOrDefault();
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool pIncludeInactive) { return componentsInChildren(typeof(T), pIncludeInactive).Cast<T>().ToArray(); }

@@ -42,6 +42,9 @@ namespace UnityEngine.EventSystems
             return null;
         }
 
+        /// <summary>Whether SimulatePress's answer pWhy means the finger touched nothing (no frame of the touch is queued).</summary>
+        public static bool TouchesNothing(string pWhy) { return pWhy == "inactive" || pWhy == "off screen"; }
+
         /// <summary>The finger lifts in the frame after the ones queued: pointer up and click go to the pressed object.</summary>
         public static void SimulateRelease() { Input.queueRelease(); }
 
@@ -49,7 +52,7 @@ namespace UnityEngine.EventSystems
         public static string SimulateTap(GameObject pTarget)
         {
             string why = SimulatePress(pTarget);
-            if (why != "inactive" && why != "off screen") SimulateRelease();
+            if (!TouchesNothing(why)) SimulateRelease();
             return why;
         }
 
