@@ -58,7 +58,7 @@ namespace Player
         {
             "GameUI.btnRecommendAd", "ChestRewardPopup.mImgSkillIcon", "PurchaseCharacterPopup.mImgSkillIcon", "LimitedPackShow.mTxtFakePrice",
             "LimitedPackShow.mImgMainRewardIcon", "BasicPackShow.mTxtFakePrice", "ObjectiveProgress.mTxtRewardCurrency",
-            "ObjectiveProgress.mImgProgressValue", "OfflineGoldPopup.mTxtGemValue", "PiggyInfo.txtLevel",
+            "OfflineGoldPopup.mTxtGemValue", "PiggyInfo.txtLevel",
             "ResetDetailPopup.mBtnResetWithCost", "AdventureInfoNote.mTxtDescription",
             "SkinItem.mTxtPrice", "SkinManagerPanel.mTxtSkinCost",
         };
@@ -114,6 +114,8 @@ namespace Player
             { "CasinoPanel.mItemPrefab", new[] { typeof(IdleDefense.CasinoItem) } },
             // The intro's skip button shows its "Skip" label itself (IntroManager.fadeInOutButtonSkip fades it).
             { "IntroManager.mBtnSkip", new[] { typeof(UnityEngine.UI.Text) } },
+            // The slots' hub and the upgrade/skill toggle are the battle screen's HUD: they sit on a canvas, not in the world the camera moves over.
+            { "GameScene.upgradeButtonHub", new[] { typeof(Canvas) } }, { "GameScene.buttonToggleSpellAllies", new[] { typeof(Canvas) } },
             // Components whose objects carry an Image, wherever they stand.
             { "ArtifactCard", new[] { typeof(UnityEngine.UI.Image) } },
         };
@@ -179,8 +181,12 @@ namespace Player
         {
             // The tutorial's board, message, focus and arrow go when a step hides the input blocker (setSceneVisible).
             { "TutorialUI.blockInputLayer", new[] { "focusFX", "messageBoard", "tutArrow" } }, { "TutorialUI.messageBoard", new[] { "message" } },
-            // A milestone row not reached hides its bar (ObjectiveProgress.setData), and the progress text on it.
-            { "ObjectiveProgress.mProcessBar", new[] { "mTxtProgress" } },
+            // A milestone row not reached hides its bar (ObjectiveProgress.setData), and the fill and progress text on it; a finished row
+            // hides the bar as the fill's parent.
+            { "ObjectiveProgress.mProcessBar", new[] { "mImgProgressValue", "mTxtProgress" } },
+            // The chest's hero box holds what only a hero reward sets (ChestRewardPopup.showReward hides the box for any other card).
+            { "ChestRewardPopup.mHeroInfoBox", new[] { "mTxtRewardName", "mTxtBarValue", "mImgProcessBorder", "mImgProcessValue", "mTxtProcessValue",
+                "mCharacterShow", "mTxtRankUpHP", "mTxtRankUpAtk", "mImgSkillIcon" } },
             // The question popup's answer labels are its buttons' (showOnlySelectAnswer hides one button).
             { "QuestionPopup.mBtnYes", new[] { "mTxtYes" } }, { "QuestionPopup.mBtnNo", new[] { "mTxtNo" } },
             // The settings screens: each sub-panel's content holds its controls (SettingPanel.PushPanel shows one at a time).
@@ -342,7 +348,7 @@ namespace Player
             }
         }
 
-        /// <summary>Moves the owner's objects named in PARENTS under their parent object, once both are there.</summary>
+        /// <summary>Moves the owner's objects named in PARENTS (a held one with its holder) under their parent object, once both are there.</summary>
         private static void placeUnderParents(Component pOwner)
         {
             string prefix = pOwner.GetType().Name + ".";
@@ -353,6 +359,7 @@ namespace Player
                 foreach (string name in entry.Value)
                 {
                     Transform child = transformOf(pOwner, name);
+                    if (child != null && HELD_FIELDS.Contains(prefix + name)) child = child.parent;
                     if (child != null && parent != null && child.parent != parent) child.SetParent(parent, false);
                 }
             }
@@ -432,8 +439,9 @@ namespace Player
                 "IdleDefense.CameraRenderer", "IdleDefense.PoolsManager", "IdleDefense.UpgradeUI.GameBackgroundManager", "IdleDefense.GameUI",
                 "IdleDefense.TutorialUI", "IdleDefense.WaveStateProgress", "IdleDefense.BigBossHp", "IdleDefense.GiftsManager",
                 "ralderix.FXController", "IdleDefense.DebugManager");
-            // The tutorial overlay is a canvas of its own.
+            // The tutorial overlay is a canvas of its own; the HUD an overlay canvas, on the screen wherever the camera moves.
             foreach (Component c in scene.Where(c => c.GetType().Name == "TutorialUI").ToList()) c.gameObject.AddComponent<Canvas>().worldCamera = camera;
+            foreach (Component c in scene.Where(c => c.GetType().Name == "GameUI").ToList()) c.gameObject.AddComponent<Canvas>();
             scene.Add(camera);
             scene.AddRange(roots(cameraObject, "IdleDefense.CameraFollower"));
             scene.AddRange(roots(menu, "IdleDefense.MenuUI"));

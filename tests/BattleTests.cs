@@ -72,7 +72,10 @@ namespace Game.Tests
             PlayerTests.startToTap();
             PlayerTests.completeTutorials();
             PlayerTests.enterGame();
-            GameData.getInstance().getCurrencyGroup().addGem(new BigNumberAlpha(10L));
+            GameData data = GameData.getInstance();
+            // Heroes strong enough to outlast the window, whatever the waves bring.
+            for (int i = 0; i < 2; i++) data.getAlliesGroup().getUnitById(data.getGamePlayGroup().getEquippedAllies().getValueAt(i)).setLevel(100);
+            data.getCurrencyGroup().addGem(new BigNumberAlpha(10L));
             Program.run("tap GameUI/btnStorePanel");
             Program.wait(3);
             Program.run("tap MenuUI/StorePanel/mPowersupGrid/mBuyPowerupPrefab(Clone)[2]/mBtnBuy");

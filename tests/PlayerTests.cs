@@ -156,25 +156,71 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J20_TheCourierIsTouchedOnlyWhileTheCameraShowsIt()
+        public void J20_TheCourierIsTouchedOnlyWhileTheCameraShowsItAndTheHudWhereverItIs()
         {
             startLaunched();
             // The chicken comes after a minute and crosses the screen, out of view at each end.
-            const string COURIER = "mTempPool/mCourier(Clone)";
-            System.Func<bool> inView = () =>
+            const string COURIER = "mTempPool/mCourier(Clone)", HUD = "GameUI/btnObjectivePanel";
+            System.Func<string, bool> inView = pPath =>
             {
-                Vector3 point = Camera.main.WorldToScreenPoint(Program.find(COURIER).transform.position);
+                Vector3 point = Camera.main.WorldToScreenPoint(Program.find(pPath).transform.position);
                 return point.x >= 0 && point.x <= Screen.width;
             };
-            for (int i = 0; i < 1500 && !(Program.find(COURIER)?.activeInHierarchy == true && !inView()); i++) Program.wait(0.1f);
+            System.Func<bool> courierOut = () => Program.find(COURIER)?.activeInHierarchy == true;
+            for (int i = 0; i < 1500 && !(courierOut() && !inView(COURIER)); i++) Program.wait(0.1f);
             Assert.Equal("tap: " + COURIER + " off screen", Program.run("tap " + COURIER));
             Courier courier = Program.find(COURIER).GetComponent<Courier>();
             Assert.True(courier.allowGetHit);
 
-            for (int i = 0; i < 300 && !inView(); i++) Program.wait(0.1f);
+            // Once the camera has moved off the spot in the world where the HUD's objects stand, the HUD and the heroes' slots
+            // are still on the screen.
+            for (int i = 0; i < 1500 && inView(HUD); i++) Program.wait(0.1f);
+            Assert.False(inView(HUD));
+            Assert.Equal("tapped " + SLOT + "/upgradeButton", Program.run("tap " + SLOT + "/upgradeButton"));
+            Assert.Equal("tapped " + HUD, Program.run("tap " + HUD));
+            Assert.Equal("tapped MenuUI/mObjectivePanel(Clone)/mButtonClosePanel", Program.run("tap MenuUI/mObjectivePanel(Clone)/mButtonClosePanel"));
+
+            // The chicken crosses into view, or comes again when the camera swept away from its path while it ran.
+            for (int i = 0; i < 3000 && !(courierOut() && inView(COURIER)); i++) Program.wait(0.1f);
             untilInputIsFree();
             Assert.StartsWith("tapped " + COURIER, Program.run("tap " + COURIER));
             Assert.False(courier.allowGetHit);
+        }
+
+        [Fact]
+        public void J17_AQuestRowShowsItsBarUntilClaimedThenCompleted_AMilestoneNotReachedNoBar()
+        {
+            const string PANEL = "MenuUI/mObjectivePanel(Clone)", ROW = PANEL + "/mGrid/progressRootObj(Clone)";
+            startToTap();
+            completeTutorials();
+            enterGame();
+            // The daily quest "go home once" (the tab's second row) is done.
+            GameData.getInstance().objectiveGroup.addDailyQuestCount(2, 1);
+            Program.run("tap GameUI/btnObjectivePanel");
+            Program.run("tap " + PANEL + "/button");
+            Program.wait(1);
+            string shown = Program.run("show " + ROW);
+            Assert.Contains(ROW + "/mProcessBar/mTxtProgress \"1/1\"", shown);
+            Assert.DoesNotContain("mTxtCompleted", shown);
+
+            BigNumberAlpha gems = new BigNumberAlpha(GameData.getInstance().getCurrencyGroup().getCurrentGem());
+            Assert.Equal("tapped " + ROW + "/mBtnClaim", Program.run("tap " + ROW + "/mBtnClaim"));
+            Program.wait(3);
+            Assert.True(new BigNumberAlpha(GameData.getInstance().getCurrencyGroup().getCurrentGem()).CompareTo(gems) > 0);
+            shown = Program.run("show " + ROW);
+            Assert.Contains(ROW + "/mTxtCompleted", shown);
+            // Neither the bar, its fill nor its text.
+            Assert.DoesNotContain("mProcessBar", shown);
+            Assert.DoesNotContain("Progress", shown);
+            Assert.DoesNotContain("mBtnClaim", shown);
+
+            // Milestones: stage 5 is not reached.
+            Program.run("tap " + PANEL + "/button[1]");
+            Program.wait(1);
+            shown = Program.run("show " + ROW);
+            Assert.Contains(ROW + "/mNonProcessBar", shown);
+            Assert.DoesNotContain("/mProcessBar", shown);
+            Assert.DoesNotContain("Progress", shown);
         }
 
         [Fact]
