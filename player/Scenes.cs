@@ -365,7 +365,6 @@ namespace Player
             }
         }
 
-        /// <summary>"Owner.field" of the component above pBlank whose field holds the [Serializable] value pValue.</summary>
         /// <summary>Makes pList's item template a pRow of pPanel in place of the blank base item.</summary>
         private static void makeRows(object pPanel, Utilities.Components.OptimizedVerticalScrollView pList, Type pRow)
         {
@@ -379,6 +378,7 @@ namespace Player
             UnityEngine.Object.DestroyImmediate(blank);
         }
 
+        /// <summary>"Owner.field" of the component above pBlank whose field holds the [Serializable] value pValue.</summary>
         private static string valueKey(object pValue, GameObject pBlank)
         {
             foreach (Component c in pBlank.GetComponentsInParent<Component>(true))

@@ -23,6 +23,13 @@ namespace Game.Tests
             return new BigNumberAlpha(GameData.getInstance().getCurrencyGroup().getCurrentGold());
         }
 
+        /// <summary>Sets the two heroes a new game equips to pLevel.</summary>
+        private static void levelTheTeam(int pLevel)
+        {
+            GameData data = GameData.getInstance();
+            for (int i = 0; i < 2; i++) data.getAlliesGroup().getUnitById(data.getGamePlayGroup().getEquippedAllies().getValueAt(i)).setLevel(pLevel);
+        }
+
         private static string text(string pPath)
         {
             return Program.find(pPath).GetComponent<Text>().text;
@@ -72,10 +79,9 @@ namespace Game.Tests
             PlayerTests.startToTap();
             PlayerTests.completeTutorials();
             PlayerTests.enterGame();
-            GameData data = GameData.getInstance();
             // Heroes strong enough to outlast the window, whatever the waves bring.
-            for (int i = 0; i < 2; i++) data.getAlliesGroup().getUnitById(data.getGamePlayGroup().getEquippedAllies().getValueAt(i)).setLevel(100);
-            data.getCurrencyGroup().addGem(new BigNumberAlpha(10L));
+            levelTheTeam(100);
+            GameData.getInstance().getCurrencyGroup().addGem(new BigNumberAlpha(10L));
             Program.run("tap GameUI/btnStorePanel");
             Program.wait(3);
             Program.run("tap MenuUI/StorePanel/mPowersupGrid/mBuyPowerupPrefab(Clone)[2]/mBtnBuy");
@@ -144,7 +150,7 @@ namespace Game.Tests
             GameData data = GameData.getInstance();
             // A player at the stage-100 milestone: it unlocks the boss, and the heroes are levelled as there.
             LogicGeneral.collectRewards(REWARD_TYPE.UNLOCK_MODE, 1, 0);
-            for (int i = 0; i < 2; i++) data.getAlliesGroup().getUnitById(data.getGamePlayGroup().getEquippedAllies().getValueAt(i)).setLevel(100);
+            levelTheTeam(100);
             int heroHits = 0;
             Action<GameCharacterGetHit> onHit = e => heroHits += e.character is TroopController ? 1 : 0;
             RGame.addListener(onHit);

@@ -203,10 +203,10 @@ namespace Game.Tests
             Assert.Contains(ROW + "/mProcessBar/mTxtProgress \"1/1\"", shown);
             Assert.DoesNotContain("mTxtCompleted", shown);
 
-            BigNumberAlpha gems = new BigNumberAlpha(GameData.getInstance().getCurrencyGroup().getCurrentGem());
+            BigNumberAlpha gems = StoreTests.gems();
             Assert.Equal("tapped " + ROW + "/mBtnClaim", Program.run("tap " + ROW + "/mBtnClaim"));
             Program.wait(3);
-            Assert.True(new BigNumberAlpha(GameData.getInstance().getCurrencyGroup().getCurrentGem()).CompareTo(gems) > 0);
+            Assert.True(StoreTests.gems().CompareTo(gems) > 0);
             shown = Program.run("show " + ROW);
             Assert.Contains(ROW + "/mTxtCompleted", shown);
             // Neither the bar, its fill nor its text.

@@ -11,7 +11,7 @@ namespace Game.Tests
     {
         private const string PACK = "MenuUI/StorePanel/mGemsGrid/mShopItemPrefab";
 
-        private static BigNumberAlpha gems()
+        public static BigNumberAlpha gems()
         {
             return new BigNumberAlpha(GameData.getInstance().getCurrencyGroup().getCurrentGem());
         }
