@@ -186,7 +186,21 @@ namespace Player
             { "ObjectiveProgress.mProcessBar", new[] { "mImgProgressValue", "mTxtProgress" } },
             // The chest's hero box holds what only a hero reward sets (ChestRewardPopup.showReward hides the box for any other card).
             { "ChestRewardPopup.mHeroInfoBox", new[] { "mTxtRewardName", "mTxtBarValue", "mImgProcessBorder", "mImgProcessValue", "mTxtProcessValue",
-                "mCharacterShow", "mTxtRankUpHP", "mTxtRankUpAtk", "mImgSkillIcon" } },
+                "mCharacterShow" } },
+            // A rank-up's texts and new skill show with the character (ChestRewardPopup.iEProcessRewardHero), in the hero
+            // popup in place of the description (PurchaseCharacterPopup.iEPlayRankUpFX).
+            { "ChestRewardPopup.mCharacterShow", new[] { "mTxtRankUpHP", "mTxtRankUpAtk", "mImgSkillIcon" } },
+            { "PurchaseCharacterPopup.mRankUpInfo", new[] { "mTxtRankUpHP", "mTxtRankUpAtk", "mImgSkillIcon" } },
+            // The courier popup offers watch and ignore for a video gift, confirm for another (CourierPopup.setShow).
+            { "CourierPopup.mWatchAdsOption", new[] { "mBtnWatchAds", "mBtnIgnoreAds" } }, { "CourierPopup.mSimpleOption", new[] { "mBtnConfirm" } },
+            // The artifact remake's cards show, move and hide with their parts (RerollArtifactPopup.onDidShow, selectItem).
+            { "RerollArtifactPopup.mItem1", new[] { "mStarsGroup1", "mStarsGrid1", "mImgIconBg1", "mImgIcon1", "mTxtName1", "mTxtDescription1", "mBtnSelect1" } },
+            { "RerollArtifactPopup.mItem2", new[] { "mStarsGroup2", "mStarsGrid2", "mImgIconBg2", "mImgIcon2", "mTxtName2", "mTxtDescription2", "mBtnSelect2" } },
+            // The check-in's claim card goes after the claim with its texts, icon and button (DailyRewardPanel.DisableClaimCard).
+            { "DailyRewardPanel.mClaimCardShow", new[] { "mClaimCard.txtDay", "mClaimCard.txtAmount", "mClaimCard.imgRewardIcon", "mClaimCard.btnClaim" } },
+            // Values shown only with their holder: the gold pack's value, a result's rewards, a myth artifact's rank.
+            { "PowerUpInfoPopup.mValue", new[] { "mTxtValue", "mImgValue" } }, { "WorldBossFightEndPopup.mRewardsShow", new[] { "mRewardsGrid" } },
+            { "PurchaseArtifactPopup.mMythRankShow", new[] { "mTxtMythRank" } },
             // The question popup's answer labels are its buttons' (showOnlySelectAnswer hides one button).
             { "QuestionPopup.mBtnYes", new[] { "mTxtYes" } }, { "QuestionPopup.mBtnNo", new[] { "mTxtNo" } },
             // The settings screens: each sub-panel's content holds its controls (SettingPanel.PushPanel shows one at a time).
@@ -243,6 +257,8 @@ namespace Player
             "TutorialUI.blockInputLayer",
             // The settings' debug menu: nothing shows it.
             "SettingPanel.mDebugMenu",
+            // The chest's character show comes with a rank-up.
+            "ChestRewardPopup.mCharacterShow",
         };
 
         /// <summary>Resets the engine on the data folder, registers the scenes and loads the first one.</summary>
@@ -351,16 +367,20 @@ namespace Player
         /// <summary>Moves the owner's objects named in PARENTS (a held one with its holder) under their parent object, once both are there.</summary>
         private static void placeUnderParents(Component pOwner)
         {
-            string prefix = pOwner.GetType().Name + ".";
-            foreach (KeyValuePair<string, string[]> entry in PARENTS.Where(e => e.Key.StartsWith(prefix)))
+            // Entries are named by the type that declares the fields: the owner's own or a base (PurchaseCharacterPopupV2's).
+            for (Type type = pOwner.GetType(); type != null; type = type.BaseType)
             {
-                string path = entry.Key.Substring(prefix.Length);
-                Transform parent = path == "(parent)" ? pOwner.transform.parent : transformOf(pOwner, path);
-                foreach (string name in entry.Value)
+                string prefix = type.Name + ".";
+                foreach (KeyValuePair<string, string[]> entry in PARENTS.Where(e => e.Key.StartsWith(prefix)))
                 {
-                    Transform child = transformOf(pOwner, name);
-                    if (child != null && HELD_FIELDS.Contains(prefix + name)) child = child.parent;
-                    if (child != null && parent != null && child.parent != parent) child.SetParent(parent, false);
+                    string path = entry.Key.Substring(prefix.Length);
+                    Transform parent = path == "(parent)" ? pOwner.transform.parent : transformOf(pOwner, path);
+                    foreach (string name in entry.Value)
+                    {
+                        Transform child = transformOf(pOwner, name);
+                        if (child != null && HELD_FIELDS.Contains(prefix + name)) child = child.parent;
+                        if (child != null && parent != null && child.parent != parent) child.SetParent(parent, false);
+                    }
                 }
             }
         }

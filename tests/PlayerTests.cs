@@ -180,11 +180,19 @@ namespace Game.Tests
             Assert.Equal("tapped " + HUD, Program.run("tap " + HUD));
             Assert.Equal("tapped MenuUI/mObjectivePanel(Clone)/mButtonClosePanel", Program.run("tap MenuUI/mObjectivePanel(Clone)/mButtonClosePanel"));
 
-            // The chicken crosses into view, or comes again when the camera swept away from its path while it ran.
+            // The chicken crosses into view, or comes again when the camera swept away from its path while it ran. Its gift is a video
+            // gift, whose popup offers watching or ignoring the ad, and no confirm that pays the gift without it.
+            FieldInfo rewards = typeof(CourierRewardsGroup).GetField("rewards", BindingFlags.NonPublic | BindingFlags.Instance);
+            CourierRewardsGroup group = GameData.getInstance().courierRewardsGroup;
+            rewards.SetValue(group, ((System.Collections.Generic.List<CourierRewardDefinition>)rewards.GetValue(group)).FindAll(r => r.video));
             for (int i = 0; i < 3000 && !(courierOut() && inView(COURIER)); i++) Program.wait(0.1f);
             untilInputIsFree();
             Assert.StartsWith("tapped " + COURIER, Program.run("tap " + COURIER));
             Assert.False(courier.allowGetHit);
+            string popup = Program.run("show MenuUI/mCourierPopup(Clone)");
+            Assert.Contains("mBtnWatchAds", popup);
+            Assert.Contains("mBtnIgnoreAds", popup);
+            Assert.DoesNotContain("mBtnConfirm", popup);
         }
 
         [Fact]
