@@ -175,7 +175,7 @@ namespace Player
 
         /// <summary>
         /// Objects that sit under the object behind another field of the same owner, by "Owner.parentField" ("value.field" reaches
-        /// into a [Serializable] value, "(parent)" is the owner's own parent): the code shows and hides them with it.
+        /// into a [Serializable] value): the code shows and hides them with it.
         /// </summary>
         private static readonly Dictionary<string, string[]> PARENTS = new Dictionary<string, string[]>
         {
@@ -373,8 +373,7 @@ namespace Player
                 string prefix = type.Name + ".";
                 foreach (KeyValuePair<string, string[]> entry in PARENTS.Where(e => e.Key.StartsWith(prefix)))
                 {
-                    string path = entry.Key.Substring(prefix.Length);
-                    Transform parent = path == "(parent)" ? pOwner.transform.parent : transformOf(pOwner, path);
+                    Transform parent = transformOf(pOwner, entry.Key.Substring(prefix.Length));
                     foreach (string name in entry.Value)
                     {
                         Transform child = transformOf(pOwner, name);
