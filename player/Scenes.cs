@@ -57,7 +57,7 @@ namespace Player
         private static readonly HashSet<string> HELD_FIELDS = new HashSet<string>
         {
             "GameUI.btnRecommendAd", "ChestRewardPopup.mImgSkillIcon", "PurchaseCharacterPopup.mImgSkillIcon", "LimitedPackShow.mTxtFakePrice",
-            "LimitedPackShow.mImgMainRewardIcon", "BasicPackShow.mTxtFakePrice", "ObjectiveProgress.mTxtRewardCurrency",
+            "LimitedPackShow.mImgMainRewardIcon", "BasicPackShow.mTxtFakePrice", "BasicPackPopup.mTxtFakePrice", "ObjectiveProgress.mTxtRewardCurrency",
             "OfflineGoldPopup.mTxtGemValue", "PiggyInfo.txtLevel",
             "ResetDetailPopup.mBtnResetWithCost", "AdventureInfoNote.mTxtDescription",
             "SkinItem.mTxtPrice", "SkinManagerPanel.mTxtSkinCost",
@@ -175,7 +175,7 @@ namespace Player
 
         /// <summary>
         /// Objects that sit under the object behind another field of the same owner, by "Owner.parentField" ("value.field" reaches
-        /// into a [Serializable] value): the code shows and hides them with it.
+        /// into a [Serializable] value, a list names its first entry, a held field its holder): the code shows and hides them with it.
         /// </summary>
         private static readonly Dictionary<string, string[]> PARENTS = new Dictionary<string, string[]>
         {
@@ -201,6 +201,28 @@ namespace Player
             // Values shown only with their holder: the gold pack's value, a result's rewards, a myth artifact's rank.
             { "PowerUpInfoPopup.mValue", new[] { "mTxtValue", "mImgValue" } }, { "WorldBossFightEndPopup.mRewardsShow", new[] { "mRewardsGrid" } },
             { "PurchaseArtifactPopup.mMythRankShow", new[] { "mTxtMythRank" } },
+            // Template lists' blank entries sit where the code obtains their clones: the boss rewards' grid, the artifact stars' grid,
+            // the silo block that PiggyInfo.active switches.
+            { "WorldBossFightEndPopup.mRewardsGrid", new[] { "mRewardsIcon" } }, { "PurchaseArtifactPopup.mStarsGrid", new[] { "mStars" } },
+            { "PiggyDealPopup.mLevel1Info.txtLevel", new[] { "mLevel1Info.txtDescriptions" } },
+            { "PiggyDealPopup.mLevel2Info.txtLevel", new[] { "mLevel2Info.txtDescriptions" } },
+            // Prices, levels and values inside the box, button or holder that the code switches.
+            { "PiggyDealPopup.mBtnBuy", new[] { "mTxtPrice" } }, { "ObjectiveProgress.mTxtRewardCurrency", new[] { "mImgRewardCurrency" } },
+            { "ShopItemCard.mItemLevel", new[] { "mTxtItemLevel" } }, { "StorePanel.mSkinsBox", new[] { "mTxtEventCountdown", "mSkinsGrid" } },
+            { "PurchaseCharacterPopup.mBtnOption1", new[] { "mTxtOption1", "mTxtOption1Price" } },
+            { "PurchaseCharacterPopup.mBtnOption2", new[] { "mTxtOption2", "mTxtOption2Price" } },
+            { "ResetDetailPopup.mBtnResetWithCost", new[] { "mTxtPrice", "mTxtOptionDescription" } }, { "CharacterCard.levelHub", new[] { "levelText" } },
+            { "ItemInfoBoard.bLevelUp", new[] { "tLevelUpPrice" } }, { "ItemInfoBoard.bRankUp", new[] { "tRankUpPrice" } },
+            { "CasinoPanel.mPriceBox", new[] { "mTxtPrice", "mImgCurrencyIcon" } },
+            // An artifact card's buy hub holds its button and background, the button its cost; the myth rank shows with its box.
+            { "ArtifactCard.buyNewHub", new[] { "buttonBuy", "background" } },
+            { "ArtifactCard.buttonBuy", new[] { "costText", "currencyIcon", "buttonImage", "costTextOutline" } },
+            { "ArtifactCard.mythRankShow", new[] { "txtMythRank" } },
+            // The boss bar: a solo boss's health, a world boss's damage (BigBossHp.startGame shows one of the two).
+            { "BigBossHp.hpShow", new[] { "bigBossHpProgress", "bigBossHpBloom", "bigBossStage", "bigBossHpStage", "bigBossHpBackground", "bossHeartAnimation" } },
+            { "BigBossHp.dmgShow", new[] { "txtSessionDmgReceived" } },
+            // The hero show-off's model shows and hides with its backdrop (CanvasFX.HideShowOffCharacter switches only the image).
+            { "CanvasFX.mImgShowOffCharacter", new[] { "mShowOffCharacterModel" } },
             // The question popup's answer labels are its buttons' (showOnlySelectAnswer hides one button).
             { "QuestionPopup.mBtnYes", new[] { "mTxtYes" } }, { "QuestionPopup.mBtnNo", new[] { "mTxtNo" } },
             // The settings screens: each sub-panel's content holds its controls (SettingPanel.PushPanel shows one at a time).
@@ -259,6 +281,8 @@ namespace Player
             "SettingPanel.mDebugMenu",
             // The chest's character show comes with a rank-up.
             "ChestRewardPopup.mCharacterShow",
+            // The hero show-off comes with a hero reward or a skin; a limited pack shows only the reward groups it fills.
+            "CanvasFX.mImgShowOffCharacter", "LimitedPackShow.mRewardsShow",
         };
 
         /// <summary>Resets the engine on the data folder, registers the scenes and loads the first one.</summary>
@@ -377,7 +401,6 @@ namespace Player
                     foreach (string name in entry.Value)
                     {
                         Transform child = transformOf(pOwner, name);
-                        if (child != null && HELD_FIELDS.Contains(prefix + name)) child = child.parent;
                         if (child != null && parent != null && child.parent != parent) child.SetParent(parent, false);
                     }
                 }
@@ -408,13 +431,20 @@ namespace Player
             return "";
         }
 
-        /// <summary>The object behind a field of pOwner; "value.field" reaches into a [Serializable] value.</summary>
+        /// <summary>The object behind a field of pOwner ("value.field" reaches into a [Serializable] value): a list's first entry, a held
+        /// field's holder.</summary>
         private static Transform transformOf(Component pOwner, string pField)
         {
             object value = pOwner;
+            FieldInfo field = null;
             foreach (string name in pField.Split('.'))
-                value = value?.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(value);
-            return (value as Component)?.transform ?? (value as GameObject)?.transform;
+            {
+                field = value?.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                value = field?.GetValue(value);
+            }
+            if (value is System.Collections.IList list) value = list.Count > 0 ? list[0] : null;
+            Transform found = (value as Component)?.transform ?? (value as GameObject)?.transform;
+            return found != null && HELD_FIELDS.Contains(field.DeclaringType.Name + "." + field.Name) ? found.parent : found;
         }
 
         private static Type elementType(Type pType)

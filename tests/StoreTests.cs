@@ -45,6 +45,11 @@ namespace Game.Tests
             Assert.NotNull(asked);
             // Granted once.
             Assert.Equal(0, (before + reward).CompareTo(gems()));
+
+            // The gem pack that PromotionPackShow offers after a chest comes in its popup, also when it is not on sale.
+            MenuUI.instance.showBasicPackPopup(GameData.getInstance().shopItemsGroup.getShopItemDataById(1));
+            Program.wait(1);
+            Assert.True(Program.find("MenuUI/mBasicPackPopup(Clone)").activeInHierarchy);
         }
 
         [Fact]
