@@ -439,7 +439,10 @@ namespace Player
             FieldInfo field = null;
             foreach (string name in pField.Split('.'))
             {
-                field = value?.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                // A base type's private field is found only on that type (PurchaseCharacterPopupV2's options).
+                field = null;
+                for (Type type = value?.GetType(); field == null && type != null; type = type.BaseType)
+                    field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 value = field?.GetValue(value);
             }
             if (value is System.Collections.IList list) value = list.Count > 0 ? list[0] : null;
