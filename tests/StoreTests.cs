@@ -6,7 +6,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The store's in-app packs (J11): the billing stand-in answers unpaid unless the test's own call answers; its chests (J13).</summary>
+    /// <summary>The store's in-app packs (J11): the billing stand-in answers unpaid unless the test's own call answers; its chests (J13),
+    /// daily hero offers (J07) and silo (J12); the skins the team screen sells (J15) and the casino's wheel (J21).</summary>
     public class StoreTests
     {
         private const string PACK = "MenuUI/StorePanel/mGemsGrid/mShopItemPrefab";
@@ -91,6 +92,129 @@ namespace Game.Tests
             }
             Assert.True(heroCards > 0);
             Assert.True(currencyCardsAfterAHero > 0);
+        }
+
+        [Fact]
+        public void J07_AHeroCardCostsItsPriceInGemsAndRaisesTheNext_TooFewGemsBuyNothing()
+        {
+            const string OFFER = "MenuUI/StorePanel/mDailyOffersGrid/mCharacterOfferPrefab", POPUP = "MenuUI/PurchaseCharacterPopupV2";
+            PlayerTests.startToTap();
+            PlayerTests.completeTutorials();
+            PlayerTests.enterGame();
+            Program.run("tap GameUI/btnStorePanel");
+            Program.wait(3);
+            int price = int.Parse(Program.find(OFFER + "/mTxtCost").GetComponent<Text>().text);
+            // Gems for one card, and too few for a second one even at the same price.
+            GameData.getInstance().getCurrencyGroup().addGem(new BigNumberAlpha(2 * price - 1));
+            BigNumberAlpha before = gems();
+            Program.run("tap " + OFFER + "/mBtnOffer");
+            Program.wait(1);
+            Assert.Equal("tapped " + POPUP + "/mBtnOption1", Program.run("tap " + POPUP + "/mBtnOption1"));
+            Program.wait(2);
+            Assert.Equal(0, (before - price).CompareTo(gems()));
+            string next = Program.find(POPUP + "/mTxtOption1Price").GetComponent<Text>().text;
+            Assert.True(int.Parse(next) > price);
+
+            // The next card is refused: the popup gives way to the store, and nothing is paid or bought.
+            BigNumberAlpha left = gems();
+            Program.run("tap " + POPUP + "/mBtnOption1");
+            Program.wait(1);
+            Assert.False(Program.find(POPUP).activeSelf);
+            Assert.Equal(0, left.CompareTo(gems()));
+            Assert.Equal("19/20", Program.find(OFFER + "/mTxtLimitBuy").GetComponent<Text>().text);
+            Assert.Equal(next, Program.find(OFFER + "/mTxtCost").GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void J12_TheSiloPurchaseEndsUnpaidAndTheSiloKeepsItsLevel()
+        {
+            const string POPUP = "MenuUI/mPiggyDealPopup(Clone)";
+            PlayerTests.startToTap();
+            PlayerTests.completeTutorials();
+            PlayerTests.enterGame();
+            Program.run("tap GameUI/btnStorePanel");
+            Program.wait(3);
+            // The store's piggy row opens the silo's offer, whose button asks the billing for the silo's package.
+            Program.run("tap MenuUI/StorePanel/mPiggyBanksGrid/mShopItemPrefab(Clone)/mBtnBuy");
+            Program.wait(1);
+
+            string asked = null;
+            GamePayment.testPaymentAnswer = pPackage => { asked = pPackage; return false; };
+            try
+            {
+                Assert.Equal("tapped " + POPUP + "/mBtnBuy", Program.run("tap " + POPUP + "/mBtnBuy"));
+                Program.wait(1);
+            }
+            finally
+            {
+                GamePayment.testPaymentAnswer = null;
+            }
+            Assert.Equal(GameData.getInstance().shopItemsGroup.getShopItemDataById(4).iapPackage, asked);
+            Assert.Equal(0, GameData.getInstance().getGamePlayGroup().getSiloLevel());
+            Assert.Equal("1", Program.find(POPUP + "/mTxtLevel").GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void J15_ASkinBoughtWithGemsIsOwnedAndEquipped_TooFewGemsBuyNothing()
+        {
+            const string PANEL = "MenuUI/mSkinManagerPanel(Clone)", CLASSIC = PANEL + "/mItemsGrid/mSkinItems", ELITE = PANEL + "/mItemsGrid/mSkinItems(Clone)";
+            PlayerTests.startToTap();
+            PlayerTests.completeTutorials();
+            PlayerTests.enterGame();
+            GameData data = GameData.getInstance();
+            CharacterData hero = data.getAlliesGroup().getUnitById(data.getGamePlayGroup().getEquippedAllies().getValueAt(0));
+            SkinData elite = data.skinsGroup.GetSkins(hero.getId()).Find(pSkin => pSkin.baseData.skinName == "elite");
+            data.getCurrencyGroup().addGem(new BigNumberAlpha(elite.baseData.gemPrice - 1));
+            int classic = hero.getCurrentSkinId();
+            // The team screen opens on the first hero; the skins' panel lists Classic (worn) and Elite.
+            Program.run("tap GameUI/btnCharactersPanel");
+            Program.wait(1);
+            Program.run("tap MenuUI/mEquipCharacterScene(Clone)/framePrefabs(Clone)/contentHub/equipCharacterView(Clone)/btnSkin");
+            Program.wait(1);
+            // Elite costs a gem more than the player has: its buy button is greyed, and a tap on it buys nothing.
+            Program.run("tap " + ELITE + "/mBtnSelect");
+            Program.run("tap " + PANEL + "/mBtnBuy");
+            Assert.Equal(0, gems().CompareTo(elite.baseData.gemPrice - 1));
+            Assert.False(elite.unlocked);
+            Assert.Equal(classic, hero.getCurrentSkinId());
+
+            // With the price in gems, Elite chosen again is bought and worn.
+            data.getCurrencyGroup().addGem(new BigNumberAlpha(1L));
+            Program.run("tap " + CLASSIC + "/mBtnSelect");
+            Program.run("tap " + ELITE + "/mBtnSelect");
+            Assert.Equal("tapped " + PANEL + "/mBtnBuy", Program.run("tap " + PANEL + "/mBtnBuy"));
+            Assert.Equal(0, gems().CompareTo(0));
+            Assert.True(elite.unlocked);
+            Assert.Equal(elite.getId(), hero.getCurrentSkinId());
+            Assert.True(Program.find(ELITE + "/mImgSelectionMark").activeSelf);
+            Assert.False(Program.find(CLASSIC + "/mImgSelectionMark").activeSelf);
+        }
+
+        [Fact]
+        public void J21_TheFreeSpinPaysTheWheelsItemAndStartsItsWait_ASpinWithoutGemsOpensTheStore()
+        {
+            const string CASINO = "MenuUI/mCasinoPanel(Clone)";
+            PlayerTests.startToTap();
+            PlayerTests.completeTutorials();
+            PlayerTests.enterGame();
+            GameData data = GameData.getInstance();
+            // A wheel whose only prize is its 20 gems (a new game has no gems and its free spin ready).
+            data.rewardGroup.getCasinoData().RemoveAll(pReward => pReward.id != 0);
+            Program.run("tap GameUI/btnCasino");
+            Program.wait(1);
+            Assert.Equal("tapped " + CASINO + "/mBtnSpin", Program.run("tap " + CASINO + "/mBtnSpin"));
+            // The wheel turns for 6 s of game time (held while the game is paused) and then pays.
+            for (int i = 0; i < 300 && gems().CompareTo(0) == 0; i++) Program.wait(0.1f);
+            Assert.Equal(0, gems().CompareTo(20));
+            Assert.InRange(data.getFreeSpinCooldown(), 23 * 3600, 24 * 3600);
+            Assert.StartsWith("Free in: 23:59:", Program.find(CASINO + "/mTxtFreeSpinCountdown").GetComponent<Text>().text);
+
+            // The next spin costs 60 gems: with 20 the button takes the player to the store instead.
+            Assert.Equal("tapped " + CASINO + "/mBtnSpin", Program.run("tap " + CASINO + "/mBtnSpin"));
+            Program.wait(1);
+            Assert.False(Program.find(CASINO).activeSelf);
+            Assert.True(Program.find("MenuUI/StorePanel").activeSelf);
+            Assert.Equal(0, gems().CompareTo(20));
         }
     }
 }
