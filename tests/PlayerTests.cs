@@ -140,13 +140,21 @@ namespace Game.Tests
             Assert.Equal(2, GameData.getInstance().getGamePlayGroup().getEquippedAllies().getValueAt(2));
         }
 
-        /// <summary>A game launched anew: the intro that opens it plays once a launch (the scene starts behind the transition's black layer).</summary>
-        private static void startLaunched()
+        /// <summary>A game launched anew on pDataPath (or a new folder), past its tutorials: the intro that opens it plays once a launch
+        /// (the scene starts behind the transition's black layer, which the intro's end lifts).</summary>
+        private static string startLaunched(string pDataPath = null)
         {
-            typeof(IntroManager).GetField("mJustStartedGame", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
-            startToTap();
+            string dataPath = launchToTap(pDataPath);
             completeTutorials();
             enterGame();
+            return dataPath;
+        }
+
+        /// <summary>As startToTap, for a launch: the game scene that opens next plays the intro.</summary>
+        private static string launchToTap(string pDataPath = null)
+        {
+            typeof(IntroManager).GetField("mJustStartedGame", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
+            return startToTap(pDataPath);
         }
 
         // The intro holds game time, and it and the stage transitions take no input (nor the back key), while they play.
@@ -266,6 +274,117 @@ namespace Game.Tests
             untilInputIsFree();
             Program.run("back");
             Assert.True(Program.find("SuperUI/questionPopup").activeSelf);
+        }
+
+        [Fact]
+        public void J23_MusicSwitchedOffStaysOffAfterARestart()
+        {
+            const string MUSIC = "MenuUI/mSettingPanel(Clone)/content/mToggleMusic";
+            string dataPath = startLaunched();
+            untilInputIsFree();
+            Program.run("tap GameUI/btnSettingPanel");
+            Assert.Equal("tapped " + MUSIC + "/mButton", Program.run("tap " + MUSIC + "/mButton"));
+            Assert.False(SoundManager.getInstance().isMusicEnable());
+            Assert.Equal("quitting", Program.run("quit"));
+
+            startLaunched(dataPath);
+            Assert.False(SoundManager.getInstance().isMusicEnable());
+            untilInputIsFree();
+            Program.run("tap GameUI/btnSettingPanel");
+            string shown = Program.run("show " + MUSIC);
+            Assert.Contains(MUSIC + "/mButton (button)", shown);
+            Assert.DoesNotContain(MUSIC + "/mView/onState", shown);
+        }
+
+        [Fact]
+        public void J25_TheSkillStepIsCompletedByFollowingItAndStaysDoneAfterARestart()
+        {
+            const string MESSAGE = "TutorialUI/blockInputLayer/messageBoard/message";
+            System.Func<string, bool> says = pText => Program.find(MESSAGE).activeInHierarchy && Program.find(MESSAGE).GetComponent<Text>().text == pText;
+            string dataPath = launchToTap();
+            // Past the opening message: the skill step comes next, once the first hero can cast.
+            GameData.getInstance().tutGroup.setTutCompleted(9);
+            enterGame();
+            for (int i = 0; i < 600 && !says(Lang.get(197)); i++) Program.wait(0.1f);
+            Assert.Equal("tapped " + SLOT + "/skillButton", Program.run("tap " + SLOT + "/skillButton"));
+            for (int i = 0; i < 50 && !says(Lang.get(198)); i++) Program.wait(0.1f);
+            Assert.False(GameData.getInstance().tutGroup.isTutCompleted(0));
+            Program.run("tap TutorialUI");
+            Program.wait(0.5f);
+            Assert.True(GameData.getInstance().tutGroup.isTutCompleted(0));
+            Assert.Equal("quitting", Program.run("quit"));
+
+            launchToTap(dataPath);
+            enterGame();
+            untilInputIsFree();
+            Program.wait(5);
+            Assert.True(GameData.getInstance().tutGroup.isTutCompleted(0));
+            Assert.False(says(Lang.get(197)));
+        }
+
+        [Fact]
+        public void J26_TheFirstIntroHasNoSkipAndEndsByItself_StartedAgainItsSkipShowsAtOnceAndOneTapCloses()
+        {
+            const string INTRO = "SuperUI/introManager";
+            System.Func<bool> playing = () => Program.find(INTRO).activeSelf;
+            string dataPath = launchToTap();
+            Program.run("tap LoadingScene/btnTapAnyWhere");
+            for (int i = 0; i < 100 && !playing(); i++) Program.wait(0.05f);
+            Program.wait(0.05f);
+            Assert.NotNull(Program.find(INTRO + "/introsCinematic_0(Clone)"));
+            Assert.False(Program.find(INTRO + "/mBtnSkip").activeSelf);
+            Assert.Equal(0, Time.timeScale);
+            // It stops at its wait point, shows the skip button there, and goes on and ends 6 s after each of its two events.
+            for (int i = 0; i < 300 && playing(); i++) Program.wait(0.1f);
+            Assert.False(playing());
+            Assert.Equal(1, Time.timeScale);
+            Assert.Equal("quitting", Program.run("quit"));
+
+            // Seen before: the button shows at once, and a tap before the wait point closes the intro.
+            launchToTap(dataPath);
+            Program.run("tap LoadingScene/btnTapAnyWhere");
+            for (int i = 0; i < 100 && !playing(); i++) Program.wait(0.05f);
+            Program.wait(0.05f);
+            Assert.Equal("tapped " + INTRO + "/mBtnSkip", Program.run("tap " + INTRO + "/mBtnSkip"));
+            Assert.False(playing());
+            Assert.Equal(1, Time.timeScale);
+        }
+
+        [Fact]
+        public void J33_ADamagedSaveOpensTheErrorPopupWhoseButtonSendsOneReportMailAndQuits()
+        {
+            const string POPUP = "SuperUI/messagePopup";
+            string dataPath = startToTap();
+            Assert.Equal("quitting", Program.run("quit"));
+            // The gold saved as a text that is no number.
+            StringData gold = (StringData)GameData.getInstance().getCurrencyGroup().getChildDatas().Find(d => d is StringData);
+            gold.setValue("damaged");
+            gold.save();
+            gold.commit();
+
+            // Loading it throws in the loading scene: the popup shows and holds game time.
+            startToTap(dataPath);
+            Assert.True(Program.find(POPUP).activeInHierarchy);
+            Assert.Equal(0, Time.timeScale);
+            // The mail goes out through the device's mail app (a mailto: link), with the exception in its body.
+            var mails = new System.Collections.Generic.List<string>();
+            Application.logMessageReceived += (pText, pTrace, pType) => { if (pText.StartsWith("OpenURL: mailto:")) mails.Add(pText); };
+            Assert.Equal("tapped " + POPUP + "/mBtnSendEmail", Program.run("tap " + POPUP + "/mBtnSendEmail"));
+            Assert.Single(mails);
+            Assert.StartsWith("OpenURL: mailto:" + GameConfig.emailTo + "?", mails[0]);
+            Assert.Contains("damaged", System.Uri.UnescapeDataString(mails[0]));
+            Assert.True(Engine.QuitRequested);
+        }
+
+        [Fact]
+        public void J34_WithDebugOffTheDebugPanelRemovesItselfAndOffersNoCheat()
+        {
+            // The panel is a root of the game scene, with its cheat buttons under it.
+            startLaunched();
+            Assert.NotNull(GameManager.instance);
+            Assert.Null(Program.find("DebugManager"));
+            Assert.Empty(Object.FindObjectsOfType<DebugManager>());
+            Assert.StartsWith("tap: no object at", Program.run("tap DebugManager/btnCheat_1kGem"));
         }
     }
 }
