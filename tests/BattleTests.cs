@@ -30,7 +30,7 @@ namespace Game.Tests
             for (int i = 0; i < 2; i++) data.getAlliesGroup().getUnitById(data.getGamePlayGroup().getEquippedAllies().getValueAt(i)).setLevel(pLevel);
         }
 
-        private static string text(string pPath)
+        public static string text(string pPath)
         {
             return Program.find(pPath).GetComponent<Text>().text;
         }

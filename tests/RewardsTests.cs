@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using IdleDefense;
 using Player;
@@ -23,19 +22,13 @@ namespace Game.Tests
 
         public RewardsTests()
         {
-            resetServerState();
+            ServerTests.resetServerState();
         }
 
         public void Dispose()
         {
             mServer?.Dispose();
-            resetServerState();
-        }
-
-        // RServer keeps its clock, login and pending requests in statics: ServerTests' own reset.
-        private static void resetServerState()
-        {
-            typeof(ServerTests).GetMethod("resetServerState", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            ServerTests.resetServerState();
         }
 
         /// <summary>Starts the game server's stand-in where the tests point the game (GAME_SERVER_URL), with no seasonal event, then a new
@@ -49,7 +42,7 @@ namespace Game.Tests
                 File.WriteAllText(config, "{\"dateShiftDays\": 0}");
                 mServer = GameServer.Host.start(new Uri(Environment.GetEnvironmentVariable("GAME_SERVER_URL")).Port, config, Path.Combine(folder, "server"));
             }
-            resetServerState();
+            ServerTests.resetServerState();
             PlayerTests.startToTap(null, pPlayer);
             for (int i = 0; i < 300 && !(RServer.getCurrentTime() != null && (RServer.connected || pPlayer == "")); i++)
             {

@@ -81,7 +81,7 @@ namespace Game.Tests
         }
 
         /// <summary>RServer keeps its clock, login and pending requests in statics: each test starts from none.</summary>
-        private static void resetServerState()
+        internal static void resetServerState()
         {
             Type server = typeof(RServer);
             server.GetField("mStartSeverTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);

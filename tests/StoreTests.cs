@@ -112,7 +112,7 @@ namespace Game.Tests
             Assert.Equal("tapped " + POPUP + "/mBtnOption1", Program.run("tap " + POPUP + "/mBtnOption1"));
             Program.wait(2);
             Assert.Equal(0, (before - price).CompareTo(gems()));
-            string next = Program.find(POPUP + "/mTxtOption1Price").GetComponent<Text>().text;
+            string next = Program.find(POPUP + "/mBtnOption1/mTxtOption1Price").GetComponent<Text>().text;
             Assert.True(int.Parse(next) > price);
 
             // The next card is refused: the popup gives way to the store, and nothing is paid or bought.

@@ -15,14 +15,9 @@ namespace Game.Tests
         private const string RESET = "MenuUI/mArtifactScene(Clone)/mResetDetail(Clone)";
         private const string REMAKE = "MenuUI/mRerollArtifactPopup(Clone)";
 
-        public static BigNumberAlpha crystals()
+        private static BigNumberAlpha crystals()
         {
             return new BigNumberAlpha(GameData.getInstance().getCurrencyGroup().getCurrentCrystal());
-        }
-
-        public static string text(string pPath)
-        {
-            return Program.find(pPath).GetComponent<Text>().text;
         }
 
         [Fact]
@@ -44,7 +39,7 @@ namespace Game.Tests
 
             Assert.Equal("tapped " + ITEM_BOARD + "/bLevelUp", Program.run("tap " + ITEM_BOARD + "/bLevelUp"));
             Assert.Equal(2, weapon.getLevel());
-            Assert.Equal("Lv. 2", text(ITEM_BOARD + "/tCurrentHeader"));
+            Assert.Equal("Lv. 2", BattleTests.text(ITEM_BOARD + "/tCurrentHeader"));
             Assert.Equal(0, crystals().CompareTo(100));
 
             Program.run("tap " + ITEM_BOARD + "/bRankUpTab");
@@ -76,18 +71,20 @@ namespace Game.Tests
             Program.wait(1);
 
             // The first artifact (100 runes), shown in its popup; closed, the next card asks more.
-            Assert.Equal("100", text(ROW + "/listHub/artifactCardPrefab_0/costText"));
-            Assert.Equal("tapped " + ROW + "/listHub/artifactCardPrefab_0/buttonBuy", Program.run("tap " + ROW + "/listHub/artifactCardPrefab_0/buttonBuy"));
+            Assert.Equal("100", BattleTests.text(ROW + "/listHub/artifactCardPrefab_0/buyNewHub/buttonBuy/costText"));
+            Assert.Equal("tapped " + ROW + "/listHub/artifactCardPrefab_0/buyNewHub/buttonBuy", Program.run("tap " + ROW + "/listHub/artifactCardPrefab_0/buyNewHub/buttonBuy"));
             Assert.Equal(runes - 100, currencies.getCurrentRune());
             Assert.Equal(1, artifacts.getTotalArtifactUnlocked());
             Program.wait(3);
             Program.run("tap MenuUI/mPurchaseArtifactPopup(Clone)/mBtnSubmit");
             Program.wait(3);
-            Assert.True(int.Parse(text(ROW + "/listHub/artifactCardPrefab_1/costText")) > 100);
+            Assert.True(int.Parse(BattleTests.text(ROW + "/listHub/artifactCardPrefab_1/buyNewHub/buttonBuy/costText")) > 100);
+            // The owned card offers no buy button, nor its cost.
+            Assert.DoesNotContain("buttonBuy", Program.run("show " + ROW + "/listHub/artifactCardPrefab_0"));
 
             // The sixth slot, after the five a new game has, for 20 gems.
-            Assert.Equal("20", text(ROW + "[1]/listHub/artifactCardPrefab_0/costText"));
-            Program.run("tap " + ROW + "[1]/listHub/artifactCardPrefab_0/buttonBuy");
+            Assert.Equal("20", BattleTests.text(ROW + "[1]/listHub/artifactCardPrefab_0/buyNewHub/buttonBuy/costText"));
+            Program.run("tap " + ROW + "[1]/listHub/artifactCardPrefab_0/buyNewHub/buttonBuy");
             Assert.Equal(6, artifacts.getTotalSlots());
             Assert.Equal(0, (gems - 20).CompareTo(StoreTests.gems()));
 
@@ -97,11 +94,11 @@ namespace Game.Tests
             Assert.Equal("tapped " + ROW + "/artifactInfoBoard/buttonRemake", Program.run("tap " + ROW + "/artifactInfoBoard/buttonRemake"));
             Assert.True(currencies.getCurrentRune() < runes);
             Program.run("tap " + REMAKE + "/mBtnTapOutside");
-            string offered = text(REMAKE + "/mItem2/mTxtDescription2");
+            string offered = BattleTests.text(REMAKE + "/mItem2/mTxtDescription2");
             Assert.Equal("tapped " + REMAKE + "/mItem2/mBtnSelect2", Program.run("tap " + REMAKE + "/mItem2/mBtnSelect2"));
             Program.wait(3);
             Program.run("tap " + ROW + "/listHub/artifactCardPrefab_0/button");
-            Assert.Equal(offered, text(ROW + "/artifactInfoBoard/artifactDescription"));
+            Assert.Equal(offered, BattleTests.text(ROW + "/artifactInfoBoard/artifactDescription"));
         }
 
         /// <summary>Opens the artifact screen's go-home popup, taps pButton there and waits until the reset is done.</summary>
