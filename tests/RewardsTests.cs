@@ -53,7 +53,7 @@ namespace Game.Tests
         }
 
         /// <summary>Collects what the game logs from now on (the engine's stand-in logs each page opened, the sign-in stand-in each score and achievement).</summary>
-        public static List<string> recordLog(List<string> pLog = null)
+        private static List<string> recordLog(List<string> pLog = null)
         {
             List<string> log = pLog ?? new List<string>();
             Application.logMessageReceived += (pCondition, pStackTrace, pType) => log.Add(pCondition);
