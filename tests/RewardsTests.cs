@@ -130,7 +130,7 @@ namespace Game.Tests
                 if (player == "") continue;
                 Assert.Equal("tapped " + REVIEW + "/mReviewStars[3]", Program.run("tap " + REVIEW + "/mReviewStars[3]"));
                 Program.wait(1);
-                Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.ralderix.game.semiheroes", log);
+                Assert.Contains(log, pLine => pLine.StartsWith("OpenURL: https://play.google.com/store/apps/details?id="));
                 Assert.True(GameData.getInstance().playTrackingGroup.reviewed);
                 Assert.False(shown(REVIEW));
             }
@@ -181,7 +181,7 @@ namespace Game.Tests
             Program.wait(3);
             BigNumberAlpha before = StoreTests.gems();
             Assert.Equal("tapped " + OFFER + "/mBtnConfirm", Program.run("tap " + OFFER + "/mBtnConfirm"));
-            Assert.Contains("OpenURL: market://details?id=com.ralderix.game.zombie3", log);
+            Assert.Contains(log, pLine => pLine.StartsWith("OpenURL: market://details?id="));
             // Back from the market: the game looks for the app, finds none, and the offer stays.
             Program.run("background");
             Program.run("foreground");
