@@ -285,7 +285,10 @@ namespace IdleDefense
       if (getId() != 12)
       {
         if (shouldReset)
+        {
           mCurrentCount.addValue(-getNextTarget());
+          mCurrentCount.save();
+        }
       }
       else if (shouldReset)
       {
@@ -297,7 +300,10 @@ namespace IdleDefense
       mCurrentTarget.addValue(1);
       mCurrentTarget.save();
       if (currentTaget > max)
+      {
         mFinished.setValue(true);
+        mFinished.save();
+      }
 
       mObjectiveGroup.checkAchievements(-1);
       mObjectiveGroup.checkClaimableObjective();
@@ -459,6 +465,7 @@ namespace IdleDefense
     {
       base.reset(pAllCount);
       mCurrentTarget.setValue(1);
+      mCurrentTarget.save();
       if (pAllCount)
       {
         mCurrentCount.setValue(0);
