@@ -55,11 +55,10 @@ namespace IdleDefense
                 // the next respawn time zero, so replacements come as soon as the old ones free
                 // their units.
                 mJustSwitch = true;
-                // The count is read once because onDeath may report back through onQuantityChanged
+                // A copy of the list is walked because onDeath may report back through onQuantityChanged
                 // and shrink the list during the loop.
-                for (int i = mManageList.Count, j = 0; j < i; j++)
+                foreach (var ally in mManageList.ToArray())
                 {
-                    var ally = mManageList[j];
                     ally.onDeath(null);
                     ally.transform.position = new Vector3(10000, 10000);
                 }
