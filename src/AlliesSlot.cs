@@ -267,7 +267,7 @@ namespace IdleDefense {
         void upgrade(bool pAllIn) {
             if (mData != null) {
                 int pCurLevel = mData.getLevel();
-                BigNumberAlpha pTotalCost = calcUpgradeCost(pCurLevel);
+                BigNumberAlpha pTotalCost = mUpgradeFree ? BigNumberAlpha.Create(0) : mData.calcUpgradeCost(pCurLevel);
                 int pNewLevel = pCurLevel + 1;
 
                 CurrencyGroup pCurrency = GameData.getInstance().getCurrencyGroup();
