@@ -135,7 +135,7 @@ namespace IdleDefense
                     mythRankShow.SetActive(false);
                 }
             }
-            else if (pSlotIndex + 1 < pArtifactGroup.getMaxArtifactSlot())
+            else if (pSlotIndex < pArtifactGroup.getMaxArtifactSlot())
             {
                 if (pSlotIndex == nArtifactLength)
                 {
