@@ -384,7 +384,8 @@ namespace IdleDefense
                 {
                     data.setMythLevel(id, -1);
                 }
-                mArtifactList.save();
+                mMythArtifactList.save();
+                mMythIdsUnlocked.save();
                 onArtifactUnlockOrUpgrade();
                 return data;
             }
