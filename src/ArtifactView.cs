@@ -108,7 +108,7 @@ namespace IdleDefense
             // Like the reset popup, this panel is replaced by an instance under the scene, so
             // hidePanel in OnDisable and hideScene acts on the copy.
             mAttributesStaticPanel = Instantiate(mAttributesStaticPanel, mScene.transform);
-            mResetDetail.SetActive(false);
+            mAttributesStaticPanel.SetActive(false);
 
             // The note shows one stage below the unlock value, matching the >= check on
             // calcStage(399).
