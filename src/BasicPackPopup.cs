@@ -106,7 +106,7 @@ namespace IdleDefense
                     double lLeftTime = mPackData.getLeftTimeExpiration(mCurrentSeverTime.Value);
                     // When the deal runs out, show is called again so the popup drops the bonus;
                     // the loop then ends and the timer text is cleared.
-                    if(lLeftTime <= 0 && !mPackData.outOfDeal()){
+                    if(lLeftTime <= 0){
                         mTxtExpiration.text = string.Empty;
                         show(mPackData);
                         break;
@@ -154,6 +154,9 @@ namespace IdleDefense
                 }
             }catch{
                 FabricManager.LogUnExpectedException("BasicPackPopup:btnBuyPack_Pressed");
+                if(mProcessing){
+                    SuperUI.instance.showProcessingLayer(false);
+                }
                 mProcessing = false;
             }
         }
