@@ -218,9 +218,13 @@ namespace IdleDefense
             }
             catch
             {
-                // An exception clears the flag so the button is usable again, but the processing
-                // layer stays as it is.
+                // An exception clears the flag and hides the processing layer so the button is
+                // usable again.
                 FabricManager.LogUnExpectedException("BasickPackShow:btnBuyBasicPack_Pressed");
+                if (Application.platform != RuntimePlatform.Android)
+                {
+                    SuperUI.instance.showProcessingLayer(false);
+                }
                 mProcessing = false;
             }
         }
