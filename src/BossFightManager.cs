@@ -59,8 +59,15 @@ namespace IdleDefense
 
         public void resetSoloBosses()
         {
-            // Only the first boss entry is reset.
-            getBossFightInfoByIndex(0).reset();
+            // Every non-world boss entry is reset.
+            for (int i = 0, range = mInfoGroup.size(); i < range; i++)
+            {
+                BossFightInfo info = getBossFightInfoByIndex(i);
+                if (!info.getCharacterData().isWorldBoss())
+                {
+                    info.reset();
+                }
+            }
         }
 
         /// <summary>
