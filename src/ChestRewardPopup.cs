@@ -366,6 +366,7 @@ namespace IdleDefense
 
 				currentRank++;
 				currentRank += offsetRank;
+				offsetRank = 0;
 				mTxtBarValue.text = formatRank(currentRank);
 				yield return StartCoroutine(iEPlayRankUpFX(characterData, currentRank, rewardView));
 
