@@ -174,7 +174,12 @@ namespace IdleDefense
 				checkPrice();
 			}
 
+			bool wasInitialized = mInitialized;
 			mInitialized = true;
+			if (!wasInitialized && isActiveAndEnabled)
+			{
+				OnEnable();
+			}
 		}
 
 		public int getType()
