@@ -106,7 +106,7 @@ namespace IdleDefense
                 if (mBouncingCount <= maxBounce)
                 {
                     //Bounce from ground.
-                    speed.y *= -1;
+                    speed.y = -(speed.y + (accelerator.y + ACCELERATOR_GRAVITY) * time);
                     speed.y *= bounciness;
 
                     //Reset to origin state.
@@ -186,6 +186,7 @@ namespace IdleDefense
             bounciness = pBounciness;
             maxBounce = pMaxBounce;
             mDelay = pDelay;
+            friction = pFriction;
             accelerator = pAccelerator;
         }
 
