@@ -121,11 +121,13 @@ namespace IdleDefense
         /// </summary>
         private System.Collections.IEnumerator iEWaitForSyncServices(UnityAction pOnFinished)
         {
-            // The loading scene must exist here. Without it this coroutine fails on the null
-            // instance.
-            LoadingScene.instance.waitForConnection(true);
+            // The loading scene is optional here; the connection wait is shown only when it
+            // exists.
+            if (LoadingScene.instance != null)
+                LoadingScene.instance.waitForConnection(true);
             yield return StartCoroutine(iELoginGameSevice());
-            LoadingScene.instance.waitForConnection(false);
+            if (LoadingScene.instance != null)
+                LoadingScene.instance.waitForConnection(false);
             loginFirebase();
             FabricManager.SetUser(GPlayManager.userName, GPlayManager.userId, GPlayManager.email);
 
