@@ -1366,9 +1366,9 @@ namespace IdleDefense
             shakeScreen(1.25f, 1.5f);
             mSecondsToChangeStage = SECONDS_TO_SWITCH_STAGE;
 
-            if (mGameState == Constants.GAME_WIN)
+            if (mGameState == Constants.GAME_LOST)
             {
-                // On a win, the GOLD_WHEN_LOST roll pays the wave's collected gold multiplied by
+                // On a loss, the GOLD_WHEN_LOST roll pays the wave's collected gold multiplied by
                 // LOST_RECEIVE_X_PERCENT_GOLD.
                 var artifactData = mGameData.getArtifactGroup().getAlliesArtifactBonus();
                 var addition = artifactData.getAttribute((int)Constants.Artifact.Attribute.GOLD_WHEN_LOST);
