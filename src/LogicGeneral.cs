@@ -79,8 +79,8 @@ namespace IdleDefense {
           // see https://developer.valvesoftware.com/wiki/Projectile_Prediction
           float fudge = pPersonalScale > 0 ? pPersonalScale : 0.95f;
           float sqrtDiscriminant = Mathf.Sqrt(discriminant);
-          float t1 = fudge * (-E + sqrtDiscriminant) / D;
-          float t2 = fudge * (-E - sqrtDiscriminant) / D;
+          float t1 = fudge * (-E + sqrtDiscriminant) / (2f * D);
+          float t2 = fudge * (-E - sqrtDiscriminant) / (2f * D);
           t = Mathf.Min(t1, t2);
           // Prefers the smaller root, and falls back to the larger one only when the smaller is
           // not positive.
@@ -1042,9 +1042,8 @@ namespace IdleDefense {
       var critRate = pCharacter.getCritChance(); //from item only
 
       //10k is used as divider to get a scale percentage
-      var critBonusVal = (calcBonusValue(1, aBonus, iBonus, BuffData.ID_ATK_CRIT) - 100) * 1.5f;
-      // Crit rate is scaled by 1/10000 and only raises damage once the crit bonus term exceeds
-      // 100.
+      // A crit hits for 200 % raised by the crit damage bonus, as in AttackData.
+      var critBonusVal = calcBonusValue(200, aBonus, iBonus, BuffData.ID_ATK_CRIT);
       var critMult = BigNumberAlpha.Create(1 + (critRate * (critBonusVal - 100) / 10000));//counted from how many time will it doubled to this.
 
       BigNumberAlpha fDPS = fDamage * critMult / atkSpeed;
