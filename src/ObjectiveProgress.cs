@@ -710,7 +710,6 @@ namespace IdleDefense
 				.setEase(LeanTweenType.easeInOutCubic)
 				.setOnUpdate((float val) =>
 				{
-					mPlayingFX = false;
 					rect.SetX(val);
 				});
 		}
