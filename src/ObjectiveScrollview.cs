@@ -147,7 +147,7 @@ namespace IdleDefense
             yield return null;
             float normalize = pTargetIndex / (float)mNum;
             mScrollRect.verticalNormalizedPosition = 1f - normalize;
-            onVerticalScrollbarValueChanged(normalize);
+            onVerticalScrollbarValueChanged(1f - normalize);
             if (pTargetIndex > 3)
             {
                 float posY = mPrefabRT.rect.height * (pTargetIndex + 1) + 175f;
