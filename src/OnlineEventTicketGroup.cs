@@ -78,6 +78,10 @@ namespace IdleDefense
                 // add() may itself restart regen, and it stamps the current time when it adds
                 // below the cap.
                 add(ticketGained);
+                if (ticketGained > 0 && quantity < MAX_TICKET)
+                {
+                    mLastTimeRegenTicket.setValue(now.Value.AddSeconds(-remainOffset).ToString());
+                }
 
                 if (quantity < MAX_TICKET)
                 {
