@@ -192,7 +192,14 @@ namespace IdleDefense
 
             if (qty > 0)
             {
-                mPowerUpData.use(1);
+                if (mPowerUpData.getType() == 3)
+                {
+                    mPowerUpData.useOfflineGold(1, mGold);
+                }
+                else
+                {
+                    mPowerUpData.use(1);
+                }
                 success = true;
             }
             else
