@@ -305,6 +305,7 @@ namespace IdleDefense
                 updateRankInfo(nextTarget, nextTarget, currentRank);
                 currentRank++;
                 currentRank += offsetRank;
+                offsetRank = 0;
              
               
 
