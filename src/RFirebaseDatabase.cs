@@ -390,6 +390,8 @@ namespace IdleDefense
             mUserId = pUserId;
             mUserName = pUsername;
             mBackupData = new UserData(mUserId);
+            mCloudSumaryData = null;
+            hasCompareData = false;
         }
 
     }
