@@ -622,7 +622,7 @@ namespace IdleDefense
                 return;
             
 			StorageReference storageContent = GetStorageReference(pStoDef);
-            const long maxAllowedSize = 0;
+            const long maxAllowedSize = 16 * 1024 * 1024;
 
 			Task<byte[]> downloadWorker = storageContent.GetBytesAsync(maxAllowedSize,
 				new StorageProgress<DownloadState>(this.DisplayDownloadState),
@@ -664,7 +664,7 @@ namespace IdleDefense
         {
 
 			StorageReference storageRef = GetStorageReference(pStoDef);
-            const long maxAllowedSize = 0;
+            const long maxAllowedSize = 16 * 1024 * 1024;
 
 			Task<byte[]> downloadWorker = storageRef.GetBytesAsync(maxAllowedSize,
 				new StorageProgress<DownloadState>(this.DisplayDownloadState),

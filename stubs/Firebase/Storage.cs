@@ -74,13 +74,12 @@ namespace Firebase.Storage
             }));
         }
 
-        // A maximum of 0 or less sets no limit.
         public Task<byte[]> GetBytesAsync(long maxDownloadSizeBytes, StorageProgress<DownloadState> progressHandler, CancellationToken cancelToken)
         {
             return UnityEngine.Engine.Outside(Task.Run(() =>
             {
                 byte[] data = download(progressHandler, cancelToken);
-                if (maxDownloadSizeBytes > 0 && data.Length > maxDownloadSizeBytes)
+                if (data.Length > maxDownloadSizeBytes)
                     throw new StorageException(StorageException.ErrorDownloadSizeExceeded, 0, "The download exceeded the maximum allowed size of " + maxDownloadSizeBytes + " bytes.");
                 return data;
             }, cancelToken));
