@@ -508,7 +508,7 @@ namespace IdleDefense
 
         private static void sendRequest(WWWForm pForm, string pUrl, System.Action<RequestResponse> onResponsed, bool pEncryptOut){
             if (mWaitingRequests.Contains(pUrl))
-                return;
+                Debug.LogWarning("RServer: request already pending " + pUrl);
 
             mWaitingRequests.Add(pUrl);
 

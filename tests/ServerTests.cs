@@ -105,7 +105,7 @@ namespace Game.Tests
         /// <summary>Signs in as GameInit's editor user does and logs in to the server; returns the player id it gives.</summary>
         private static int login(string pUserId, string pName)
         {
-            // A new user makes GameInit log in itself; the same request sent while that one is out is dropped.
+            // A new user makes GameInit log in itself; the same request sent while that one is out is sent too.
             RServer.connected = false;
             GPlayManager.getInstance().fakeUser(pUserId, pName);
             RServer.login(null, false);
