@@ -241,9 +241,9 @@ namespace IdleDefense {
                     }
                 }
 
-                // Unlike getStarterPack, this loop does not check visible or type, so any limited
-                // pack with a positive duration can qualify.
-                if (!pack.outOfDeal() && pack.duration > 0f) {
+                // Unlike getStarterPack, this loop does not check visible or type, so any
+                // event-linked limited pack with a positive duration can qualify.
+                if ((pack.eventId == 1 || pack.eventId == 2) && !pack.outOfDeal() && pack.duration > 0f) {
                     bool promote = false;
                     if (!pack.isExpired(pServerTime)) {
                         promote = true;
