@@ -110,17 +110,29 @@ namespace IdleDefense
                 mRewardsShow[0].Initialize(gems);
                 mRewardsShow[0].SetActive(true);
             }
+            else
+            {
+                mRewardsShow[0].SetActive(false);
+            }
 
             if (consumable.Count > 0)
             {
                 mRewardsShow[1].Initialize(consumable);
                 mRewardsShow[1].SetActive(true);
             }
+            else
+            {
+                mRewardsShow[1].SetActive(false);
+            }
 
 			if (equipment.Count > 0)
 			{
 				mRewardsShow[2].Initialize(equipment);
 				mRewardsShow[2].SetActive(true);
+			}
+			else
+			{
+				mRewardsShow[2].SetActive(false);
 			}
 			
 			gameObject.SetActive(true);
