@@ -19,11 +19,11 @@ namespace IdleDefense {
 
         /// <summary>
         /// Skins sort by unlock condition first; within one condition unlockValue is compared
-        /// against the other skin's order.
+        /// against the other skin's unlockValue.
         /// </summary>
         public int CompareTo(SkinDefinition other) {
             if (unlockCondition == other.unlockCondition) {
-                return unlockValue.CompareTo(other.order);
+                return unlockValue.CompareTo(other.unlockValue);
             } else {
                 return unlockCondition.CompareTo(other.unlockCondition);
             }
