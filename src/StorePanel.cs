@@ -110,6 +110,7 @@ namespace IdleDefense
                 
             } else {
                 mContentRect.SetY(0);
+                mTargetedStore = -1;
                 reachedStore = true;
             }
 
@@ -348,11 +349,11 @@ namespace IdleDefense
             var powersUpSkill = powerUpGroup.getPowerupByType(POWER_UP_TYPE.INSTANT_SPAWN, true);
             var powersUpX2Gold = powerUpGroup.getPowerupByType(POWER_UP_TYPE.DOUBLE_GEM, true);
 
-            var total = powersUpSpeed.Count + powersUpDmg.Count + powersUpSkill.Count + powersUpX2Gold.Count;
             // One pass places at most one card of each of the four types, so the types alternate
-            // in the grid. The float division rounds the pass count up. For example, a total of 9
-            // gives passes 0, 1 and 2.
-            for (int i = 0; i < total/4f; i++) {
+            // in the grid. The pass count is the length of the longest list, so every card of
+            // each list is placed.
+            int passes = Mathf.Max(powersUpSpeed.Count, powersUpDmg.Count, powersUpSkill.Count, powersUpX2Gold.Count);
+            for (int i = 0; i < passes; i++) {
 
                 if (i < powersUpSpeed.Count) {
                     assignPowerUp(powersUpSpeed[i], mPowersupGrid, i);
