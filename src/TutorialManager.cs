@@ -62,6 +62,9 @@ namespace IdleDefense
 
             mProcessingTut.Clear();
             mIsProcessing = false;
+
+            Time.timeScale = 1;
+            mTutorialScene.setSceneVisible(false);
         }
 
         public void deactiveAll()
