@@ -441,7 +441,7 @@ namespace IdleDefense {
 		showArrow (pAlign, pTargetSize);
 		LeanTween.move (focusFX.hole.gameObject, pTo, durationSwipe).setIgnoreTimeScale(true)
 			.setOnUpdate(val=>{showArrow(pAlign, pTargetSize);enableArrowAnimation(false);})
-				.setOnComplete(()=>{ if(pLoop){ swipeFocus(pFrom, pTo, pLoop, pAlign);}});
+				.setOnComplete(()=>{ if(pLoop){ focusFX.hole.transform.position = pFrom.transform.position; swipeArrow(pTargetSize, pFrom, pTo, pLoop, pAlign);}});
 		return this;
 	}
 
