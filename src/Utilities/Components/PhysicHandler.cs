@@ -54,11 +54,11 @@ namespace Utilities.Components
 
         protected virtual void UpdatePhysic(float pSpeed)
         {
-            try
+            // Walking backwards lets RemoveAt drop stopped objects without skipping the next
+            // entry.
+            for (var i = momentumObjects.Count - 1; i >= 0; i--)
             {
-                // Walking backwards lets RemoveAt drop stopped objects without skipping the next
-                // entry.
-                for (var i = momentumObjects.Count - 1; i >= 0; i--)
+                try
                 {
                     if (!momentumObjects[i].stopped)
                     {
@@ -69,9 +69,12 @@ namespace Utilities.Components
                         momentumObjects.RemoveAt(i);
                     }
                 }
-            }
-            catch
-            {
+                catch (System.Exception ex)
+                {
+                    Debug.LogException(ex);
+                    if (i < momentumObjects.Count)
+                        momentumObjects.RemoveAt(i);
+                }
             }
 
             // An inactive object gets no FixedUpdate, so the handler sleeps until Run reactivates
