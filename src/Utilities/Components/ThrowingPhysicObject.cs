@@ -124,7 +124,7 @@ namespace Utilities.Components
                 //bounce around
                 if (mBouncingCount <= maxBounce)
                 {
-                    speed.y *= -1; //rebounce
+                    speed.y = -(speed.y + (accelerator.y + ACCELERATOR_GRAVITY) * flyTime); //rebounce
                     speed.y *= bounciness; //remove the speed based on the bounciness
                     // Restarting the clock makes the closed form start over from the landing
                     // point.
