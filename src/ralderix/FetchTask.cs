@@ -66,7 +66,7 @@ namespace ralderix
 
                 if (mData != null && mData.Length > 0)
                 {
-                    url = mAddress + "?data=" + (mDataEncryption != null ? mDataEncryption.encryptValue(data) : data);
+                    url = mAddress + "?data=" + System.Uri.EscapeDataString(mDataEncryption != null ? mDataEncryption.encryptValue(data) : data);
                 }
 
                 WWW www = new WWW(url);
