@@ -212,7 +212,11 @@ namespace IdleDefense {
 			} catch (Exception) {
 				FabricManager.LogUnExpectedException("SpeicalPackPopup:btnBuy_Pressed");
 
-				// Clears the flag so an exception does not lock the button for good.
+				// Clears the flag and hides the processing layer so an exception does not lock the
+				// button or the screen for good.
+				if (mProcessing) {
+					SuperUI.instance.showProcessingLayer(false);
+				}
 				mProcessing = false;
 			}
 		}
