@@ -665,9 +665,9 @@ namespace IdleDefense
                     quantity += newMaxViewAd * 3;
                     quantity = quantity > maxViewAd ? maxViewAd : quantity;
                     FreeData.remainingViewAd = quantity;
-                    FreeData.lastTimeAddViewAd = pServerTime.ToString();
-                    // The stamp is reset to now while the leftover part of the hour is
-                    // used only for the next wait. Example: 9000 s elapsed gives 9000 %
+                    FreeData.lastTimeAddViewAd = pServerTime.AddSeconds(-((int)remainWaitTime % totalSecond)).ToString();
+                    // The stamp keeps the leftover part of the hour, which also sets the
+                    // next wait. Example: 9000 s elapsed gives 9000 %
                     // 3600 = 1800, so the next check runs in 1800 s.
                     tinySec = totalSecond - (int)remainWaitTime % totalSecond;
                 }
