@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using IdleDefense;
 using Player;
 using ralderix;
@@ -23,6 +24,8 @@ namespace Game.Tests
             PlayerTests.startToTap();
             PlayerTests.completeTutorials();
             PlayerTests.enterGame();
+            // The store opens on the daily offers that GameUI's end-of-day badge targets.
+            MenuUI.instance.storePanel.setTargetStore(StorePanel.REGION_DAILY_OFFER, false);
             Program.run("tap GameUI/btnStorePanel");
             Program.wait(3);
             BigNumberAlpha reward = new BigNumberAlpha(Program.find(PACK + "/mTxtRewadAmount").GetComponent<Text>().text);
@@ -51,6 +54,14 @@ namespace Game.Tests
             MenuUI.instance.showBasicPackPopup(GameData.getInstance().shopItemsGroup.getShopItemDataById(1));
             Program.wait(1);
             Assert.True(Program.find("MenuUI/mBasicPackPopup(Clone)").activeInHierarchy);
+
+            // That target was spent by the opening: a later one (the chests' badge) is taken for the next.
+            Assert.Equal("tapped MenuUI/StorePanel/mBtnCloseStore", Program.run("tap MenuUI/StorePanel/mBtnCloseStore"));
+            MenuUI.instance.storePanel.setTargetStore(StorePanel.REGION_CHEST, false);
+            Assert.Equal(StorePanel.REGION_CHEST, MenuUI.instance.storePanel.GetTargetedStore());
+
+            // Outside both event windows (offline none is set) no pack is promoted as the event's pack.
+            Assert.Null(GameData.getInstance().shopItemsGroup.getEventPack(new System.DateTime(2030, 6, 15)));
         }
 
         [Fact]
@@ -60,7 +71,16 @@ namespace Game.Tests
             PlayerTests.startToTap();
             PlayerTests.completeTutorials();
             PlayerTests.enterGame();
-            GameData.getInstance().getCurrencyGroup().addGem(new BigNumberAlpha(1000L));
+            GameData data = GameData.getInstance();
+            // The chest's hero cards: one pick of 12 for a locked hero, two rank-ups at once (0 to 2, then 3).
+            CharacterData hero = data.getAlliesGroup().getAllCharacters().Find(pHero => pHero.getRarity() == 1 && pHero.getCurrentRank() == 0);
+            ChestRewardData cards = data.rewardGroup.getRewardOfChest(ChestType.GOLDEN)[1];
+            cards.chance = 1;
+            cards.ratios = new[] { 1 };
+            cards.rewardTypes = new[] { REWARD_TYPE.CHARACTER_RARE };
+            cards.rewardId = new[] { hero.getId() };
+            cards.rewardAmountMin = cards.rewardAmountMax = new[] { 12 };
+            data.getCurrencyGroup().addGem(new BigNumberAlpha(1000L));
             BigNumberAlpha before = gems();
             Program.run("tap GameUI/btnStorePanel");
             Program.wait(3);
@@ -77,7 +97,7 @@ namespace Game.Tests
             for (int i = 0; i < 12 && Program.find(POPUP).activeSelf; i++)
             {
                 Program.run("tap " + POPUP + "/mBtnGetReward");
-                Program.wait(2);
+                Program.wait(3);
                 string shown = Program.run("show " + POPUP);
                 string[] lines = shown.Split('\n');
                 if (System.Array.IndexOf(lines, POPUP + "/mHeroInfoBox") >= 0) heroCards++;
@@ -92,6 +112,9 @@ namespace Game.Tests
             }
             Assert.True(heroCards > 0);
             Assert.True(currencyCardsAfterAHero > 0);
+            // The hero card ends on the hero's rank.
+            Assert.Equal(3, hero.getCurrentRank());
+            Assert.Equal("3", Program.find(POPUP + "/mHeroInfoBox/mTxtBarValue").GetComponent<Text>().text);
         }
 
         [Fact]
@@ -123,6 +146,20 @@ namespace Game.Tests
             Assert.Equal(0, left.CompareTo(gems()));
             Assert.Equal("19/20", Program.find(OFFER + "/mTxtLimitBuy").GetComponent<Text>().text);
             Assert.Equal(next, Program.find(OFFER + "/mTxtCost").GetComponent<Text>().text);
+
+            // 12 cards given to a locked hero (as LogicGeneral gives a reward) rank it up twice at once, 0 to 2, then 3:
+            // the popup's rank label counts 1, 2, 3 until the popup closes.
+            CharacterData hero = GameData.getInstance().getAlliesGroup().getAllCharacters().Find(pHero => pHero.getCurrentRank() == 0);
+            LogicGeneral.collectRewards(REWARD_TYPE.CHARACTER, 12, hero.getId());
+            List<string> ranks = new List<string>();
+            for (int i = 0; i < 100 && Program.find(POPUP).activeSelf; i++)
+            {
+                string rank = Program.find(POPUP + "/mTxtBarValue").GetComponent<Text>().text;
+                if (ranks.Count == 0 || ranks[ranks.Count - 1] != rank) ranks.Add(rank);
+                Program.wait(0.1f);
+            }
+            Assert.Equal(new[] { "1", "2", "3" }, ranks);
+            Assert.Equal(3, hero.getCurrentRank());
         }
 
         [Fact]
