@@ -140,6 +140,10 @@ namespace Game.Tests
             GamePlayGroup play = GameData.getInstance().getGamePlayGroup();
             GameCharacterController hero = pools.getAliveTroops()[0];
             Assert.Equal(1, play.getCurrentWave());
+            // Artifacts that always pay back the gold collected from enemies when the allies' tower falls.
+            GameData.getInstance().getArtifactGroup().getAlliesArtifactBonus()
+                .setAttribute(IdleDefense.UpgradeUI.Constants.Artifact.Attribute.GOLD_WHEN_LOST, 100)
+                .setAttribute(IdleDefense.UpgradeUI.Constants.Artifact.Attribute.LOST_RECEIVE_X_PERCENT_GOLD, 1);
 
             // Clearing a wave starts the next one; the 5th wave of a stage brings a mini-boss.
             for (int wave = 2; wave <= 5; wave++)
@@ -159,19 +163,23 @@ namespace Game.Tests
             Program.wait(1);
             Assert.Equal(10, play.getCurrentWave());
 
-            // The enemy tower falls: the next stage starts at its first wave.
+            // The enemy tower falls: no lost-battle gold, and the next stage starts at its first wave.
+            int drops = Object.FindObjectsOfType<DropoutItem>().Length;
             enemyTower.getHit(new AttackInfo(hero, enemyTower.getHealthController().getHp()));
             Assert.Equal(CHARACTER_STATE.DIE, enemyTower.getCharacterState().getCurrentState());
+            Assert.Equal(drops, Object.FindObjectsOfType<DropoutItem>().Length);
             waitFor(() => play.getCurrentWave() != 10);
             Assert.Equal(11, play.getCurrentWave());
             Assert.Equal(2, game.currentStage);
 
-            // One wave on, the allies' tower falls: the stage replays from its first wave.
+            // One wave on, the allies' tower falls: the wave's gold drops as gifts and the stage replays from its first wave.
             clearEnemies(pools, hero);
             waitFor(() => play.getCurrentWave() != 11);
             Assert.Equal(12, play.getCurrentWave());
             TowerController alliesTower = game.getOpponentTower(GameCharacterType.ALLIES);
+            drops = Object.FindObjectsOfType<DropoutItem>().Length;
             alliesTower.getHit(new AttackInfo(pools.getAliveEnemies()[0], alliesTower.getHealthController().getHp()));
+            Assert.True(Object.FindObjectsOfType<DropoutItem>().Length > drops);
             waitFor(() => play.getCurrentWave() != 12);
             Assert.Equal(11, play.getCurrentWave());
             Assert.Equal(2, game.currentStage);

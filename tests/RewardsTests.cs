@@ -192,6 +192,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J17_TheLastTierClaimedIsSavedAsFinished()
+        {
+            const string PANEL = "MenuUI/mObjectivePanel(Clone)";
+            string dataPath = PlayerTests.startToTap();
+            PlayerTests.completeTutorials();
+            GameData data = GameData.getInstance();
+            // "Hero Trainer"'s ten tiers ask for a hero at level 10, 20, ... 100.
+            data.getAlliesGroup().getUnitById(data.getGamePlayGroup().getEquippedAllies().getValueAt(0)).setLevel(100);
+            PlayerTests.enterGame();
+            AchievementData trainer = data.objectiveGroup.achievementsData.getDataById<AchievementData>(1);
+            // The panel stops game time, so a claimed row's slide to its next tier ends only when the panel is reopened.
+            for (int tier = 1; tier <= 10; tier++)
+            {
+                Program.run("tap GameUI/btnObjectivePanel");
+                Program.run("tap " + PANEL + "/button[2]");
+                Program.wait(1);
+                Assert.Equal("tapped " + PANEL + "/mGrid/progressRootObj/mBtnClaim", Program.run("tap " + PANEL + "/mGrid/progressRootObj/mBtnClaim"));
+                Program.wait(1);
+                Assert.Equal(tier + 1, trainer.currentTaget);
+                Program.run("tap " + PANEL + "/mBtnClose");
+                Program.wait(1);
+            }
+            Assert.True(trainer.isFinished());
+
+            // No game save since: a new start from the stored save has it finished, so it pays no more.
+            PlayerPrefs.Save();
+            data = DataTests.startGame(dataPath);
+            Assert.True(data.objectiveGroup.achievementsData.getDataById<AchievementData>(1).isFinished());
+        }
+
+        [Fact]
         public void J32_ASignedInPlayersStageIsPostedAndAnAchievementUnlockedOnce_NobodySignedInPostsNothing()
         {
             const string PANEL = "MenuUI/mObjectivePanel(Clone)";
