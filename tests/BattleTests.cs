@@ -71,6 +71,23 @@ namespace Game.Tests
             Program.wait(0.1f);
             Assert.Equal(2, hero.getLevel());
             Assert.Equal(0, left.CompareTo(gold()));
+
+            // The free upgrade by chance is rolled when the label is set, and the tap pays what the label says.
+            BuffData bonus = GameData.getInstance().getArtifactGroup().getAlliesArtifactBonus();
+            bonus.setAttribute((int)Property.KEY.FREE_UPGRADE_ALLIE_BY_CHANCE, 100);
+            cost = hero.getUpgradeCost();
+            Assert.Equal(cost.GetKKKString(), text(SLOT + "/cost"));
+            GameData.getInstance().getCurrencyGroup().addGold(cost - left);
+            Program.run("tap " + SLOT + "/upgradeButton");
+            Program.wait(0.1f);
+            Assert.Equal(3, hero.getLevel());
+            Assert.Equal(0, gold().CompareTo(0));
+            Assert.Equal("FREE", text(SLOT + "/cost"));
+            bonus.setAttribute((int)Property.KEY.FREE_UPGRADE_ALLIE_BY_CHANCE, 0);
+            Program.run("tap " + SLOT + "/upgradeButton");
+            Program.wait(0.1f);
+            Assert.Equal(4, hero.getLevel());
+            Assert.Equal(0, gold().CompareTo(0));
         }
 
         [Fact]

@@ -99,6 +99,13 @@ namespace Game.Tests
             Program.wait(3);
             Program.run("tap " + ROW + "/listHub/artifactCardPrefab_0/button");
             Assert.Equal(offered, BattleTests.text(ROW + "/artifactInfoBoard/artifactDescription"));
+
+            // A myth artifact won at a milestone is in the save at once: a game loaded from it has it.
+            artifacts.unlockMythArtifact(1);
+            GameData reloaded = GameData.newInstance("g0", OneKeyDataSaver.create("gD", PrefFileData.create()));
+            reloaded.load();
+            reloaded.postLoad();
+            Assert.True(reloaded.getArtifactGroup().existMythicalArtifact(1));
         }
 
         /// <summary>Opens the artifact screen's go-home popup, taps pButton there and waits until the reset is done.</summary>
