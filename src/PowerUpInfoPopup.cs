@@ -98,8 +98,8 @@ namespace IdleDefense
             mTxtDescription.text = mPowerUpData.getDetailDescription();
 
             int type = mPowerUpData.getType();
-            // Type 3 is offline gold, the only kind that shows a gold value.
-            if (type == 3)
+            // Offline gold is the only kind that shows a gold value.
+            if (type == PowerUpTypeConfig.PowerUpType.OfflineGold)
             {
                 mValue.SetActive(true);
                 if (mGold == null)
@@ -192,7 +192,7 @@ namespace IdleDefense
 
             if (qty > 0)
             {
-                if (mPowerUpData.getType() == 3)
+                if (mPowerUpData.getType() == PowerUpTypeConfig.PowerUpType.OfflineGold)
                 {
                     mPowerUpData.useOfflineGold(1, mGold);
                 }
@@ -215,25 +215,25 @@ namespace IdleDefense
 
                     switch (mPowerUpData.getType())
                     {
-                        case 1:	//POWER_UP_TYPE_AUTO_SKILL
+                        case PowerUpTypeConfig.PowerUpType.AutoUpgrade:
                             mPowerUpData.use(0);
                             RFirebaseManager.LogEvent("total_gem_spent_to_auto_skill", "total_gem", (long)mPowerUpData.getGemPrice(), true);
                             break;
-                        case 2: //POWER_UP_TYPE_TEMPORARY_BOOST_DAMAGE
+                        case PowerUpTypeConfig.PowerUpType.DamageBoost:
                             mPowerUpData.use(0);
                             RFirebaseManager.LogEvent("total_gem_spent_to_boost_dmg", "total_gem", (long)mPowerUpData.getGemPrice(), true);
                             break;
-                        case 3: //POWER_UP_TYPE_OFFLINE_GOLD
+                        case PowerUpTypeConfig.PowerUpType.OfflineGold:
                             // Offline gold pays out the amount shown in the popup rather than a
                             // recalculated one.
                             mPowerUpData.useOfflineGold(0, mGold);
                             RFirebaseManager.LogEvent("total_gem_spent_to_gold", "total_gem", (long)mPowerUpData.getGemPrice(), true);
                             break;
-                        case 0: //POWER_UP_TYPE_SPEED_GAME
+                        case PowerUpTypeConfig.PowerUpType.SpeedUp:
                             mPowerUpData.use(0);
                             RFirebaseManager.LogEvent("total_gem_spent_to_speed_up", "total_gem", (long)mPowerUpData.getGemPrice(), true);
                             break;
-                        case 4: //POWER_UP_TYPE_GOLD
+                        case PowerUpTypeConfig.PowerUpType.x2Gold:
                             mPowerUpData.use(0);
                             RFirebaseManager.LogEvent("total_gem_spent_to_x2_gold", "total_gem", (long)mPowerUpData.getGemPrice(), true);
                             break;
@@ -250,7 +250,7 @@ namespace IdleDefense
                 SoundManager.PlayUISFX(SoundsCollection.KEY.power_up);
 
                 // FX of success
-                if (mPowerUpData.getType() == 3)
+                if (mPowerUpData.getType() == PowerUpTypeConfig.PowerUpType.OfflineGold)
                 {
                     mCustomFX = CanvasFX.playGoldFX(mImgItemIcon.transform.position, mGold.ToString());
                 }
