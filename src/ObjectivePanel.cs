@@ -64,28 +64,28 @@ namespace IdleDefense
             ObjectiveGroup objectiveGroup = gameData.objectiveGroup;
             if (dailyQuests == null)
             {
-                dailyQuests = objectiveGroup.getListData(1);
+                dailyQuests = objectiveGroup.getListData(TYPE_DAILY);
             }
             if (milestones == null)
             {
-                milestones = objectiveGroup.getListData(2);
+                milestones = objectiveGroup.getListData(TYPE_MILESTONE);
             }
             if (achievements == null)
             {
-                achievements = objectiveGroup.getListData(3);
+                achievements = objectiveGroup.getListData(TYPE_ACHIEVE);
             }
             mBtnDailyQuest.button.onClick.AddListener(() =>
             {
-                show(1);
+                show(TYPE_DAILY);
             });
             mBtnMilesStone.button.onClick.AddListener(() =>
             {
-                show(2);
+                show(TYPE_MILESTONE);
 
             });
             mBtnAchievement.button.onClick.AddListener(() =>
             {
-                show(3);
+                show(TYPE_ACHIEVE);
 
             });
             if (mButtonClosePanel != null)
@@ -108,15 +108,15 @@ namespace IdleDefense
             ObjectiveGroup objectiveGroup = gameData.objectiveGroup;
             if (dailyQuests == null)
             {
-                dailyQuests = objectiveGroup.getListData(1);
+                dailyQuests = objectiveGroup.getListData(TYPE_DAILY);
             }
             if (milestones == null)
             {
-                milestones = objectiveGroup.getListData(2);
+                milestones = objectiveGroup.getListData(TYPE_MILESTONE);
             }
             if (achievements == null)
             {
-                achievements = objectiveGroup.getListData(3);
+                achievements = objectiveGroup.getListData(TYPE_ACHIEVE);
             }
             // Later matches overwrite earlier ones, so a claimable achievement wins over a
             // claimable daily quest. Milestones never raise a notification.
@@ -124,14 +124,14 @@ namespace IdleDefense
             {
                 if (!item.isFinished() && item.getCurrentProgress() >= 1)
                 {
-                    notificationTab = 1;
+                    notificationTab = TYPE_DAILY;
                 }
             }
             foreach (AchievementData local in achievements)
             {
                 if (!local.isFinished() && local.getCurrentProgress() >= 1)
                 {
-                    notificationTab = 3;
+                    notificationTab = TYPE_ACHIEVE;
                 }
             }
             // Priority: tab with a claimable reward, then the tab viewed last, then daily quests.
@@ -145,7 +145,7 @@ namespace IdleDefense
             }
             else
             {
-                show(1);
+                show(TYPE_DAILY);
             }
             // Countdown runs while the panel is enabled; the coroutine stops with the object on
             // disable.
@@ -209,7 +209,7 @@ namespace IdleDefense
             var index = 0;
             switch (tabIndex)
             {
-                case 1:
+                case TYPE_DAILY:
                     // Daily quests and achievements start scrolled to the top; milestones keep the
                     // current offset until clamp moves it.
                     mContentRect.SetY(0);
@@ -234,7 +234,7 @@ namespace IdleDefense
                         }
                     }
                     break;
-                case 2:
+                case TYPE_MILESTONE:
                     activeTab(mBtnMilesStone, true);
                     foreach (MilestoneData item in milestones)
                     {
@@ -254,7 +254,7 @@ namespace IdleDefense
                         }
                     }
                     break;
-                case 3:
+                case TYPE_ACHIEVE:
                     // Refreshes achievement state before the rows read it.
                     objectiveGroup.checkAchievements();
                     mContentRect.SetY(0);
@@ -368,19 +368,19 @@ namespace IdleDefense
             }
             switch (pType)
             {
-                case 3:
+                case TYPE_ACHIEVE:
                     if (pIndex >= achievements.Count)
                     {
                         pIndex = achievements.Count - 1;
                     }
                     return achievements[pIndex];
-                case 2:
+                case TYPE_MILESTONE:
                     if (pIndex >= milestones.Count)
                     {
                         pIndex = milestones.Count - 1;
                     }
                     return milestones[pIndex];
-                case 1:
+                case TYPE_DAILY:
                     if (pIndex >= dailyQuests.Count)
                     {
                         pIndex = dailyQuests.Count - 1;
@@ -396,11 +396,11 @@ namespace IdleDefense
         {
             switch (pDataType)
             {
-                case 3:
+                case TYPE_ACHIEVE:
                     return achievements.Count;
-                case 2:
+                case TYPE_MILESTONE:
                     return milestones.Count;
-                case 1:
+                case TYPE_DAILY:
                     return dailyQuests.Count;
             }
             return 0;

@@ -37,13 +37,13 @@ namespace IdleDefense
             mObjectiveScrollView.setUp(tabIndex, getSizeOfGrid(tabIndex));
             switch (tabIndex)
             {
-                case 1:
+                case TYPE_DAILY:
                     activeTab(mBtnDailyQuest, true);
                     break;
-                case 2:
+                case TYPE_MILESTONE:
                     activeTab(mBtnMilesStone, true);
                     break;
-                case 3:
+                case TYPE_ACHIEVE:
                     objectiveGroup.checkAchievements();
                     activeTab(mBtnAchievement, true);
                     break;
@@ -62,7 +62,7 @@ namespace IdleDefense
         /// </summary>
         private int getGridTargetIndex()
         {
-            if (mLastTabIndex == 3)
+            if (mLastTabIndex == TYPE_ACHIEVE)
             {
                 for (int i = 0; i < achievements.Count; i++)
                 {
@@ -73,7 +73,7 @@ namespace IdleDefense
                     }
                 }
             }
-            else if (mLastTabIndex == 2)
+            else if (mLastTabIndex == TYPE_MILESTONE)
             {
                 int lastMilestone = 0;
                 for (int i = 0; i < milestones.Count; i++)
@@ -85,7 +85,7 @@ namespace IdleDefense
                 }
                 return lastMilestone;
             }
-            else if (mLastTabIndex == 1)
+            else if (mLastTabIndex == TYPE_DAILY)
             {
                 for (int i = 0; i < dailyQuests.Count; i++)
                 {
