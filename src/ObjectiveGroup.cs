@@ -146,7 +146,7 @@ namespace IdleDefense
                 if (data.getCurrentProgress() >= 1 && !data.isFinished())
                 {
                     isNotify = true;
-                    index = 3;
+                    index = ObjectivePanel.TYPE_ACHIEVE;
                     break;
                 }
             }
@@ -159,7 +159,7 @@ namespace IdleDefense
                     if (data.getCurrentProgress() >= 1 && !data.isFinished())
                     {
                         isNotify = true;
-                        index = 1;
+                        index = ObjectivePanel.TYPE_DAILY;
                         break;
                     }
                 }
@@ -381,7 +381,7 @@ namespace IdleDefense
             var list = new List<ObjectiveData>();
             switch (pType)
             {
-                case 3:
+                case ObjectivePanel.TYPE_ACHIEVE:
                 {
                     //Achievment
                     var listAchievement = achievementsData.getChildDatas();
@@ -393,7 +393,7 @@ namespace IdleDefense
                     break;
                 }
 
-                case 1:
+                case ObjectivePanel.TYPE_DAILY:
                 {
                     //DailyQuest
                     var listDailyQuest = dailyQuestsData.getChildDatas();
@@ -405,7 +405,7 @@ namespace IdleDefense
                     break;
                 }
 
-                case 2:
+                case ObjectivePanel.TYPE_MILESTONE:
                 {
                     //Milestone
                     foreach (var data in orderMilestontes)
