@@ -592,11 +592,11 @@ namespace IdleDefense
             {
                 // Event id 1 opens the Christmas popup and id 0 the Easter one. Any other id shows
                 // only the in-game notification.
-                if (e.id == 1)
+                if (e.id == EventTime.CHRISTMAS)
                 {
                     ShowChristmasPopup();
                 }
-                else if (e.id == 0)
+                else if (e.id == EventTime.EASTER)
                 {
                     ShowEasterPopup();
                 }

@@ -215,7 +215,7 @@ namespace IdleDefense {
             foreach (ShopPackageData pack in mLimitedPackGroup.getChildDatas()) {
                 // duration.
                 if (pack.eventId == 1) {
-                    EventTime eventTime = ServerConfig.GetEventTime(1);
+                    EventTime eventTime = ServerConfig.GetEventTime(EventTime.CHRISTMAS);
                     if (pServerTime.Value > eventTime.start && pServerTime.Value < eventTime.end) {
                         // Remaining seconds become hours, e.g. 7200 seconds left gives a duration
                         // of 2.
@@ -230,7 +230,7 @@ namespace IdleDefense {
                     }
                 }
                 else if (pack.eventId == 2) {
-                    EventTime eventTime = ServerConfig.GetEventTime(0);
+                    EventTime eventTime = ServerConfig.GetEventTime(EventTime.EASTER);
                     if (pServerTime.Value > eventTime.start && pServerTime.Value < eventTime.end) {
                         pack.duration = eventTime.GetRemainSeconds() / 3600f;
                         pack.refreshCooldown = eventTime.GetRemainSeconds() / 3600f;

@@ -205,11 +205,11 @@ namespace IdleDefense
         }
 
         private void ShowChristmasCountdown(){
-            ShowEventCountdown(ServerConfig.GetEventTime(1));
+            ShowEventCountdown(ServerConfig.GetEventTime(EventTime.CHRISTMAS));
         }
 
         private void ShowEasterCountdown(){
-            ShowEventCountdown(ServerConfig.GetEventTime(0));
+            ShowEventCountdown(ServerConfig.GetEventTime(EventTime.EASTER));
         }
 
         /// <summary>

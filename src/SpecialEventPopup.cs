@@ -51,11 +51,11 @@ namespace IdleDefense
             {
                 // Event id 1 is logged as the Christmas shortcut and id 0 as the Easter one; other
                 // ids are not logged.
-                if (ev.id == 1) 
+                if (ev.id == EventTime.CHRISTMAS) 
                 {
                     RFirebaseManager.LogEvent("use_christmas_shortcut_popup", false, true);
                 }
-                else if (ev.id == 0)
+                else if (ev.id == EventTime.EASTER)
                 {
                     RFirebaseManager.LogEvent("use_easter_shortcut_popup", false, true);
                 }
