@@ -496,7 +496,7 @@ namespace IdleDefense
 
                 // Clone items carry a null amount, so they only show visually; the real value
                 // travels in the items made by the gift methods.
-                item.initialize(null, 0);
+                item.initialize(null, CurrencyGroup.GOLD);
                 releaseItem(item, pEgg);
             }
         }
@@ -508,7 +508,7 @@ namespace IdleDefense
                 var item = mDropoutItems.Obtain(mTempPool.transform);
                 item.gameObject.SetActive(true);
 
-                item.initialize(null, 1);
+                item.initialize(null, CurrencyGroup.GEM);
                 releaseItem(item, pEgg);
             }
         }
@@ -750,7 +750,7 @@ namespace IdleDefense
                     var item = mDropoutItems.Obtain(mTempPool.transform);
                     item.gameObject.SetActive(true);
 
-                    item.initialize(amount, 0);
+                    item.initialize(amount, CurrencyGroup.GOLD);
                     releaseItem(item, pEgg);
 
                     made++;
@@ -762,7 +762,7 @@ namespace IdleDefense
                 {
                     var item = mDropoutItems.Obtain(mTempPool.transform);
                     item.gameObject.SetActive(true);
-                    item.initialize(amount, 0);
+                    item.initialize(amount, CurrencyGroup.GOLD);
                     releaseItem(item, pEgg);
                     made++;
                 }
@@ -796,7 +796,7 @@ namespace IdleDefense
                     var item = mDropoutItems.Obtain(mTempPool.transform);
                     item.gameObject.SetActive(true);
 
-                    item.initialize(amount, 1);
+                    item.initialize(amount, CurrencyGroup.GEM);
                     releaseItem(item, pEgg);
                 }
             }
@@ -808,7 +808,7 @@ namespace IdleDefense
                     cloned += 1;
                     var item = mDropoutItems.Obtain(mTempPool.transform);
                     item.gameObject.SetActive(true);
-                    item.initialize(BigNumberAlpha.One, 1);
+                    item.initialize(BigNumberAlpha.One, CurrencyGroup.GEM);
                     releaseItem(item, pEgg);
                 }
             }
@@ -846,7 +846,7 @@ namespace IdleDefense
                 var item = mDropoutItems.Obtain(mTempPool.transform);
                 item.gameObject.SetActive(true);
 
-                item.initialize(null, 2);
+                item.initialize(null, CurrencyGroup.HOLYWATER);
                 releaseItem(item, pEgg);
             }
         }
@@ -868,7 +868,7 @@ namespace IdleDefense
                 {
                     DropoutItem item = mDropoutItems.Obtain(mTempPool.transform);
                     item.SetActive(true);
-                    item.initialize(pGold, 0);
+                    item.initialize(pGold, CurrencyGroup.GOLD);
                     item.throwItem2(pFrom, new Vector2(UnityEngine.Random.Range(.75f, 2.5f) * Mathf.Pow(-1, i), UnityEngine.Random.Range(7f, 10f)));
                 }
             }
@@ -876,7 +876,7 @@ namespace IdleDefense
             {
                 DropoutItem item = mDropoutItems.Obtain(mTempPool.transform);
                 item.SetActive(true);
-                item.initialize(pGold, 0);
+                item.initialize(pGold, CurrencyGroup.GOLD);
                 // pDivideTo + 1 is even for 1, so a single item is thrown to the right.
                 item.throwItem2(pFrom, new Vector2(UnityEngine.Random.Range(.75f, 2.5f) * Mathf.Pow(-1, pDivideTo + 1), UnityEngine.Random.Range(7f, 10f)));
             }
@@ -922,7 +922,7 @@ namespace IdleDefense
                 var item = mDropoutItems.Obtain(mTempPool.transform);
                 item.gameObject.SetActive(true);
 
-                item.initialize(null, 4);
+                item.initialize(null, CurrencyGroup.EMERALD);
                 releaseItem(item, pEggTransform);
             }
         }
