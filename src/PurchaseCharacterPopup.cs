@@ -151,15 +151,15 @@ namespace IdleDefense
 
             switch (mCharacterData.getRarity())
             {
-                case 0:
+                case CHARACTER_RARITY.NORMAL:
                     mImgProcessValue.color = Utils.hexToColor("57D2FFFF");
                     mImgProcessBorder.sprite = normalBarSprite;
                     break;
-                case 1:
+                case CHARACTER_RARITY.RARE:
                     mImgProcessValue.color = Utils.hexToColor("E84FFFFF");
                     mImgProcessBorder.sprite = rareBarSprite;
                     break;
-                case 2:
+                case CHARACTER_RARITY.EPIC:
                     mImgProcessValue.color = Utils.hexToColor("F6C547FF");
                     mImgProcessBorder.sprite = epicBarSprite;
                     break;
