@@ -189,14 +189,13 @@ namespace IdleDefense
         /// <returns></returns>
         public bool isBossOrMiniBoss()
         {
-            //mUnitType = UNIT_TYPE_BOSS or 2 UNIT_TYPE_MINI_BOSS 1
-            return getUnitType() == 1
-                || getUnitType() == 2;
+            return getUnitType() == UNIT_TYPE.MINI_BOSS
+                || getUnitType() == UNIT_TYPE.BOSS;
         }
 
         public bool isBoss()
         {
-            return getUnitType() == 2;
+            return getUnitType() == UNIT_TYPE.BOSS;
         }
 
         /// <summary>
