@@ -279,7 +279,7 @@ namespace IdleDefense {
     public override T insertData<T>(int pIndex, T pData) {
       T result = base.insertData(pIndex, pData);
       bool lIsHad = false;
-      CharacterData charData = (object)result as CharacterData;
+      CharacterData charData = result as CharacterData;
 
       for ( int i = 0; i < mAlliesList.Count; i++ ) {
         List<CharacterData> lCharacters = mAlliesList[i];
