@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The rules under the battle jobs (issue "The battle…"), in the running game.</summary>
+    /// <summary>The rules under the battle jobs, in the running game.</summary>
     public class BattleRulesTests
     {
         /// <summary>A player past the first tutorials enters the battle and sits out the opening cinematic, which stops game time.</summary>

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The battle jobs run in the game as the player starts it (issue "The battle, and the start through to the Game scene").</summary>
+    /// <summary>The battle jobs run in the game as the player starts it.</summary>
     public class BattleTests
     {
         private const string SLOT = "GameScene/upgradeButtonHub/alliesSlotPrefab(Clone)";

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 3: the core layer (save tree, whole-save text, big numbers, countdowns, event bus, texts).</summary>
+    /// <summary>The core layer (save tree, whole-save text, big numbers, countdowns, event bus, texts).</summary>
     public class CoreLayerTests
     {
         /// <summary>A saved tree like the game's groups: values of every kind and a list that grows at run time.</summary>

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 4: GameData, its data model and the shipped data files.</summary>
+    /// <summary>GameData, its data model and the shipped data files.</summary>
     public class DataTests
     {
         /// <summary>Starts the game core as the loading scene does: GameInit builds RGame, Lang and GameData from the save in pFolder.</summary>
