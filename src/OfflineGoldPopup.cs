@@ -156,12 +156,12 @@ namespace IdleDefense
 
 		void btnX2ByAd_Pressed()
 		{
-			mSelected = true;
 			AdManager adManager = AdManager.getInstance();
 			if (adManager.isAdReady())
 			{
 				adManager.showVideoAd((string callback) =>
 				{
+					mSelected = true;
 					// The gold is doubled only inside the ad callback, so an ad that never
 					// finishes grants nothing extra.
 					mOfflineGold.Multiply(BigNumberAlpha.Two);

@@ -159,6 +159,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J22_WhenNoAdCanPlayAtTheDoubleTapClosingStillPaysTheGold()
+        {
+            const string POPUP = "MenuUI/mOfflineGoldPopup(Clone)";
+            BigNumberAlpha offlineGold = new BigNumberAlpha(100L);
+            PlayerTests.startToTap();
+            PlayerTests.completeTutorials();
+            PlayerTests.enterGame();
+            PlayerTests.untilInputIsFree();
+            MenuUI.instance.showOfflineGoldPanel(offlineGold, 0f, false, 0);
+            Program.wait(1);
+            // The ad that was ready when the popup opened is gone by the tap.
+            UnityEngine.Advertisements.Advertisement.Initialize(null);
+            Assert.StartsWith("tapped", Program.run("tap " + POPUP + "/mBtnX2ByAd"));
+            Assert.StartsWith("tapped", Program.run("tap " + POPUP + "/mBtnClose"));
+            // The gold flies in as coins; the battle alone earns far less in that time.
+            for (int i = 0; i < 150 && gold().CompareTo(offlineGold) < 0; i++) Program.wait(0.1f);
+            Assert.True(gold().CompareTo(offlineGold) >= 0);
+        }
+
+        [Fact]
         public void J18_BossFightHitsBothSidesAndPaysTheClearedBars()
         {
             PlayerTests.startToTap();

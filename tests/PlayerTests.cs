@@ -158,7 +158,7 @@ namespace Game.Tests
         }
 
         // The intro holds game time, and it and the stage transitions take no input (nor the back key), while they play.
-        private static void untilInputIsFree()
+        internal static void untilInputIsFree()
         {
             for (int i = 0; i < 600 && SuperUI.instance.isLockInput(); i++) Program.wait(0.1f);
         }
