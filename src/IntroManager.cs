@@ -49,14 +49,12 @@ namespace IdleDefense {
 		}
 
 		public void setWorldInfo( Vector2 pWorldInfo , int pGameMode ) {
+			mCurrentMode = pGameMode;
 			// Replays only on first launch or when the world index (x) changes; a stage change
 			// within the same world plays nothing.
 			if (mJustStartedGame || pWorldInfo.x != mCurrentWorld.x) {
 				playNewWorldIntro ((int)pWorldInfo.x);
 			}
-			// Stored after the play call, so playNewWorldIntro sees the previous mode, not
-			// pGameMode.
-			mCurrentMode = pGameMode;
 			mCurrentWorld = pWorldInfo;
 		}
 

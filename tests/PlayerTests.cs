@@ -351,6 +351,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J26_BackFromABossFightTheUnseenIntroOfThePlayersWorldPlays()
+        {
+            const string INTRO = "SuperUI/introManager", BOSS_CARD = "MenuUI/mBossPanel(Clone)/mBossesInfo";
+            System.Func<bool> playing = () => Program.find(INTRO).activeSelf;
+            // A player at stage 21, in the second world, with the boss mode unlocked: the launch plays the first world's intro.
+            launchToTap();
+            completeTutorials();
+            GameData.getInstance().getGamePlayGroup().setCurrentWave(201);
+            LogicGeneral.collectRewards(REWARD_TYPE.UNLOCK_MODE, 1, 0);
+            enterGame();
+            for (int i = 0; i < 300 && playing(); i++) Program.wait(0.1f);
+            untilInputIsFree();
+
+            // The boss arena lies in the first world; quitting the fight goes back to the second, whose intro is unseen.
+            Program.run("tap GameUI/btnChallengePanel");
+            Program.wait(1);
+            Assert.Equal("tapped " + BOSS_CARD + "/mBtnFight", Program.run("tap " + BOSS_CARD + "/mBtnFight"));
+            Program.wait(3);
+            Program.run("back");
+            Program.wait(1);
+            Assert.StartsWith("tapped", Program.run("tap MenuUI/mQuitSessionPanel(Clone)/mBntQuit"));
+            for (int i = 0; i < 50 && !playing(); i++) Program.wait(0.1f);
+            Program.wait(0.05f);
+            Assert.NotNull(Program.find(INTRO + "/introsCinematic_1(Clone)"));
+        }
+
+        [Fact]
         public void J33_ADamagedSaveOpensTheErrorPopupWhoseButtonSendsOneReportMailAndQuits()
         {
             const string POPUP = "SuperUI/messagePopup";
