@@ -85,8 +85,7 @@ namespace IdleDefense
                     }
                 }
 
-                // Unlocks scrolling before completing; skip goes through deactivate, which this
-                // class does not override.
+                // Unlocks scrolling before completing; a skip unlocks it in deactivate.
                 charactersPanel.equipCharacterView.lockScrollView(false);
                 setCompleted(true);
             }
@@ -94,6 +93,12 @@ namespace IdleDefense
             Time.timeScale = 1;
             mTutorialScene.setSceneVisible(false);
             deactivate();
+        }
+
+        public override void deactivate()
+        {
+            base.deactivate();
+            mMenuScene.equipCharacterScene.equipCharacterView.lockScrollView(false);
         }
     }
 }
